@@ -1,0 +1,608 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Drawing;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Windows.Forms;
+using System.Xml;
+using System.Threading;
+using System.Runtime.InteropServices;
+using galroTia.Common;
+using galroTia;
+using galroTia.Model;
+using log4net;
+using System.Resources;
+using System.Diagnostics;
+using ListViewEmbeddedControls;
+using ITHit.WebDAV.Client;
+using ITHit.WebDAV.Client.Exceptions;
+using galroTia.TelroliaExchange;
+using System.Net.NetworkInformation;
+using System.Net.WebSockets;
+using System.Security.Cryptography.X509Certificates;
+
+namespace galroTia
+{
+    public partial class MainForm : Form
+    {
+        //UDP广播持续存在并监听8888端口
+        private void fListenThread(object data)
+        {
+            try
+            {
+                Socket tsocket = (Socket)data;
+                UdpClient tudpClient = new UdpClient();
+                tudpClient.Client = tsocket;
+
+                while (true)//持续存在
+                {
+                    if (ReceivedUdpArray.Count == 0)
+                    {
+                        Thread.Sleep(20);
+                        continue;
+                    }
+                    tReceiveUdp tempudppoint = ReceivedUdpArray.Dequeue();
+                    string requestData = tempudppoint.ReceivedUdpString;
+                    IPEndPoint endpoint = tempudppoint.ReceivedUdpPoint;
+                    XmlDocument doc = new XmlDocument();
+                    doc.XmlResolver = null;
+                    doc.LoadXml(requestData);
+                    XmlNode rootnoade = null;
+
+                    try
+                    {
+                        rootnoade = doc.SelectSingleNode("CMD_REQ");
+                    }
+                    catch (Exception ex)
+                    {
+                        log.Info("【作为客户端-监听8888端口】-查找节点CMD_RES" + ex.Message);
+                    }
+                    if (rootnoade != null)
+                    {
+                        if (rootnoade.Attributes.GetNamedItem("code").Value == "22")
+                        {
+                            byte[] sdata;
+                            if (tMyFriendInfo.NickName != null && tMyFriendInfo.PictureType != null && tMyFriendInfo.PictureID != null)
+                            {
+                                sdata = Encoding.UTF8.GetBytes(string.Format("<?xml version='1.0' encoding='utf-8'?><CMD_RES code='22' index='20' res='0' ><Nickname>{0}</Nickname><Picturetype>{1}</Picturetype><PictureID>{2}</PictureID></CMD_RES>",
+                                tMyFriendInfo.NickName, tMyFriendInfo.PictureType, tMyFriendInfo.PictureID));
+                            }
+                            else
+                            {
+                                sdata = Encoding.UTF8.GetBytes("<?xml version='1.0' encoding='utf-8'?><CMD_RES code='22' index='20' res='0' /> ");
+                            }
+
+                            IPEndPoint ipep = new IPEndPoint(IPAddress.Parse(endpoint.Address.ToString()), 8888);
+
+                            TelroliaFriend tTelroliaFriend = new TelroliaFriend();
+                            tTelroliaFriend.IPpoint = endpoint.Address;
+                            tTelroliaFriend.UdpSocket = tsocket;
+                            tTelroliaFriend.MemberType = "get";
+                            if (myFriends.FirstOrDefault(i => i.IPpoint.Equals(endpoint.Address)) == null)
+                            {
+                                myFriends.Add(tTelroliaFriend);
+                            }
+                            while (true)
+                            {
+                                int count = tudpClient.Send(sdata, sdata.Length, ipep);
+
+                                break;
+                            }
+                        }
+                    }
+                    else//应答包接收
+                    {
+                        rootnoade = doc.SelectSingleNode("CMD_RES");
+                        if (rootnoade != null)
+                        {
+                            if (rootnoade.Attributes.GetNamedItem("code") != null)
+                            {
+                                if (rootnoade.Attributes.GetNamedItem("code").Value == "22")
+                                {
+                                    string tempip = endpoint.Address.ToString();
+                                    string tsender = TranfriendName + tempip.Split('.')[3].ToString();
+                                    string friendname = "";
+                                    //防止UDP广播，收到的更新消息覆盖往已接受更新界面-IP只接受一次
+                                    if (!IpHistory.Contains(tempip.ToString()))
+                                    {
+                                        IpHistory.Enqueue(tempip.ToString());
+                                    }
+                                    if (rootnoade.HasChildNodes)
+                                    {
+                                        IPEndPoint tcpendpoint = new IPEndPoint(endpoint.Address, 8890);
+                                        Socket tTcpSocket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
+
+                                        string t1 = rootnoade.ChildNodes[0].InnerText.Trim();
+                                        string t2 = rootnoade.ChildNodes[1].InnerText.Trim();
+                                        string t3 = rootnoade.ChildNodes[2].InnerText.Trim();
+
+                                        friendname = rootnoade.ChildNodes[0].InnerText.Trim();
+
+                                        headlistenmehod(new addfriendhead(AddfriendHead), t1, tempip, t2, t3);
+
+                                        if (t2 == "1")
+                                        {
+                                            WFriendImageInfo tWFriendimageinfo = new WFriendImageInfo();
+                                            tWFriendimageinfo.Ipaddress = tempip.ToString();
+                                            tWFriendimageinfo.Isseted = false;
+                                            tWFriendimageinfo.TcpSocket = tTcpSocket;
+                                            tWFriendimageinfo.CurrForm = this;
+                                            tWFriendimageinfo.Listview = ListWfriend;
+                                            if (myFriendsImage.FirstOrDefault(i => i.Ipaddress.Equals(tempip)) == null)
+                                            {
+                                                myFriendsImage.Enqueue(tWFriendimageinfo);
+                                            }
+                                        }
+                                    }
+                                    else
+                                    {
+                                        headlistenmehod(new addfriendhead(AddfriendHead), tempip, tempip, "0", "0");
+                                    }
+                                    TelroliaFriend tTelroliaFriend = new TelroliaFriend();
+                                    tTelroliaFriend.IPpoint = endpoint.Address;
+                                    tTelroliaFriend.UdpSocket = tsocket;
+                                    tTelroliaFriend.MemberType = "send";
+                                    tTelroliaFriend.NickName = friendname;
+                                    if (myFriends.FirstOrDefault(i => i.IPpoint.Equals(endpoint.Address)) == null)
+                                    {
+                                        myFriends.Add(tTelroliaFriend);
+                                    }
+                                }
+                                else
+                                {
+                                    log.Info("【作为客户端-监听8888端口】-发现XML格式不符");
+                                }
+                            }
+                        }
+                        else//请求包接收
+                        {
+                            rootnoade = doc.SelectSingleNode("MSG_INF");
+                            if (rootnoade != null)
+                            {
+                                if (rootnoade.Attributes.GetNamedItem("code").Value == "301")
+                                {
+                                    Thread.Sleep(20);
+                                    string ip = endpoint.Address.ToString();
+                                    string tsender = "";
+                                    string taskedUserName = "";
+                                    if (myFriends.FindAll(i => i.IPpoint.Equals(endpoint.Address)).Count > 0)
+                                    {
+                                        taskedUserName = myFriends.FindAll(i => i.IPpoint.Equals(endpoint.Address))[0].NickName;
+                                    }
+                                    if (taskedUserName != "")
+                                    {
+                                        tsender = taskedUserName;
+                                    }
+                                    else
+                                    {
+                                        tsender = ip;
+                                    }
+                                    //弹出询问发送确认框
+                                    SendListForm frm = new SendListForm(doc,tsender);
+                                    frm.ShowDialog();
+
+                                    string returnxmlstr = frm.returnxml.InnerXml;
+
+                                    ShowWinmehod(new ShowWin(WindowsShow));
+
+                                    TelroliaFriend tTelroliaFriend = new TelroliaFriend();
+                                    tTelroliaFriend.IPpoint = endpoint.Address;
+                                    tTelroliaFriend.UdpSocket = tsocket;
+                                    tTelroliaFriend.MemberType = "get";
+                                    if (myFriends.FirstOrDefault(i => i.IPpoint.Equals(endpoint.Address)) == null)
+                                    {
+                                        myFriends.Add(tTelroliaFriend);
+                                    }
+                                    if (returnxmlstr != "")//密友发起发送，作为接收端
+                                    {
+                                        XmlDocument returnxml = new XmlDocument();
+                                        returnxml.LoadXml(returnxmlstr);
+                                        XmlNode tRootnoade = returnxml.SelectSingleNode("MSG_RES");
+                                        if (tRootnoade.ChildNodes.Count > 0)
+                                        {
+                                            if (myFriends.FirstOrDefault(i => i.IPpoint.Equals(endpoint.Address)) != null)
+                                            {
+                                                if (myFriends.FirstOrDefault(i => i.IPpoint.Equals(endpoint.Address)).TelroliaFileInfo.Count == 0)
+                                                {
+                                                    for (int i = 0; i < tRootnoade.ChildNodes.Count; i++)
+                                                    {
+                                                        if (tRootnoade.ChildNodes[i].Attributes["action"].InnerText.ToUpper() == "OK")
+                                                        {
+                                                            tFileinfo tempFile = new tFileinfo();
+                                                            tempFile.fileName = tRootnoade.ChildNodes[i].Attributes["name"].InnerText;
+                                                            tempFile.filesize = Convert.ToInt64(tRootnoade.ChildNodes[i].Attributes["size"].InnerText);
+                                                            tempFile.filestatus = DONE_WAITING;
+                                                            tempFile.Parent = myFriends.FirstOrDefault(j => j.IPpoint.Equals(endpoint.Address));
+                                                            tempFile.savefilepath = friendFileSavingPath + Path.GetFileName(tRootnoade.ChildNodes[i].Attributes["name"].InnerText);
+                                                            tempFile.fileIdent = Guid.NewGuid();
+                                                            tempFile.Parent.myListen = tcplistener;
+                                                            myFriends.FirstOrDefault(j => j.IPpoint.Equals(endpoint.Address)).TelroliaFileInfo.Add(tempFile);
+
+                                                            myFriends.FirstOrDefault(j => j.IPpoint.Equals(endpoint.Address)).TelroliaFileInfoHistory.Add(tempFile);
+
+                                                            string filename = tempFile.fileName;
+                                                            string savefile = tempFile.savefilepath;
+                                                            ListViewItem item = new ListViewItem();
+                                                            item.Text = "";
+                                                            item.Tag = savefile;
+                                                            item.SubItems.Add(filename);
+                                                            item.SubItems.Add(PublicCommon.CountSize(tempFile.filesize));
+                                                            item.SubItems.Add("");
+                                                            item.SubItems.Add("");
+                                                            item.SubItems.Add("");
+                                                            item.SubItems.Add(pResource.GetString("downtip", Thread.CurrentThread.CurrentCulture));
+                                                            item.BackColor = downloadColor;
+                                                            item.SubItems.Add(savefile);
+                                                            if (taskedUserName != "")
+                                                            {
+                                                                item.SubItems.Add(taskedUserName);
+                                                            }
+                                                            else
+                                                            {
+                                                                item.SubItems.Add(NumberToIP(tempFile.Parent.IPpoint.Address));
+                                                            }
+                                                            item.ImageIndex = 0;
+                                                            waitingListAddmehod(new waitingListAdd(AddList), item);
+                                                            tempFile.tListitem = item;
+                                                        }
+                                                    }
+                                                }
+                                            }
+                                        }
+                                    }
+                                    IPEndPoint ipep = new IPEndPoint(IPAddress.Parse(endpoint.Address.ToString()), 8888);
+                                    byte[] sdata = new byte[WM_USER];
+                                    sdata = Encoding.UTF8.GetBytes(returnxmlstr);
+                                    int count = tudpClient.Send(sdata, sdata.Length, ipep);
+                                    Debug.WriteLine("告诉" + ipep.Address+ "可以开始发送---"+returnxmlstr);
+
+                                }
+                                else if (rootnoade.Attributes.GetNamedItem("code").Value == "302")
+                                {
+                                    //告诉对方发送端点击了统一取消发送
+                                    //从密友列表里找到HollFile，并更改状态
+                                    if (rootnoade.ChildNodes.Count > 0)
+                                    {
+                                        for (int i = 0; i < rootnoade.ChildNodes.Count; i++)
+                                        {
+                                            String name = rootnoade.ChildNodes[i].Attributes["name"].InnerText;
+                                            //只找出来自该IP的消息并标记取消
+                                            foreach (TelroliaFriend friendtemp in myFriends.FindAll(j => j.IPpoint.Equals(endpoint.Address)))
+                                            {
+                                                foreach (tFileinfo filetemp in friendtemp.TelroliaFileInfo)
+                                                {
+                                                    if (filetemp.fileName == name && filetemp.Parent.IPpoint.Equals(endpoint.Address))
+                                                    {
+                                                        fChangeStatus(friendtemp, filetemp.fileIdent, DONE_CANCEL);//修改远端任务状态为-本地取消
+                                                        Thread.Sleep(20);
+                                                    }
+                                                }
+                                            }
+
+
+                                        }
+                                    }
+                                }
+                            }
+                            else
+                            {
+                                rootnoade = doc.SelectSingleNode("MSG_RES");
+                                if (rootnoade != null)
+                                {
+                                    if (rootnoade.Attributes.GetNamedItem("code").Value == "301")
+                                    {
+                                        Thread.Sleep(20);
+
+                                        //添加密友
+                                        TelroliaFriend tTelroliaFriend = new TelroliaFriend();
+                                        tTelroliaFriend.IPpoint = endpoint.Address;
+                                        tTelroliaFriend.UdpSocket = tsocket;
+                                        tTelroliaFriend.MemberType = "send";
+                                        if (myFriends.FirstOrDefault(i => i.IPpoint.Equals(endpoint.Address)) == null)
+                                        {
+                                            myFriends.Add(tTelroliaFriend);
+                                        }
+
+                                        string tsender = "";
+                                        string friendName = "";
+                                        if (rootnoade.ChildNodes.Count > 0)
+                                        {
+                                            if (myFriends.FirstOrDefault(i => i.IPpoint.Equals(endpoint.Address)) != null)
+                                            {
+                                                //密友发起接受，作为发送端
+                                                tsender = myFriends.FirstOrDefault(i => i.IPpoint.Equals(endpoint.Address)).NickName != ""? myFriends.FirstOrDefault(i => i.IPpoint.Equals(endpoint.Address)).NickName : endpoint.Address.ToString();
+                                                IPEndPoint tcpendpoint = new IPEndPoint(endpoint.Address, 8889);
+                                                Socket ttcpSocket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
+                                                ttcpSocket.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, 1);
+
+                                                for (int i = 0; i < rootnoade.ChildNodes.Count; i++)
+                                                {
+                                                    if (myFriends.FirstOrDefault(j => j.IPpoint.Equals(endpoint.Address)).TelroliaFileInfoTemp.FirstOrDefault(k => k.fileName.Equals(rootnoade.ChildNodes[i].Attributes["name"].InnerText)) != null)
+                                                    {
+                                                        //若是历史记录里有，则删除这条记录
+                                                        tFileinfo findedtfile = myFriends.FirstOrDefault(j => j.IPpoint.Equals(endpoint.Address)).TelroliaFileInfoTemp.FirstOrDefault(k => k.fileName.Equals(rootnoade.ChildNodes[i].Attributes["name"].InnerText));
+                                                        myFriends.FirstOrDefault(j => j.IPpoint.Equals(endpoint.Address)).TelroliaFileInfoTemp.Remove(findedtfile);
+                                                        if (rootnoade.ChildNodes[i].Attributes["action"].InnerText.ToUpper() == "OK")
+                                                        {
+                                                            tFileinfo tempFile = new tFileinfo();
+                                                            tempFile.fileName = rootnoade.ChildNodes[i].Attributes["name"].InnerText;
+                                                            tempFile.filepath = filepathlist[tempFile.fileName].ToString();
+                                                            tempFile.filesize = Convert.ToInt64(filesizelist[tempFile.fileName].ToString());
+                                                            tempFile.filestatus = DONE_WAITING;
+                                                            tempFile.Parent = myFriends.FirstOrDefault(j => j.IPpoint.Equals(endpoint.Address));
+                                                            tempFile.fileIdent = Guid.NewGuid();
+                                                            tempFile.Parent.TcpSocket = ttcpSocket;
+                                                            myFriends.FirstOrDefault(j => j.IPpoint.Equals(endpoint.Address)).TelroliaFileInfo.Add(tempFile);
+
+                                                            myFriends.FirstOrDefault(j => j.IPpoint.Equals(endpoint.Address)).TelroliaFileInfoHistory.Add(tempFile);
+
+                                                            string filename = tempFile.fileName;
+                                                            string filepath = tempFile.filepath;
+                                                            ListViewItem item = new ListViewItem();
+                                                            item.Text = "";
+                                                            item.ImageIndex = 0;    
+                                                            item.Tag = filepath;
+                                                            item.SubItems.Add(filename);
+                                                            item.SubItems.Add(PublicCommon.CountSize(tempFile.filesize));
+                                                            item.SubItems.Add("");
+                                                            item.SubItems.Add("");
+                                                            item.SubItems.Add("");
+                                                            item.SubItems.Add(pResource.GetString("uptip", Thread.CurrentThread.CurrentCulture));
+                                                            item.BackColor = uploadColor;
+                                                            item.SubItems.Add(filepath);
+                                                            item.SubItems.Add(tsender);
+
+                                                            item.ImageIndex = 0;
+                                                            waitingListAddmehod(new waitingListAdd(AddList), item);
+                                                            tempFile.tListitem = item;
+                                                        }
+                                                    }else
+                                                    {
+                                                    
+                                                    }
+                                                }
+                                                if (myFriends.FirstOrDefault(j => j.IPpoint.Equals(endpoint.Address)).TelroliaFileInfo.Count > 0)
+                                                {
+                                                    ttcpSocket.Connect(tcpendpoint);
+
+                                                    ThreadPool.QueueUserWorkItem(SenderLoopfList, endpoint);
+                                                }
+                                            }
+                                        }
+                                    }
+                                    else
+                                    {
+
+                                    }
+                                }
+                            }
+                        }
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                log.Info("【作为客户端-监听8888端口】-(重启监听线程)监听失败-" + ex.ToString());
+                ThreadPool.QueueUserWorkItem(fListenThread, UDPReceiverSocket);
+            }
+        }
+
+        public delegate void addfriend(string tsender,string tempip);
+
+        public void listenmehod(addfriend temp, string tsender, string tempip)
+        {
+            if (InvokeRequired)
+            {
+                this.Invoke(temp, tsender,tempip);
+            }
+            else
+            {
+                Addfriend(tsender,tempip);
+            }
+        }
+
+        public delegate void addfriendhead(string tsender, string tempip, string picturetype,string pictureID);
+
+        private void Addfriend(string tsender, string tempip)
+        {
+            bool t1 = true;
+            for (int i = 0; i < ListWfriend.Items.Count; i++)
+            {
+                if (ListWfriend.Items[i].Tag.Equals(tempip))
+                {
+                    t1 = false;
+                }
+            }
+            if (t1)
+            {
+                ListViewItem item = new ListViewItem();
+                item.Text = tsender;
+                item.Tag = tempip;
+
+                item.ImageIndex = 8;
+                ListWfriend.Items.Add(item);
+                //再添加控件
+                CheckBox checkBox = new CheckBox();
+                checkBox.Padding = new Padding(15, 0, 0, 0);
+                checkBox.Click += new EventHandler(Friend_CBcancelAllselect);
+                checkBox.Tag = ListWfriend.Items.Count - 1;
+                ListWfriend.AddEmbeddedControl(checkBox, 1, ListWfriend.Items.Count - 1);
+            }
+        }
+
+        public void headlistenmehod(addfriendhead temp, string tsender, string tempip, string picturetype, string pictureID)
+        {
+            if (InvokeRequired)
+            {
+                this.Invoke(temp, tsender, tempip, picturetype, pictureID);
+            }
+            else
+            {
+                AddfriendHead(tsender, tempip, picturetype, pictureID);
+            }
+        }
+
+        private void AddfriendHead(string tsender, string tempip, string picturetype, string pictureID)
+        {
+            bool t1 = true;
+            for (int i = 0; i < ListWfriend.Items.Count; i++)
+            {
+                if (ListWfriend.Items[i].Tag.Equals(tempip))
+                {
+                    t1 = false;
+                }
+            }
+            if (t1)
+            {
+                ListViewItem item = new ListViewItem();
+                item.Text = tsender;
+                item.Tag = tempip;
+
+                ListWfriend.Items.Add(item);
+                //再添加控件
+                CheckBox checkBox = new CheckBox();
+                checkBox.Padding = new Padding(5, 0, 0, 0);
+                checkBox.Click += new EventHandler(Friend_CBcancelAllselect);
+                checkBox.Tag = ListWfriend.Items.Count - 1;
+                ListWfriend.AddEmbeddedControl(checkBox, 2, ListWfriend.Items.Count - 1);
+
+                Label tlabel = new Label();
+                tlabel.Text = tsender;
+                tlabel.Tag = tempip;
+                tlabel.Padding = new Padding(5, 12, 0, 0);
+                ListWfriend.AddEmbeddedControl(tlabel, 1, ListWfriend.Items.Count - 1);
+
+                PictureBox tPictureBox = new PictureBox();
+                tPictureBox.Padding = new Padding(2,2,2,2);
+                tPictureBox.SizeMode = PictureBoxSizeMode.StretchImage;
+                Image tempimg = PublicCommon.OpenImageWithFileStream(ImagePath + "\\" + AutoPicName + "0.png");
+
+                if (picturetype == "0")
+                {
+                    tempimg = PublicCommon.OpenImageWithFileStream(ImagePath + "\\" + AutoPicName + (pictureID) + ".png");
+                    tPictureBox.Image = tempimg;
+                }
+                else
+                {
+                    tPictureBox.Image = tempimg;
+                }
+                ListWfriend.AddEmbeddedControl(tPictureBox, 0, ListWfriend.Items.Count - 1);
+            }
+        }
+
+        public delegate void DelItem(tFileinfo tempfile);
+
+        public void delmehod(DelItem temp, tFileinfo tempfile)
+        {
+            if (InvokeRequired)
+            {
+                this.Invoke(temp, tempfile);
+            }
+            else
+            {
+                doDelItem(tempfile);
+            }
+        }
+
+        private void doDelItem(tFileinfo tempfile)
+        {
+        }
+
+        public delegate void waitingListAdd(ListViewItem item);
+
+        public void waitingListAddmehod(waitingListAdd temp, ListViewItem item)
+        {
+            if (InvokeRequired)
+            {
+                this.Invoke(temp, item);
+            }
+            else
+            {
+                AddList(item);
+            }
+        }
+        private void AddList(ListViewItem item)
+        {
+            Color tcolr = item.BackColor;
+            item.Tag = TranListViewex.Items.Count;
+            TranListViewex.Items.Add(item);
+
+            //再添加控件
+            CheckBox checkBox = new CheckBox();
+            checkBox.Padding = new Padding(10, 0, 0, 0);
+            checkBox.Tag = TranListViewex.Items.Count - 1;
+            checkBox.Click += new EventHandler(Tran_CBcancelAllselect);
+            TranListViewex.AddEmbeddedControl(checkBox, 0, TranListViewex.Items.Count - 1);
+            ProgressBar pb = new ProgressBar();
+            TranListViewex.AddEmbeddedControl(pb, 3, TranListViewex.Items.Count - 1);
+            Label tlabel = new Label();
+            tlabel.Text = "";
+            TranListViewex.AddEmbeddedControl(tlabel, 4, TranListViewex.Items.Count - 1);
+            Label tlabel2 = new Label();
+            tlabel2.Text = pResource.GetString("waittip", Thread.CurrentThread.CurrentCulture);
+            TranListViewex.AddEmbeddedControl(tlabel2, 5, TranListViewex.Items.Count - 1);
+            TranListViewex.Items[TranListViewex.Items.Count - 1].EnsureVisible();
+
+            checkBox.BackColor = tcolr;
+            tlabel.BackColor = tcolr;
+            tlabel2.BackColor = tcolr;
+        }
+
+        public delegate void PBValueSet(ListViewItem item,int tvalue);
+
+        public void PBValueSetmehod(PBValueSet temp,ListViewItem item, int tvalue)
+        {
+            try
+            {
+                if (InvokeRequired)
+                {
+                    this.Invoke(temp, item, tvalue);
+                }
+                else
+                {
+                    SetPBvalue(item, tvalue);
+                }
+            }
+            catch
+            {
+
+            }
+
+        }
+        private void SetPBvalue(ListViewItem tlistitem, int tvalue)
+        {
+            int t = 0;//寻找始终序号
+            foreach (ListViewItem titem in TranListViewex.Items)
+            {
+                if (tlistitem.Equals(titem))
+                {
+                    t = (int)titem.Tag;
+                }
+            }
+            ProgressBar tpb = TranListViewex.GetEmbeddedControl(3, t) as ProgressBar;
+            tpb.Value = tvalue;
+        }
+        public delegate void ShowWin();
+
+        public void ShowWinmehod(ShowWin temp)
+        {
+            if (InvokeRequired)
+            {
+                this.Invoke(temp);
+            }
+            else
+            {
+                WindowsShow();
+            }
+        }
+
+        private void WindowsShow()
+        {
+            this.Show();
+            this.Activate();
+        }
+    }
+}

@@ -1,0 +1,34 @@
+namespace galroTia.Properties;
+
+#pragma warning disable 1591
+
+[global::System.Runtime.CompilerServices.CompilerGeneratedAttribute()]
+[global::System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.VisualStudio.Editors.SettingsDesigner.SettingsSingleFileGenerator", "10.0.0.0")]
+internal sealed class Settings : global::System.Configuration.ApplicationSettingsBase
+{
+
+    private static Settings defaultInstance = ((Settings)(global::System.Configuration.ApplicationSettingsBase.Synchronized(new Settings())));
+
+    public static Settings Default
+    {
+        get
+        {
+            return defaultInstance;
+        }
+    }
+
+    [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+    [global::System.Configuration.DefaultSettingValueAttribute("0")]    
+    [global::System.Configuration.UserScopedSettingAttribute()]
+    public long ExistProgrmHandle
+    {
+        get
+        {
+            return ((long)(this["ExistProgrmHandle"]));
+        }
+        set
+        {
+            this["ExistProgrmHandle"] = value;
+        }
+    }
+}
