@@ -41,7 +41,7 @@ namespace galroTia
             // window opens empty and only the timers try again.
             Common.ShowFormAnimation.AnimateWindow(this.Handle, 500, 262152);
             titleinit();
-            if(SocketClass.TaskSocket.Ping("192.168.80.1"))
+            if(SocketClass.TaskSocket.Ping(ProgramDefine.WebIP))
             {
                 SocketClass.TaskSocket.SocketConnect();
                 // The three requests are queued and return at once. They receive the form itself,

@@ -19,7 +19,6 @@ using System.Diagnostics;
 using ListViewEmbeddedControls;
 using ITHit.WebDAV.Client;
 using ITHit.WebDAV.Client.Exceptions;
-using galroTia.TelroliaExchange;
 using System.Net.NetworkInformation;
 using System.Net.WebSockets;
 using System.Security.Cryptography.X509Certificates;
@@ -604,5 +603,262 @@ namespace galroTia
             this.Show();
             this.Activate();
         }
+
+        #region 密友文件传输 TCP 8889
+        // Each frame on the connection is a 4-byte code, a 4-byte length and that many bytes:
+        // MSG_NEWFILEID carries the file name and starts a file, MSG_DATA carries its bytes, and
+        // FILE_OK or FILE_CANCEL ends it. The sender closes the connection after the last file.
+
+        /// <summary>
+        /// 发送端：依次发送该密友所有等待中的文件
+        /// </summary>
+        private void SenderLoopfList(object state)
+        {
+            IPEndPoint endpoint = (IPEndPoint)state;
+            TelroliaFriend friend = myFriends.FirstOrDefault(j => j.IPpoint.Equals(endpoint.Address));
+            Socket tcpSocket = friend.TcpSocket;
+            try
+            {
+                foreach (tFileinfo tempFile in friend.TelroliaFileInfo.ToList())
+                {
+                    if (tempFile.filestatus != DONE_WAITING)
+                    {
+                        continue;
+                    }
+                    SendFrame(tcpSocket, MSG_NEWFILEID, Encoding.UTF8.GetBytes(tempFile.fileName), 0);
+                    fChangeStatus(friend, tempFile.fileIdent, DONE_DOING);
+                    using (FileStream fs = new FileStream(tempFile.filepath, FileMode.Open, FileAccess.Read, FileShare.Read))
+                    {
+                        byte[] buffer = new byte[getBUFFER_SIZE];
+                        int count;
+                        while ((count = fs.Read(buffer, 0, buffer.Length)) > 0)
+                        {
+                            tempFile.manualReset.WaitOne();
+                            if (tempFile.filestatus != DONE_DOING)
+                            {
+                                break;
+                            }
+                            SendFrame(tcpSocket, MSG_DATA, buffer, count);
+                            FriendFileProgress(tempFile, count);
+                        }
+                    }
+                    if (tempFile.filestatus == DONE_DOING)
+                    {
+                        SendFrame(tcpSocket, FILE_OK, new byte[0], 0);
+                        fChangeStatus(friend, tempFile.fileIdent, DONE_FINISH);
+                    }
+                    else
+                    {
+                        SendFrame(tcpSocket, FILE_CANCEL, new byte[0], 0);
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                log.Info(ex.Message);
+            }
+            finally
+            {
+                tcpSocket.Close();
+                FriendFileDone(friend);
+            }
+        }
+
+        /// <summary>
+        /// 接收端：接受连接，每个连接一个线程
+        /// </summary>
+        private void ReceiverLoopfList(object state)
+        {
+            while (true)
+            {
+                try
+                {
+                    Socket client = tcplistener.AcceptSocket();
+                    Thread receiveThread = new Thread(ReceiveFriendFiles);
+                    receiveThread.IsBackground = true;
+                    receiveThread.Start(client);
+                }
+                catch (Exception ex)
+                {
+                    log.Info(ex.Message);
+                    Thread.Sleep(1000);
+                }
+            }
+        }
+
+        private void ReceiveFriendFiles(object state)
+        {
+            Socket client = (Socket)state;
+            IPAddress address = ((IPEndPoint)client.RemoteEndPoint).Address;
+            TelroliaFriend friend = myFriends.FirstOrDefault(j => j.IPpoint.Equals(address));
+            tFileinfo tempFile = null;
+            FileStream fs = null;
+            try
+            {
+                byte[] head = new byte[8];
+                while (ReceiveAll(client, head, 8))
+                {
+                    int code = BitConverter.ToInt32(head, 0);
+                    byte[] data = new byte[BitConverter.ToInt32(head, 4)];
+                    if (!ReceiveAll(client, data, data.Length))
+                    {
+                        break;
+                    }
+                    if (code == MSG_NEWFILEID)
+                    {
+                        string name = Encoding.UTF8.GetString(data);
+                        tempFile = friend.TelroliaFileInfo.FirstOrDefault(k => k.fileName == name && k.filestatus == DONE_WAITING);
+                        if (tempFile != null)
+                        {
+                            fs = new FileStream(tempFile.savefilepath, FileMode.Create, FileAccess.Write);
+                            fChangeStatus(friend, tempFile.fileIdent, DONE_DOING);
+                        }
+                    }
+                    else if (code == MSG_DATA && fs != null)
+                    {
+                        if (tempFile.filestatus == DONE_DOING)
+                        {
+                            fs.Write(data, 0, data.Length);
+                            FriendFileProgress(tempFile, data.Length);
+                        }
+                        else
+                        {
+                            // Cancelled here while the sender goes on: the rest is dropped.
+                            fs.Close();
+                            fs = null;
+                            File.Delete(tempFile.savefilepath);
+                        }
+                    }
+                    else if (code == FILE_OK || code == FILE_CANCEL)
+                    {
+                        if (fs != null)
+                        {
+                            fs.Close();
+                            fs = null;
+                            if (code == FILE_OK)
+                            {
+                                fChangeStatus(friend, tempFile.fileIdent, DONE_FINISH);
+                            }
+                            else
+                            {
+                                File.Delete(tempFile.savefilepath);
+                                fChangeStatus(friend, tempFile.fileIdent, DONE_CANCEL);
+                            }
+                        }
+                        tempFile = null;
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                log.Info(ex.Message);
+            }
+            finally
+            {
+                client.Close();
+                if (fs != null)
+                {
+                    // The connection ended inside a file: the partial file is removed.
+                    fs.Close();
+                    File.Delete(tempFile.savefilepath);
+                    fChangeStatus(friend, tempFile.fileIdent, DONE_CANCEL);
+                }
+                if (friend != null)
+                {
+                    FriendFileDone(friend);
+                }
+            }
+        }
+
+        private static void SendFrame(Socket socket, int code, byte[] data, int count)
+        {
+            if (code == MSG_NEWFILEID)
+            {
+                count = data.Length;
+            }
+            socket.Send(BitConverter.GetBytes(code));
+            socket.Send(BitConverter.GetBytes(count));
+            socket.Send(data, 0, count, SocketFlags.None);
+        }
+
+        private static bool ReceiveAll(Socket socket, byte[] buffer, int length)
+        {
+            int offset = 0;
+            while (offset < length)
+            {
+                int count = socket.Receive(buffer, offset, length - offset, SocketFlags.None);
+                if (count == 0)
+                {
+                    return false;
+                }
+                offset += count;
+            }
+            return true;
+        }
+
+        /// <summary>
+        /// 更新进度与速度
+        /// </summary>
+        private void FriendFileProgress(tFileinfo tempFile, int count)
+        {
+            tempFile.realsize += count;
+            if (tempFile.recordtime == DateTime.MinValue)
+            {
+                tempFile.recordtime = DateTime.Now;
+                tempFile.copysize = tempFile.realsize;
+            }
+            int percent = tempFile.filesize > 0 ? (int)(tempFile.realsize * 100 / tempFile.filesize) : 100;
+            PBValueSetmehod(new PBValueSet(SetPBvalue), tempFile.tListitem, Math.Min(percent, 100));
+            double seconds = (DateTime.Now - tempFile.recordtime).TotalSeconds;
+            if (seconds >= 1)
+            {
+                long speed = (long)((tempFile.realsize - tempFile.copysize) / seconds);
+                tempFile.recordtime = DateTime.Now;
+                tempFile.copysize = tempFile.realsize;
+                this.BeginInvoke((MethodInvoker)delegate
+                {
+                    Label labsp = (Label)TranListViewex.GetEmbeddedControl(4, (int)tempFile.tListitem.Tag);
+                    labsp.Text = PublicCommon.CountSize(speed) + "/s";
+                });
+            }
+        }
+
+        /// <summary>
+        /// 传输结束：已完成或已取消的文件移出当前列表
+        /// </summary>
+        private void FriendFileDone(TelroliaFriend friend)
+        {
+            friend.TelroliaFileInfo.RemoveAll(k => k.filestatus != DONE_WAITING && k.filestatus != DONE_DOING);
+        }
+
+        /// <summary>
+        /// 修改密友文件状态，并显示在传输列表中
+        /// </summary>
+        private void fChangeStatus(TelroliaFriend friend, Guid fileIdent, int status)
+        {
+            tFileinfo tempFile = friend.TelroliaFileInfoHistory.FirstOrDefault(k => k.fileIdent == fileIdent);
+            if (tempFile == null)
+            {
+                return;
+            }
+            tempFile.filestatus = status;
+            string tip = status == DONE_DOING ? "doingtip" : status == DONE_FINISH ? "donetip" : status == DONE_CANCEL ? "canceltip" : "waittip";
+            this.BeginInvoke((MethodInvoker)delegate
+            {
+                int key = (int)tempFile.tListitem.Tag;
+                Label labStatus = (Label)TranListViewex.GetEmbeddedControl(5, key);
+                labStatus.Text = pResource.GetString(tip, Thread.CurrentThread.CurrentCulture);
+                if (status != DONE_DOING)
+                {
+                    Label labsp = (Label)TranListViewex.GetEmbeddedControl(4, key);
+                    labsp.Text = PublicCommon.CountSize(0) + "/s";
+                }
+                if (status == DONE_FINISH)
+                {
+                    ((ProgressBar)TranListViewex.GetEmbeddedControl(3, key)).Value = 100;
+                }
+            });
+        }
+        #endregion
     }
 }

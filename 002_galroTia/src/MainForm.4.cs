@@ -18,12 +18,10 @@ using galroTia.Model;
 using System.Net.Sockets;
 using System.Net;
 using System.Data;
-using Decode;
 using log4net;
 
 using System.DirectoryServices;
 using System.Net.NetworkInformation;
-using galroTia.WatchFile;
 using System.Resources;
 
 

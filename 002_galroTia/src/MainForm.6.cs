@@ -13,7 +13,6 @@ using System.Threading;
 using System.Drawing;
 using System.Windows.Forms;
 using galroTia.Common;
-using DirectX.Capture;
 using ListViewEmbeddedControls;
 using log4net;
 using galroTia.Model;
@@ -99,21 +98,6 @@ namespace galroTia
 			{
 				MessageBox.Show(ex.Message, pResource.GetString("warningtip",Thread.CurrentThread.CurrentCulture),MessageBoxButtons.OK, MessageBoxIcon.Warning);
 			}
-		}
-		/// <summary>
-		/// 上层目录不可操作
-		/// </summary>
-		/// <param name="Uri"></param>
-		/// <returns></returns>
-		bool CheckWebdavTopHref(string Uri)
-		{
-			
-			// The empty path and "/" both count as the top level. Creating or deleting items there
-			// is refused.
-			if(Uri.Equals("")||Uri.Equals("/"))
-				return true;
-			else
-				return false;
 		}
 		/// <summary>
 		/// Returns the default name, or the default name with " (n)" added, counting n up from 1

@@ -7,7 +7,6 @@ using System.Text;
 using System.Threading;
 using System.Windows.Forms;
 
-using DirectoryObject;
 using System.Resources;
 using System.Security.AccessControl;
 using System.Security.Cryptography;
@@ -20,19 +19,11 @@ using log4net;
 using System.Security.Principal;
 using ITHit.WebDAV.Client;
 using System.Web;
-using XMLHelper;
 using galroTia.Common;
-using galroTia.LocalPath;
-using galroTia.HWebDAV;
-using galroTia.HPlayer;
-using DirectShowLib;
-using XBinary;
 using System.Security.Cryptography.X509Certificates;
 using System.Net.Security;
 using System.Data.OleDb;
 using System.Data.SqlClient;
-using Test;
-using BaseObject;
 
 namespace galroTia
 {

@@ -17,7 +17,6 @@ using galroTia.Common;
 using galroTia.SocketClass;
 using galroTia.Model;
 
-using DotNet_User_Control.ITEM;
 
 namespace galroTia
 {
@@ -237,7 +236,7 @@ namespace galroTia
         }
         private void VwifiPrepare()
         {
-            if (TaskSocket.Ping("192.168.80.1"))
+            if (TaskSocket.Ping(ProgramDefine.WebIP))
             {
                 TaskSocket.SocketConnect();//开启socket
                 ThreadPool.QueueUserWorkItem(new WaitCallback(SocketMethod.ThreadGetDownloadPath), this);
@@ -526,21 +525,15 @@ namespace galroTia
         }
 
         public delegate void AddItemInterFace(ListViewItem item);
-        public delegate void DelItem(tFileinfo tempfile);
         public delegate void FillDeskTopInterFace();
         public delegate void FillViewMethod(ListView llistview, string FullName);
         public delegate string FlashGetPathMethod(string type);
         public delegate void FlashMethod();
         public delegate void NetAddItemInterFace(ListViewItem item);
         public delegate void NetSettingInterFace(bool IsBusy);
-        public delegate void PBValueSet(ListViewItem item, int tvalue);
         public delegate void SettingInterFace(bool IsBusy);
-        public delegate void ShowWin();
-        public delegate void addfriend(string tsender, string tempip);
-        public delegate void addfriendhead(string tsender, string tempip, string picturetype, string pictureID);
         public delegate void setsendWFriendwritestr();
         public delegate void waitingHandleControl(galroTia.Common.FileCopy tempcopy, int tPercentage);
-        public delegate void waitingListAdd(ListViewItem item);
         public delegate void writestr();
 
     }

@@ -51,7 +51,7 @@ namespace galroTia
 
         private StringCollection CurPath = new StringCollection();
         private string xmlfile = Application.StartupPath + "\\xmldata\\sendfileAnswer.xml";
-        private string boxpath = @"192.168.80.1";
+        private string boxpath = ProgramDefine.WebIP;
         private string boxdisk = @"H:\";
         private string boxname = "汇尔无线盘";
         private string boxnamefile = Application.StartupPath + "\\xmldata\\changeName.vbs";

@@ -18,6 +18,10 @@ namespace galroTia
             get { return _IPpoint; }
             set { _IPpoint = value; }
         }
+        public string FriendIP
+        {
+            get { return _IPpoint.ToString(); }
+        }
         /// <summary>
         /// 类型:可接受、未接受
         /// </summary>

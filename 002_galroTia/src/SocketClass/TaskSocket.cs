@@ -85,7 +85,7 @@ namespace galroTia.SocketClass
         //创建Socket实例
         public static Socket HeadClient = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
 
-        private static string iAddress = "192.168.80.1";
+        private static string iAddress = ProgramDefine.WebIP;
         private static int iPort = 7888;
 
         /// <summary>
