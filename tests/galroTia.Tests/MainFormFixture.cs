@@ -1,0 +1,88 @@
+using System;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace galroTia.Tests
+{
+    /// <summary>
+    /// Starts one MainForm as Program does, on its own STA thread with a message loop, and waits
+    /// until its Load has run. The form binds fixed ports, so every test that needs it shares it.
+    /// </summary>
+    public class MainFormFixture
+    {
+        public MainForm Form { get; private set; }
+
+        public MainFormFixture()
+        {
+            // The local pane starts from the user's desktop folder, which must exist.
+            System.IO.Directory.CreateDirectory(Environment.GetFolderPath(Environment.SpecialFolder.Desktop));
+            ManualResetEvent loaded = new ManualResetEvent(false);
+            Thread ui = new Thread(() =>
+            {
+                Form = new MainForm("");
+                Form.Load += (s, e) => loaded.Set();
+                Application.Run(Form);
+            });
+            ui.SetApartmentState(ApartmentState.STA);
+            ui.IsBackground = true;
+            ui.Start();
+            Assert.True(loaded.WaitOne(60000), "MainForm did not load");
+        }
+
+        public T Get<T>(string name)
+        {
+            return (T)typeof(MainForm).GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetValue(Form);
+        }
+
+        /// <summary>Runs a MainForm method on the form's thread, as a click would.</summary>
+        public object Call(string name, params object[] args)
+        {
+            MethodInfo method = typeof(MainForm).GetMethod(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+            return Form.Invoke((Func<object>)(() => method.Invoke(Form, args)));
+        }
+
+        /// <summary>Waits until the condition, read on the form's thread, holds.</summary>
+        public bool WaitFor(Func<bool> condition, int milliseconds = 20000)
+        {
+            DateTime end = DateTime.Now.AddMilliseconds(milliseconds);
+            while (DateTime.Now < end)
+            {
+                if ((bool)Form.Invoke(condition))
+                {
+                    return true;
+                }
+                Thread.Sleep(100);
+            }
+            return false;
+        }
+    }
+
+    [CollectionDefinition("MainForm")]
+    public class MainFormCollection : ICollectionFixture<MainFormFixture>
+    {
+    }
+
+    [Collection("MainForm")]
+    public class StartupTests
+    {
+        private readonly MainFormFixture app;
+
+        public StartupTests(MainFormFixture app)
+        {
+            this.app = app;
+        }
+
+        [Fact]
+        public void LoadBindsTheListenersAndFillsTheLocalList()
+        {
+            Assert.Equal(8889, ((System.Net.IPEndPoint)app.Get<System.Net.Sockets.TcpListener>("tcplistener").LocalEndpoint).Port);
+            Assert.Equal(8890, ((System.Net.IPEndPoint)app.Get<System.Net.Sockets.TcpListener>("headtcplistener").LocalEndpoint).Port);
+            ListView files = app.Get<ListView>("FilesView");
+            Assert.True(app.WaitFor(() => files.Items.Count > 0), "the local list stayed empty");
+        }
+    }
+}
