@@ -225,9 +225,8 @@ namespace galroTia
         {
             try
             {
-                // Uses the first selected index as the renamed row. e.Item is only used to restart
-                // the edit after a clash.
-                int index = int.Parse(FilesView.SelectedIndices[0].ToString());
+                // The edited row, which is not selected when it is a new folder.
+                int index = e.Item;
                 // A new label that equals any row text, including the row's own current text,
                 // counts as a clash and stops the rename.
                 for (int i = 0; i < FilesView.Items.Count; i++)
@@ -287,9 +286,9 @@ namespace galroTia
             try
             {
                 DirectoryInfo fn = new DirectoryInfo(oldfilename);
-                // The new name replaces everything after the last backslash. For example,
+                // The new name replaces everything after the last separator. For example,
                 // "C:\a\old" with "new" gives "C:\a\new".
-                string temp = oldfilename.Substring(0, oldfilename.LastIndexOf("\\") + 1) + newname;
+                string temp = oldfilename.Substring(0, oldfilename.LastIndexOf(Path.DirectorySeparatorChar) + 1) + newname;
                 // DirectoryInfo.MoveTo renames folders. Any exception, such as a taken name or a
                 // file path, gives "".
                 fn.MoveTo(temp);
@@ -725,8 +724,8 @@ namespace galroTia
 
                     List<string> paths = new List<string>();
                     // The refill path is the folder of the first selected item, with its trailing
-                    // backslash.
-                    string filepath = FilesView.SelectedItems[0].Tag.ToString().Remove(FilesView.SelectedItems[0].Tag.ToString().LastIndexOf('\\') - 0 + 1);
+                    // separator.
+                    string filepath = FilesView.SelectedItems[0].Tag.ToString().Remove(FilesView.SelectedItems[0].Tag.ToString().LastIndexOf(Path.DirectorySeparatorChar) - 0 + 1);
 
                     foreach (ListViewItem item in FilesView.SelectedItems)
                     {
@@ -813,12 +812,12 @@ namespace galroTia
             if (returnListviewStr() != "")
             {
                 string filepath = this.returnListviewStr();
-                // Like paste, creation needs a path with a segment after its last backslash, so
+                // Like paste, creation needs a path with a segment after its last separator, so
                 // nothing is created at a drive root.
-                if (filepath.Length - 1 > filepath.LastIndexOf('\\'))
+                if (filepath.Length - 1 > filepath.LastIndexOf(Path.DirectorySeparatorChar))
                 {
                     int index = 2;
-                    string filepath3 = this.returnListviewStr().Remove(this.returnListviewStr().LastIndexOf('\\') - 0 + 1);
+                    string filepath3 = this.returnListviewStr().Remove(this.returnListviewStr().LastIndexOf(Path.DirectorySeparatorChar) - 0 + 1);
                     string filepath4 = pResource.GetString("newfolder", Thread.CurrentThread.CurrentCulture);
                     DirectoryInfo dinfo = new DirectoryInfo(filepath3 + filepath4);
                     // Finds a free name: first the plain "newfolder" text, then "(2)", "(3)" and

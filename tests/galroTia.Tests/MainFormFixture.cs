@@ -12,16 +12,17 @@ namespace galroTia.Tests
     /// Starts one MainForm as Program does, on its own STA thread with a message loop, and waits
     /// until its Load has run. The form binds fixed ports, so every test that needs it shares it.
     /// </summary>
-    public class MainFormFixture
+    public class MainFormFixture : IDisposable
     {
         public MainForm Form { get; private set; }
+        private readonly Thread ui;
 
         public MainFormFixture()
         {
             // The local pane starts from the user's desktop folder, which must exist.
             System.IO.Directory.CreateDirectory(Environment.GetFolderPath(Environment.SpecialFolder.Desktop));
             ManualResetEvent loaded = new ManualResetEvent(false);
-            Thread ui = new Thread(() =>
+            ui = new Thread(() =>
             {
                 Form = new MainForm("");
                 Form.Load += (s, e) => loaded.Set();
@@ -31,6 +32,12 @@ namespace galroTia.Tests
             ui.IsBackground = true;
             ui.Start();
             Assert.True(loaded.WaitOne(60000), "MainForm did not load");
+        }
+
+        public void Dispose()
+        {
+            Form.Invoke((Action)Application.ExitThread);
+            ui.Join(10000);
         }
 
         public T Get<T>(string name)
