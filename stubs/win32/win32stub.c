@@ -1,7 +1,8 @@
 /*
  * Plain stand-in for Windows' user32.dll and shell32.dll, which this machine lacks.
  * It exports only the functions galroTia imports, and each does the plainest harmless
- * thing: no icon is found, no window state changes, no message is sent, no window is found.
+ * thing: no icon is found, no message is sent, no window is found, and the window state is
+ * only remembered: IsZoomed tells whether ShowWindow last maximised the window.
  * galroTia.exe.config maps both DLL names to this library for Mono.
  */
 #include <stdint.h>
@@ -24,9 +25,25 @@ int ShowScrollBar(void *hwnd, int bar, int show) { return 1; }
 void *GetForegroundWindow(void) { return 0; }
 int SetForegroundWindow(void *hwnd) { return 0; }
 int ShowWindowAsync(void *hwnd, int cmd) { return 0; }
-int ShowWindow(void *hwnd, int cmd) { return 0; }
 int IsIconic(void *hwnd) { return 0; }
-int IsZoomed(void *hwnd) { return 0; }
+
+/* galroTia maximises one window: ShowWindow 3 maximises it, 1 (show normal) undoes that */
+static void *zoomed;
+
+int ShowWindow(void *hwnd, int cmd)
+{
+    if (cmd == 3)
+    {
+        zoomed = hwnd;
+    }
+    else if (cmd == 1 && hwnd == zoomed)
+    {
+        zoomed = 0;
+    }
+    return 0;
+}
+
+int IsZoomed(void *hwnd) { return hwnd != 0 && hwnd == zoomed; }
 int AnimateWindow(void *hwnd, int time, int flags) { return 1; }
 void *SetFocus(void *hwnd) { return 0; }
 void *GetWindowThreadProcessId(void *hwnd, void *pid) { return 0; }
