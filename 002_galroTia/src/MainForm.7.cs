@@ -758,9 +758,10 @@ namespace galroTia
         {
             if (e.Button == MouseButtons.Left)
             {
-                // 2 is the minimize command in the Win32 ShowWindow numbering. The restore image
-                // is set after the call.
+                // 2 is the minimize command in the Win32 ShowWindow numbering. WindowState is then
+                // set as well, as the maximize button does. The restore image is set after the call.
                 HandleInstance.ShowWindow(Handle, 2);
+                this.WindowState = FormWindowState.Minimized;
                 PBwinsmall.Image = (Image)imageResource.GetObject("web_least_n");
             }
         }
