@@ -406,9 +406,9 @@ namespace galroTia
         {
         
             this.TranListViewex.Columns.Clear();
-			// The list grows by addlength before the widths are worked out, so the new width is
-			// used.
-			this.TranListViewex.Width += addlength;
+			// The list is set to its normal 866 pixels plus addlength before the widths are worked
+			// out, so the new width is used.
+			this.TranListViewex.Width = 866 + addlength;
 			this.TranListViewex.Columns.Add("", 40);
             // Widths are fractions of the width left after the 40-pixel checkbox column. At a
             // width of 1040 the name column gets 150.
