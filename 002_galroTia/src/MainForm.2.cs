@@ -149,6 +149,7 @@ namespace galroTia
                                     {
                                         myFriends.Add(tTelroliaFriend);
                                     }
+                                    myFriends.FirstOrDefault(i => i.IPpoint.Equals(endpoint.Address)).NickName = friendname;
                                 }
                                 else
                                 {
