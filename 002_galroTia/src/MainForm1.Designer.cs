@@ -976,6 +976,10 @@ namespace galroTia
             this.cbFriendAllselect.CheckedChanged += new System.EventHandler(this.cbFriendAllselect_CheckedChanged);
             this.ListWfriend.Dock = System.Windows.Forms.DockStyle.Fill;
             this.ListWfriend.FullRowSelect = true;
+            // the friend rows are as tall as the avatar in column 0
+            this.bigpicChange = new System.Windows.Forms.ImageList(this.components);
+            this.bigpicChange.ImageSize = new System.Drawing.Size(40, 40);
+            this.ListWfriend.SmallImageList = this.bigpicChange;
             this.ListWfriend.HideSelection = false;
             this.ListWfriend.Margin = new System.Windows.Forms.Padding(0);
             this.ListWfriend.Name = "ListWfriend";
