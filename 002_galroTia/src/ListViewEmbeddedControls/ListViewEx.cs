@@ -53,7 +53,6 @@ namespace ListViewEmbeddedControls
             }
             _embedded.Add(ec);
             this.Controls.Add(c);
-            c.BringToFront();
             PlaceControls();
         }
 
