@@ -38,6 +38,9 @@ namespace galroTia.Tests
         {
             Form.Invoke((Action)Application.ExitThread);
             ui.Join(10000);
+            // The avatar server is a foreground thread that ends only with the process (Exit ends
+            // it with Environment.Exit), so the runner could not exit while it waits.
+            Get<Thread>("myHeadReturnThread")?.Abort();
         }
 
         public T Get<T>(string name)
