@@ -57,11 +57,12 @@ namespace ListViewEmbeddedControls
             PlaceControls();
         }
 
-        // A control whose item is still in the list wins over a stale one; then the latest added.
+        // A control whose item is still in the list wins over a stale one; then the earliest added
+        // (after rows are removed, a newer row can be added under an older live row's index).
         public Control GetEmbeddedControl(int col, int row)
         {
             EmbeddedControl stale = null;
-            for (int i = _embedded.Count - 1; i >= 0; i--)
+            for (int i = 0; i < _embedded.Count; i++)
             {
                 EmbeddedControl ec = _embedded[i];
                 if (ec.Column == col && ec.Row == row)
