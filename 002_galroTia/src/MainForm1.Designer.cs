@@ -1081,6 +1081,7 @@ namespace galroTia
             this.pb_downadd.Name = "pb_downadd";
             this.pb_downadd.Size = new System.Drawing.Size(12, 12);
             this.pb_downadd.SizeMode = System.Windows.Forms.PictureBoxSizeMode.StretchImage;
+            this.pb_downadd.BackColor = System.Drawing.Color.Red;
             this.pb_downadd.Visible = false;
             this.TelroliaBarTotal.Location = new System.Drawing.Point(186, 12);
             this.TelroliaBarTotal.Name = "TelroliaBarTotal";
