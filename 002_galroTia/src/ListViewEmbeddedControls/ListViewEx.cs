@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using System.Reflection;
 using System.Windows.Forms;
 
 namespace ListViewEmbeddedControls
@@ -52,7 +53,7 @@ namespace ListViewEmbeddedControls
                 ec.Item = Items[row];
             }
             _embedded.Add(ec);
-            this.Controls.Add(c);
+            Host.Controls.Add(c);
             c.BringToFront();
             PlaceControls();
         }
@@ -84,7 +85,18 @@ namespace ListViewEmbeddedControls
                 return;
             }
             _embedded.RemoveAll(ec => ec.Control == c);
-            this.Controls.Remove(c);
+            Host.Controls.Remove(c);
+        }
+
+        // Mono draws the rows in an inner child window at the list's origin, which can be stacked
+        // above controls added to the list itself and paint over them; there they go into it.
+        private Control Host
+        {
+            get
+            {
+                FieldInfo rows = typeof(ListView).GetField("item_control", BindingFlags.Instance | BindingFlags.NonPublic);
+                return rows == null ? this : (Control)rows.GetValue(this);
+            }
         }
 
         private void PlaceControl(EmbeddedControl ec, int headerBottom)
