@@ -105,7 +105,7 @@ def worker():
                 changed()
 
 
-def task_xml(tid, task, children):
+def task_xml(tid, children):
     return '<TASK id="%d">%s</TASK>' % (tid, "".join(children))
 
 
@@ -139,17 +139,15 @@ def answer(req):
                 task = tasks.get(tid)
                 if task is None:
                     return head % 1 + "/>"
-                return head % 0 + ">" + task_xml(tid, task, [field("LOCATION", task["location"]), field("STATE", task["state"]),
-                                                            field("SIZE", task["size"]), field("TOTAL_SIZE", task["total"])]) + "</CMD_RES>"
+                return head % 0 + ">" + task_xml(tid, [field("LOCATION", task["location"]), field("STATE", task["state"]),
+                                                       field("SIZE", task["size"]), field("TOTAL_SIZE", task["total"])]) + "</CMD_RES>"
             rows = []
             for i in sorted(tasks):
                 task = tasks[i]
-                if tid != 255 and tid != i:
-                    continue
                 attrs = ' code="%d"' % task["code"] if task["code"] else ""
-                rows.append(task_xml(i, task, [field("LOCATION", task["location"]), field("FILENAME", task["filename"]),
-                                               field("STATE", task["state"], attrs), field("SIZE", task["size"]),
-                                               field("TOTAL_SIZE", task["total"])]))
+                rows.append(task_xml(i, [field("LOCATION", task["location"]), field("FILENAME", task["filename"]),
+                                         field("STATE", task["state"], attrs), field("SIZE", task["size"]),
+                                         field("TOTAL_SIZE", task["total"])]))
             return head % 0 + ">" + "".join(rows) + "</CMD_RES>"
         if code == "612":
             action = req.findtext("ACTION", "").strip()
