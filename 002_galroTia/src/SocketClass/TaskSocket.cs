@@ -1038,6 +1038,8 @@ namespace galroTia.SocketClass
                                 downItem.Location = tempTable["LOCATION"].ToString();
                                 downItem.Status = tempTable["STATE"].ToString();
                                 downItem.DownTaskIDLsit = existDownTaskList;
+                                // A finished task no longer counts toward the main window's total progress and time.
+                                this.RemoveHashtableForCalc(downItem.TaskID);
 
                                 if (DownloadItem.MyForm != null)
                                 {
