@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using System.Reflection;
 using System.Windows.Forms;
 
 namespace ListViewEmbeddedControls
@@ -52,15 +53,17 @@ namespace ListViewEmbeddedControls
                 ec.Item = Items[row];
             }
             _embedded.Add(ec);
-            this.Controls.Add(c);
+            Host.Controls.Add(c);
+            c.BringToFront();
             PlaceControls();
         }
 
-        // A control whose item is still in the list wins over a stale one; then the latest added.
+        // A control whose item is still in the list wins over a stale one; then the earliest added
+        // (after rows are removed, a newer row can be added under an older live row's index).
         public Control GetEmbeddedControl(int col, int row)
         {
             EmbeddedControl stale = null;
-            for (int i = _embedded.Count - 1; i >= 0; i--)
+            for (int i = 0; i < _embedded.Count; i++)
             {
                 EmbeddedControl ec = _embedded[i];
                 if (ec.Column == col && ec.Row == row)
@@ -82,7 +85,18 @@ namespace ListViewEmbeddedControls
                 return;
             }
             _embedded.RemoveAll(ec => ec.Control == c);
-            this.Controls.Remove(c);
+            Host.Controls.Remove(c);
+        }
+
+        // Mono draws the rows in an inner child window at the list's origin, which can be stacked
+        // above controls added to the list itself and paint over them; there they go into it.
+        private Control Host
+        {
+            get
+            {
+                FieldInfo rows = typeof(ListView).GetField("item_control", BindingFlags.Instance | BindingFlags.NonPublic);
+                return rows == null ? this : (Control)rows.GetValue(this);
+            }
         }
 
         private void PlaceControl(EmbeddedControl ec, int headerBottom)
