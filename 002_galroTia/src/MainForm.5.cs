@@ -605,6 +605,9 @@ namespace galroTia
         }
         private void NetFileList_MouseDown(object sender, MouseEventArgs e)
         {
+            // Mono begins a label edit on a click on a selected row; a cancelled one ends the
+            // program, so editing is on only from Rename/New folder until the next click.
+            NetFileList.LabelEdit = false;
 
             if (e.Button == MouseButtons.Right)
             {
@@ -644,6 +647,7 @@ namespace galroTia
                             // The start time of the edit is recorded just before entering label
                             // edit.
                             labelEditStart = DateTime.Now;
+                            NetFileList.LabelEdit = true;
                             NetFileList.Items[cindex].BeginEdit();
                         }
                         else

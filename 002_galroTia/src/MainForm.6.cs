@@ -92,6 +92,7 @@ namespace galroTia
 				item.SubItems.Add(DateTime.Now.ToString("yyyy-MM-dd hh:mm:ss"));
 				item.ImageIndex = GetIconKey("folder");
 				NetFileList.Items.Add(item);
+				NetFileList.LabelEdit = true;
 				item.BeginEdit();
 			}
 			catch (Exception ex)
