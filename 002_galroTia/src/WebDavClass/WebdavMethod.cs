@@ -206,7 +206,7 @@ namespace galroTia.WebDavClass
                 // A timeout of -1 means the request waits with no limit.
                 request.Timeout = -1;
                 request.Credentials = CredentialCache.DefaultCredentials;
-                WebResponse response = request.GetResponse();
+                request.GetResponse().Close();
                 // Any 2xx reply counts as success; error statuses make GetResponse throw, which
                 // gives false.
                 return true;
