@@ -132,7 +132,7 @@ namespace galroTia
                     toolStripComboBox2.Text = davitem.Href;
                     this.WebdavCurrentHref = davitem.Href;
                     ThreadPool.QueueUserWorkItem(new WaitCallback(ThreadFillNetFilesView), davitem.Href);
-                    FillNet(davitem.Href);
+                    FillNet(ProgramDefine.WebdavBoxRealPath + davitem.Href.Replace(ProgramDefine.WebdavRootpath, "").Replace('/', '\\'));
                     ComboNetList.Text = davitem.Href;
                     this.textBoxOnNet.Text = ProgramDefine.WebdavBoxRealPath + davitem.Href.ToString().Replace(ProgramDefine.WebdavRootpath, "");
                     
@@ -179,7 +179,9 @@ namespace galroTia
                         // initNetTop. Deeper targets are listed on a worker thread.
                         if (strs.Length > 1)
                         {
-                            ThreadPool.QueueUserWorkItem(new WaitCallback(ThreadFillNetFilesView), temppath1);
+                            // The breadcrumb target is a box path; the list wants its href.
+                            this.WebdavCurrentHref = temppath1.TrimEnd('\\').Replace(ProgramDefine.WebdavBoxRealPath, ProgramDefine.WebdavRootpath).Replace('\\', '/');
+                            ThreadPool.QueueUserWorkItem(new WaitCallback(ThreadFillNetFilesView), this.WebdavCurrentHref);
                         }
                         else
                         {
