@@ -455,6 +455,7 @@ namespace galroTia
             this.NettoolStripRename.Click += new System.EventHandler(this.NettoolStripRename_Click);
             this.NettoolStripReflash.Name = "NettoolStripReflash";
             this.NettoolStripReflash.Text = "Refresh";
+            this.NettoolStripReflash.Click += new System.EventHandler(this.PBNetFalsh_Click);
             this.toolStripSeparator4.Name = "toolStripSeparator4";
             this.NettoolStripCopy.Name = "NettoolStripCopy";
             this.NettoolStripCopy.Text = "Copy";
