@@ -378,9 +378,9 @@ namespace galroTia
                     MessageBox.Show(pResource.GetString("cantstick", Thread.CurrentThread.CurrentCulture), pResource.GetString("warningtip", Thread.CurrentThread.CurrentCulture), MessageBoxButtons.OK, MessageBoxIcon.Warning);
                     return;
                 }
-               // Cuts the last segment but keeps the trailing backslash. For example,
+               // Cuts the last segment but keeps the trailing separator. For example,
                // "D:\data\report.doc" becomes "D:\data\", which is the folder the files land in.
-               pasteFolder =pasteFolder.Remove(pasteFolder.LastIndexOf('\\') - 0 + 1);
+               pasteFolder =pasteFolder.Remove(pasteFolder.LastIndexOf(Path.DirectorySeparatorChar) - 0 + 1);
 
                      
                   ///文件个数限制
@@ -413,9 +413,9 @@ namespace galroTia
                          // below use exactly that pair to pick out entries that have not yet been
                          // shown in the list.
                          temp.boxTranStatus = DONE_WAITING;
-                         // Joins folder and name with exactly one backslash, whether or not the
+                         // Joins folder and name with exactly one separator, whether or not the
                          // folder already ends in one.
-                         if (pasteFolder.Substring(pasteFolder.Length - 1, 1) != "\\")
+                         if (pasteFolder.Substring(pasteFolder.Length - 1, 1) != Path.DirectorySeparatorChar.ToString())
                          {
                              temp.DstFile = pasteFolder + "\\" + fileinfo.DisplayName;
                          }
