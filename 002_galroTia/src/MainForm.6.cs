@@ -507,6 +507,7 @@ namespace galroTia
 					int read = webstream.Read(buffer, 0, buffer.Length);
 				    while (read > 0)
 				    {
+				        thecopy.manualReset.WaitOne();
 				        // Cancellation is checked once per 4096-byte chunk, so it takes effect
 				        // only between chunks. The partial local file is deleted.
 				        if (thecopy.boxTranStatus == DONE_CANCEL)
@@ -606,10 +607,12 @@ namespace galroTia
 					int readed = copyfilestream.Read(copyBuf, 0, copyBuf.Length);
 		            while (readed > 0)
 		            {
+		                thecopy.manualReset.WaitOne();
 		                // On cancel the remote target is deleted, so a partly uploaded file does
 		                // not stay on the share.
 		                if (thecopy.boxTranStatus == DONE_CANCEL)
 		                {
+		                    req1.Abort();
 		                    stream.Close();
 		                    copyfilestream.Close();
 		               		webdavInterface.DeleteItems(thecopy.DstFile); 
