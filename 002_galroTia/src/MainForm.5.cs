@@ -132,7 +132,7 @@ namespace galroTia
                     toolStripComboBox2.Text = davitem.Href;
                     this.WebdavCurrentHref = davitem.Href;
                     ThreadPool.QueueUserWorkItem(new WaitCallback(ThreadFillNetFilesView), davitem.Href);
-                    FillNet(davitem.Href);
+                    FillNet(ProgramDefine.WebdavBoxRealPath + davitem.Href.Replace(ProgramDefine.WebdavRootpath, "").Replace('/', '\\'));
                     ComboNetList.Text = davitem.Href;
                     this.textBoxOnNet.Text = ProgramDefine.WebdavBoxRealPath + davitem.Href.ToString().Replace(ProgramDefine.WebdavRootpath, "");
                     
@@ -179,7 +179,9 @@ namespace galroTia
                         // initNetTop. Deeper targets are listed on a worker thread.
                         if (strs.Length > 1)
                         {
-                            ThreadPool.QueueUserWorkItem(new WaitCallback(ThreadFillNetFilesView), temppath1);
+                            // The breadcrumb target is a box path; the list wants its href.
+                            this.WebdavCurrentHref = temppath1.TrimEnd('\\').Replace(ProgramDefine.WebdavBoxRealPath, ProgramDefine.WebdavRootpath).Replace('\\', '/');
+                            ThreadPool.QueueUserWorkItem(new WaitCallback(ThreadFillNetFilesView), this.WebdavCurrentHref);
                         }
                         else
                         {
@@ -605,6 +607,9 @@ namespace galroTia
         }
         private void NetFileList_MouseDown(object sender, MouseEventArgs e)
         {
+            // Mono begins a label edit on a click on a selected row; a cancelled one ends the
+            // program, so editing is on only from Rename/New folder until the next click.
+            NetFileList.LabelEdit = false;
 
             if (e.Button == MouseButtons.Right)
             {
@@ -644,6 +649,7 @@ namespace galroTia
                             // The start time of the edit is recorded just before entering label
                             // edit.
                             labelEditStart = DateTime.Now;
+                            NetFileList.LabelEdit = true;
                             NetFileList.Items[cindex].BeginEdit();
                         }
                         else
