@@ -46,9 +46,7 @@ namespace galroTia
                         itemNew.Tag = dir.FullName;
                         itemNew.Name = "folder";
                         itemNew.SubItems.Add("");
-                        // The "hh" format gives a 12-hour clock with no AM/PM marker, so 14:05 is
-                        // shown as 02:05.
-                        itemNew.SubItems.Add(dir.CreationTime.ToString("yyyy-MM-dd hh:mm:ss"));
+                        itemNew.SubItems.Add(dir.CreationTime.ToString("yyyy-MM-dd HH:mm:ss"));
                         itemNew.ImageIndex = GetIconKey(dir.FullName);
 
                         // Every item crosses to the UI thread on its own through a synchronous
@@ -67,7 +65,7 @@ namespace galroTia
                         itemNew.Tag = file.FullName;
                         itemNew.Name = "file";
                         itemNew.SubItems.Add(Common.PublicCommon.CountSize(file.Length).ToString());
-                        itemNew.SubItems.Add(file.CreationTime.ToString("yyyy-MM-dd hh:mm:ss"));
+                        itemNew.SubItems.Add(file.CreationTime.ToString("yyyy-MM-dd HH:mm:ss"));
                         itemNew.ImageIndex = GetIconKey(file.FullName);
                         AddItemMethod(new AddItemInterFace(realAddItem), itemNew);
                     }
@@ -194,7 +192,7 @@ namespace galroTia
                             // subitems.
                             string size = temp.IsDir ? "" : Common.PublicCommon.CountSize(temp.Size).ToString();
                             itemNew.SubItems.Add(size);
-                            itemNew.SubItems.Add(temp.CreateDate.ToString("yyyy-MM-dd hh:mm:ss"));
+                            itemNew.SubItems.Add(temp.CreateDate.ToString("yyyy-MM-dd HH:mm:ss"));
                             // Folders all share the icon looked up under the key "folder". Files
                             // get their icon from their display name.
                             itemNew.ImageIndex = temp.IsDir ? GetIconKey("folder") : GetIconKey(itemNew.Text);
@@ -236,7 +234,7 @@ namespace galroTia
                                 itemNew.Name = temp.IsDir ? "folder" : "file";
                                 string size = temp.IsDir ? "" : Common.PublicCommon.CountSize(temp.Size).ToString();
                                 itemNew.SubItems.Add(size);
-                                itemNew.SubItems.Add(temp.CreateDate.ToString("yyyy-MM-dd hh:mm:ss"));
+                                itemNew.SubItems.Add(temp.CreateDate.ToString("yyyy-MM-dd HH:mm:ss"));
                                 itemNew.ImageIndex = temp.IsDir ? GetIconKey("folder") : GetIconKey(itemNew.Text);
                                 NetAddItemMethod(new NetAddItemInterFace(NetrealAddItem), itemNew);
                             }
@@ -359,7 +357,7 @@ namespace galroTia
                         itemNew.Tag = dir.FullName;
                         itemNew.Name = "folder";
                         itemNew.SubItems.Add("");
-                        itemNew.SubItems.Add(dir.CreationTime.ToString("yyyy-MM-dd hh:mm:ss"));
+                        itemNew.SubItems.Add(dir.CreationTime.ToString("yyyy-MM-dd HH:mm:ss"));
                         itemNew.ImageIndex = GetIconKey(itemNew.Tag.ToString());
                         llistview.Items.Add(itemNew);
                     }
@@ -373,7 +371,7 @@ namespace galroTia
                         itemNew.Tag = file.FullName;
                         itemNew.Name = "file";                       
                         itemNew.SubItems.Add(Common.PublicCommon.CountSize(file.Length).ToString());
-                        itemNew.SubItems.Add(file.CreationTime.ToString("yyyy-MM-dd hh:mm:ss"));
+                        itemNew.SubItems.Add(file.CreationTime.ToString("yyyy-MM-dd HH:mm:ss"));
                         itemNew.ImageIndex = GetIconKey(itemNew.Tag.ToString());
                         llistview.Items.Add(itemNew);
                     }

@@ -834,9 +834,7 @@ namespace galroTia
                     temp.Text = tempinfo.Name;
                     temp.Tag = tempinfo.FullName;
                     temp.SubItems.Add("");
-                    // The "hh" format is a 12-hour clock with no AM/PM marker, so morning and
-                    // evening times look the same.
-                    temp.SubItems.Add(tempinfo.CreationTime.ToString("yyyy-MM-dd hh:mm:ss"));
+                    temp.SubItems.Add(tempinfo.CreationTime.ToString("yyyy-MM-dd HH:mm:ss"));
 
                     temp.ImageIndex = GetIconKey(temp.Tag.ToString());
 

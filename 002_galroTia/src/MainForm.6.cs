@@ -89,7 +89,7 @@ namespace galroTia
 				item.Tag = null;
 				item.Name = "folder";
 				item.SubItems.Add("");
-				item.SubItems.Add(DateTime.Now.ToString("yyyy-MM-dd hh:mm:ss"));
+				item.SubItems.Add(DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"));
 				item.ImageIndex = GetIconKey("folder");
 				NetFileList.Items.Add(item);
 				NetFileList.LabelEdit = true;

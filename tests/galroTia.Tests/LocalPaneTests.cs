@@ -99,6 +99,7 @@ namespace galroTia.Tests
             Assert.Contains("sub", Names());
             ListViewItem file = files.Items.Cast<ListViewItem>().First(i => i.Text == "a.txt");
             Assert.Equal("3.00 B", file.SubItems[1].Text);
+            Assert.Equal(new FileInfo(Path.Combine(dir, "a.txt")).CreationTime.ToString("yyyy-MM-dd HH:mm:ss"), file.SubItems[2].Text);
             DoubleClick("sub");
             WaitFill("inner.txt");
             app.Call("LocalBackward");
