@@ -189,10 +189,11 @@ namespace galroTia.Tests
         /// <summary>Types a name into the box pane's open label edit and presses Enter.</summary>
         private void TypeName(string name)
         {
+            Control items = (Control)typeof(ListView).GetField("item_control", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(net);
+            TextBox edit = null;
+            Assert.True(app.WaitFor(() => (edit = items.Controls.OfType<TextBox>().FirstOrDefault(t => t.Visible)) != null), "no label edit open");
             app.Form.Invoke((Action)(() =>
             {
-                Control items = (Control)typeof(ListView).GetField("item_control", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(net);
-                TextBox edit = items.Controls.OfType<TextBox>().First(t => t.Visible);
                 edit.Text = name;
                 typeof(Control).GetMethod("OnKeyDown", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(edit, new object[] { new KeyEventArgs(Keys.Enter) });
             }));
