@@ -626,7 +626,8 @@ namespace galroTia
                     {
                         continue;
                     }
-                    SendFrame(tcpSocket, MSG_NEWFILEID, Encoding.UTF8.GetBytes(tempFile.fileName), 0);
+                    byte[] name = Encoding.UTF8.GetBytes(tempFile.fileName);
+                    SendFrame(tcpSocket, MSG_NEWFILEID, name, name.Length);
                     fChangeStatus(friend, tempFile.fileIdent, DONE_DOING);
                     using (FileStream fs = new FileStream(tempFile.filepath, FileMode.Open, FileAccess.Read, FileShare.Read))
                     {
@@ -773,10 +774,6 @@ namespace galroTia
 
         private static void SendFrame(Socket socket, int code, byte[] data, int count)
         {
-            if (code == MSG_NEWFILEID)
-            {
-                count = data.Length;
-            }
             socket.Send(BitConverter.GetBytes(code));
             socket.Send(BitConverter.GetBytes(count));
             socket.Send(data, 0, count, SocketFlags.None);
