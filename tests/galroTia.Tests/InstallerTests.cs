@@ -11,20 +11,34 @@ using Xunit;
 
 namespace galroTia.Tests
 {
+    /// <summary>
+    /// Mono's Windows Forms wants one GUI thread, so the installer's form is made and clicked on
+    /// the thread of the shared MainForm.
+    /// </summary>
+    [Collection("MainForm")]
     public class InstallerTests
     {
         private static readonly BindingFlags Private = BindingFlags.Instance | BindingFlags.NonPublic;
+        private readonly MainFormFixture app;
 
-        private static WelcomeForm FormFor(string dir)
+        public InstallerTests(MainFormFixture app)
         {
-            WelcomeForm form = new WelcomeForm();
-            ((TextBox)typeof(WelcomeForm).GetField("textBoxPath", Private).GetValue(form)).Text = dir;
-            return form;
+            this.app = app;
         }
 
-        private static void Click(WelcomeForm form, string handler)
+        private WelcomeForm FormFor(string dir)
         {
-            typeof(WelcomeForm).GetMethod(handler, Private).Invoke(form, new object[] { null, EventArgs.Empty });
+            return (WelcomeForm)app.Form.Invoke((Func<WelcomeForm>)(() =>
+            {
+                WelcomeForm form = new WelcomeForm();
+                ((TextBox)typeof(WelcomeForm).GetField("textBoxPath", Private).GetValue(form)).Text = dir;
+                return form;
+            }));
+        }
+
+        private void Click(WelcomeForm form, string handler)
+        {
+            app.Form.Invoke((Action)(() => typeof(WelcomeForm).GetMethod(handler, Private).Invoke(form, new object[] { null, EventArgs.Empty })));
         }
 
         [Fact]
