@@ -284,6 +284,9 @@ namespace galroTia
 
         private void RichTextPath_TextChanged(object sender, EventArgs e)
         {            
+            // The task XML of the old text goes with the list, so only a sniff of the new text
+            // can be confirmed.
+            Outxml = "";
             if (RichTextPath.Text=="")
             {
                 ShowDetailMethod(ShowDetail, false);
@@ -327,8 +330,8 @@ namespace galroTia
             {
                 string templabel = listTaskDetail.SelectedItems[0].Text;
                 // The extension starts at the last '.', e.g. "movie.part1.mp4" gives ".mp4"; a
-                // name without a dot makes Substring throw, which the empty catch swallows.
-                string extension = templabel.Substring(templabel.LastIndexOf('.'), templabel.Length - templabel.LastIndexOf('.'));
+                // name without a dot has "" as its extension.
+                string extension = templabel.LastIndexOf('.') < 0 ? "" : templabel.Substring(templabel.LastIndexOf('.'), templabel.Length - templabel.LastIndexOf('.'));
                 // e.Label is null when the user cancels the edit or leaves the text unchanged,
                 // which makes EndsWith throw into the empty catch so Outxml stays as it was.
                 if (!e.Label.EndsWith(extension))
@@ -336,9 +339,10 @@ namespace galroTia
                     e.CancelEdit = true;
                     MessageBox.Show("后缀名不允许修改", "提示", MessageBoxButtons.OK, MessageBoxIcon.Warning);                                           
                 }
-                // This runs even after the edit is cancelled, so the XML can take a name the list
-                // does not show.
-                Outxml = XmlHelper.ReplaceInnerText(Outxml, "FILENAME", e.Label);
+                else
+                {
+                    Outxml = XmlHelper.ReplaceInnerText(Outxml, "FILENAME", e.Label);
+                }
             }
             catch
             { 

@@ -3,10 +3,12 @@
  * It exports only the functions galroTia imports, and each does the plainest harmless
  * thing: no icon is found, no message is sent, no window is found, and the window state is
  * only remembered: IsZoomed tells whether ShowWindow last maximised the window.
+ * AnimateWindow animates nothing but takes its time, as Windows' does.
  * galroTia.exe.config maps both DLL names to this library for Mono.
  */
 #include <stdint.h>
 #include <string.h>
+#include <unistd.h>
 
 typedef struct { int32_t left, top, right, bottom; } RECT;
 typedef struct { int32_t x, y; } POINT;
@@ -44,7 +46,11 @@ int ShowWindow(void *hwnd, int cmd)
 }
 
 int IsZoomed(void *hwnd) { return hwnd != 0 && hwnd == zoomed; }
-int AnimateWindow(void *hwnd, int time, int flags) { return 1; }
+int AnimateWindow(void *hwnd, int time, int flags)
+{
+    usleep(time * 1000);
+    return 1;
+}
 void *SetFocus(void *hwnd) { return 0; }
 void *GetWindowThreadProcessId(void *hwnd, void *pid) { return 0; }
 void *FindWindowEx(void *parent, void *child, const void *cls, const void *name) { return 0; }

@@ -129,8 +129,8 @@ namespace galroTia.Tests
             app.Form.Invoke(action);
         }
 
-        /// <summary>Types the URL into a new AddTask, waits for the sniffed row, renames it and clicks Download now.</summary>
-        private ListViewItem AddTask(string url, string name, Action beforeConfirm = null)
+        /// <summary>Types the URL into a new AddTask and waits for the sniffed row and task.</summary>
+        private AddTask Sniffed(string url)
         {
             AddTask dialog = null;
             Ui(() =>
@@ -140,13 +140,27 @@ namespace galroTia.Tests
                 Field<RichTextBox>(dialog, "RichTextPath").Text = url;
             });
             ListView list = Field<ListView>(dialog, "listTaskDetail");
-            Assert.True(app.WaitFor(() => list.Items.Count == 1), "no row for " + url);
+            Assert.True(app.WaitFor(() => list.Items.Count == 1 && dialog.Outxml != ""), "no task for " + url);
+            return dialog;
+        }
+
+        /// <summary>Ends the label edit of the sniffed row with the name, as Enter does.</summary>
+        private void Rename(AddTask dialog, string name)
+        {
+            ListView list = Field<ListView>(dialog, "listTaskDetail");
+            list.Items[0].Selected = true;
+            Call(dialog, "listTaskDetail_AfterLabelEdit", list, new LabelEditEventArgs(0, name));
+        }
+
+        /// <summary>Sniffs the URL in a new AddTask, renames the row and clicks Download now.</summary>
+        private ListViewItem AddTask(string url, string name, Action beforeConfirm = null)
+        {
+            AddTask dialog = Sniffed(url);
             ListViewItem row = null;
             Ui(() =>
             {
-                row = (ListViewItem)list.Items[0].Clone();
-                list.Items[0].Selected = true;
-                Call(dialog, "listTaskDetail_AfterLabelEdit", list, new LabelEditEventArgs(0, name));
+                row = (ListViewItem)Field<ListView>(dialog, "listTaskDetail").Items[0].Clone();
+                Rename(dialog, name);
             });
             beforeConfirm?.Invoke();
             Ui(() => Call(dialog, "pb_confirm_Click", null, EventArgs.Empty));
@@ -305,6 +319,76 @@ namespace galroTia.Tests
             {
                 Ui(() => dialog.Close());
             }
+        }
+
+        [Fact]
+        public void RenameThatChangesTheExtensionLeavesTheTaskName()
+        {
+            AddTask dialog = Sniffed(box.WebRoot + "small.bin");
+            app.Form.BeginInvoke((Action)(() => Rename(dialog, "refused.txt")));
+            Form message = null;
+            Assert.True(app.WaitFor(() => (message = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == "MessageBoxForm")) != null), "no message");
+            Ui(() => message.Close());
+            Assert.True(app.WaitFor(() => Application.OpenForms.Cast<Form>().All(f => f != message)));
+            Assert.Contains("<FILENAME>small.bin</FILENAME>", dialog.Outxml);
+            Ui(() => dialog.Close());
+        }
+
+        [Fact]
+        public void NameWithoutADotIsRenamed()
+        {
+            File.Copy(Path.Combine(box.WebDir, "small.bin"), Path.Combine(box.WebDir, "nodot"), true);
+            AddTask dialog = Sniffed(box.WebRoot + "nodot");
+            Ui(() => Rename(dialog, "named"));
+            Assert.Contains("<FILENAME>named</FILENAME>", dialog.Outxml);
+            Ui(() => dialog.Close());
+        }
+
+        [Fact]
+        public void EditedLinkDropsTheTaskOfTheOldOne()
+        {
+            AddTask dialog = Sniffed(box.WebRoot + "small.bin");
+            Ui(() => Field<RichTextBox>(dialog, "RichTextPath").Text = box.WebRoot + "missing.bin");
+            Thread.Sleep(1000);
+            Assert.Equal("", dialog.Outxml);
+            Ui(() => dialog.Close());
+        }
+
+        [Fact]
+        public void ErrorTextIsReadFromTheProgramFolder()
+        {
+            string working = Directory.GetCurrentDirectory();
+            Directory.SetCurrentDirectory(Path.GetTempPath());
+            try
+            {
+                Assert.Equal("DLTASK_CURLE_HTTP_RETURNED_ERROR", Error_Config.GetDLTask_Error(22));
+            }
+            finally
+            {
+                Directory.SetCurrentDirectory(working);
+            }
+        }
+
+        [Fact]
+        public void DeletedTasksLeaveTheMainWindowsSizeTablesWithTheTaskListClosed()
+        {
+            AddTask(box.WebRoot + "big.bin", "counted.bin");
+            Assert.True(app.WaitFor(() => app.Get<SocketClass.TaskSocket>("SocketMethod").Totalfile_size.Count > 0, 30000), "the running task was not counted");
+
+            // Every unfinished task is deleted, those of other tests too.
+            DownloadTask dialog = OpenTaskList();
+            Assert.True(app.WaitFor(() => Row(dialog.listDownloading, "counted.bin") != null), "no row for the task");
+            Ui(() =>
+            {
+                foreach (ListViewItem row in dialog.listDownloading.Items)
+                {
+                    row.Selected = true;
+                }
+                Call(dialog, "DeleteSelectedTask");
+            });
+            Assert.True(app.WaitFor(() => dialog.listDownloading.Items.Count == 0, 30000), "the box did not delete the tasks");
+            Ui(() => dialog.Close());
+            Assert.True(app.WaitFor(() => app.Get<SocketClass.TaskSocket>("SocketMethod").Totalfile_size.Count == 0, 30000), "deleted tasks still count");
         }
 
         [Fact]

@@ -231,8 +231,7 @@ public class Error_Config
     private static string geterrorByName(int id)
     {
         string dbpaths;
-        // The path depends on the current working directory, not on the executable's folder.
-        dbpaths = System.IO.Directory.GetCurrentDirectory();
+        dbpaths = System.Windows.Forms.Application.StartupPath;
         var ent = XDocument.Load(dbpaths + "\\xmldata\\" + "ERRORLIST" + ".xml");
         foreach (XElement xele in ent.Document.Root.Elements())
         {

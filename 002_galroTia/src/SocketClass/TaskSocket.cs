@@ -981,11 +981,11 @@ namespace galroTia.SocketClass
 
                                 //清空未下载任务
                                 DownloadItem.MyForm.RemoveItemMethod(new DownloadTask.RemoveItemDele(DownloadItem.MyForm.RemoveItem), downItem);
-                                Totalfile_size = new Hashtable();
-                                Downloadedfile_size = new Hashtable();
-                                Totalm3u8_size = new Hashtable();
-                                Downloadedm3u8_size = new Hashtable();
                             }
+                            Totalfile_size = new Hashtable();
+                            Downloadedfile_size = new Hashtable();
+                            Totalm3u8_size = new Hashtable();
+                            Downloadedm3u8_size = new Hashtable();
 
                             if (DownloadItem.MyMainForm != null)
                             {
