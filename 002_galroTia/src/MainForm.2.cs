@@ -524,26 +524,29 @@ namespace galroTia
                 AddList(item);
             }
         }
+        // Row keys only grow, so a new row never takes the key of a row still listed.
+        private int tranRowKey = 0;
         private void AddList(ListViewItem item)
         {
             Color tcolr = item.BackColor;
-            item.Tag = TranListViewex.Items.Count;
+            int key = tranRowKey++;
+            item.Tag = key;
             TranListViewex.Items.Add(item);
 
             //再添加控件
             CheckBox checkBox = new CheckBox();
             checkBox.Padding = new Padding(10, 0, 0, 0);
-            checkBox.Tag = TranListViewex.Items.Count - 1;
+            checkBox.Tag = key;
             checkBox.Click += new EventHandler(Tran_CBcancelAllselect);
-            TranListViewex.AddEmbeddedControl(checkBox, 0, TranListViewex.Items.Count - 1);
+            TranListViewex.AddEmbeddedControl(checkBox, 0, key, item);
             ProgressBar pb = new ProgressBar();
-            TranListViewex.AddEmbeddedControl(pb, 3, TranListViewex.Items.Count - 1);
+            TranListViewex.AddEmbeddedControl(pb, 3, key, item);
             Label tlabel = new Label();
             tlabel.Text = "";
-            TranListViewex.AddEmbeddedControl(tlabel, 4, TranListViewex.Items.Count - 1);
+            TranListViewex.AddEmbeddedControl(tlabel, 4, key, item);
             Label tlabel2 = new Label();
             tlabel2.Text = pResource.GetString("waittip", Thread.CurrentThread.CurrentCulture);
-            TranListViewex.AddEmbeddedControl(tlabel2, 5, TranListViewex.Items.Count - 1);
+            TranListViewex.AddEmbeddedControl(tlabel2, 5, key, item);
             TranListViewex.Items[TranListViewex.Items.Count - 1].EnsureVisible();
 
             checkBox.BackColor = tcolr;

@@ -36,9 +36,7 @@ namespace galroTia
 
                 foreach (DirectoryInfo dir in myDir)
                 {
-                    // Only a folder whose attribute value is exactly Hidden is skipped. The value
-                    // is compared whole, not tested as a flag.
-                    if (dir.Attributes != FileAttributes.Hidden)//文件夹不为隐藏属性
+                    if ((dir.Attributes & FileAttributes.Hidden) == 0)//文件夹不为隐藏属性
                     {
                         itemNew = new ListViewItem();
                         itemNew.Text = dir.Name;
@@ -349,7 +347,7 @@ namespace galroTia
                 ListViewItem itemNew;
                 foreach (DirectoryInfo dir in myDir)
                 {
-                    if (dir.Attributes != FileAttributes.Hidden)//文件夹不为隐藏属性
+                    if ((dir.Attributes & FileAttributes.Hidden) == 0)//文件夹不为隐藏属性
                     {
                         itemNew = new ListViewItem();
                         itemNew.Text = dir.Name;
@@ -364,7 +362,7 @@ namespace galroTia
                 }
                 foreach (FileInfo file in myFile)
                 {
-                    if (file.Attributes != FileAttributes.Hidden)//文件不为隐藏属性
+                    if ((file.Attributes & FileAttributes.Hidden) == 0)//文件不为隐藏属性
                     {
                         itemNew = new ListViewItem();
                         itemNew.Text = file.Name;

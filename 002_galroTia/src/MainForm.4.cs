@@ -324,8 +324,7 @@ namespace galroTia
                 int sourceindex = int.Parse(FilesView.SelectedIndices[0].ToString());
                 int i = 0;
                 // Only files are joined into the clipboard text, separated by '|'. Selected
-                // folders are skipped, so selecting only folders puts an empty string on the
-                // clipboard.
+                // folders are skipped, so selecting only folders leaves the clipboard empty.
                 while (i < FilesView.SelectedItems.Count)
                 {
                     if (Directory.Exists(FilesView.SelectedItems[i].Tag.ToString()))
@@ -346,7 +345,10 @@ namespace galroTia
                     }
                     i++;
                 }
-                Clipboard.SetText(copyfilepaht);
+                if (copyfilepaht != "")
+                {
+                    Clipboard.SetText(copyfilepaht);
+                }
             }
             else
             {

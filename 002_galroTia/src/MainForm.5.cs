@@ -54,7 +54,7 @@ namespace galroTia
                 for (int i = 0; i < selectedItems.Length; i++)
                 {
                     // Folders are skipped, so only plain files get queued for upload. If the whole
-                    // drop is folders, the clipboard text ends up empty.
+                    // drop is folders, the clipboard stays empty.
                     if (Directory.Exists(selectedItems[i].Tag.ToString()))
                     {
                         continue;
@@ -69,7 +69,10 @@ namespace galroTia
                         srcIndex += "|" + selectedItems[i].Tag.ToString();
                     }
                 }
-                Clipboard.SetText(srcIndex);
+                if (srcIndex != "")
+                {
+                    Clipboard.SetText(srcIndex);
+                }
                 // The paste handler must run after SetText, because it reads the source list back
                 // from the clipboard.
                 this.NettoolStripSrick_Click(sender, e);

@@ -192,6 +192,9 @@ namespace galroTia
 		}
 		void initfriendLIst()
 		{
+			// The header is cleared while the rows still hold their check boxes, as its
+			// CheckedChanged clears theirs.
+			cbFriendAllselect.CheckState = CheckState.Unchecked;
 			if (ListWfriend.Items.Count > 0)
 			{
 				for (int i = 0; i < ListWfriend.Items.Count; i++)
@@ -212,7 +215,6 @@ namespace galroTia
 					catch { }
 				}
 			}
-			cbFriendAllselect.CheckState = CheckState.Unchecked;
 
 			ListWfriend.Clear();
 			ListWfriend.View = View.Details;

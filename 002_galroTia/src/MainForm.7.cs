@@ -80,6 +80,8 @@ namespace galroTia
                                 // FirstOrDefault returns null and this line throws.
                                 CopyList.FirstOrDefault(p => p == CopyListHistory[j]).boxTranStatus = DONE_CANCEL;
                                 CopyListHistory[j].boxTranStatus = DONE_CANCEL;
+                                // A paused worker is released, so that it sees the cancel.
+                                CopyListHistory[j].manualReset.Set();
                             }
                         }
                     }

@@ -75,6 +75,7 @@ namespace galroTia
 				PBwinbig.Image = (Image)this.imageResource.GetObject("web_big_n");
 			}
 			PBwinclose.Image = (Image)this.imageResource.GetObject("web_close_n");
+			PBwinHelp.Image = (Image)this.imageResource.GetObject("web_set_n");
 
 			PBLocalback.Image = (Image)this.imageResource.GetObject("icon_back_n");
 			PBNetBack.Image = (Image)this.imageResource.GetObject("icon_back_n");
@@ -757,7 +758,8 @@ namespace galroTia
 
 		private void cbTranAllselect_CheckedChanged(object sender, EventArgs e)
 		{
-			if (TranListViewex.Items.Count > 0)
+			// Indeterminate only tells that some rows are ticked; it is not copied onto the rows.
+			if (TranListViewex.Items.Count > 0 && cbTranAllselect.CheckState != CheckState.Indeterminate)
 			{
 				for (int i = 0; i < TranListViewex.Items.Count; i++)
 				{
@@ -790,7 +792,7 @@ namespace galroTia
 
 		private void cbFriendAllselect_CheckedChanged(object sender, EventArgs e)
 		{
-			if (ListWfriend.Items.Count > 0)
+			if (ListWfriend.Items.Count > 0 && cbFriendAllselect.CheckState != CheckState.Indeterminate)
 			{
 				for (int i = 0; i < ListWfriend.Items.Count; i++)
 				{

@@ -291,7 +291,7 @@ namespace galroTia
                 // callers still get a full file path.
                 return FilesView.Items[0].Tag.ToString();
             }
-            return comboList.Text + @"\a.txt";
+            return Path.Combine(comboList.Text, "a.txt");
         }
         private string returnListviewNetStr()
         {

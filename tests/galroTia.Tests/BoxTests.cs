@@ -28,7 +28,7 @@ namespace galroTia.Tests
 
         public BoxServer()
         {
-            foreach (string dir in new[] { "browse/inner", "edit/gone dir", "down", "rows", "up" })
+            foreach (string dir in new[] { "browse/inner", "edit/gone dir", "down", "more", "rows", "up" })
             {
                 Directory.CreateDirectory(Path.Combine(Dir, dir));
             }
@@ -133,7 +133,20 @@ namespace galroTia.Tests
         private void Connect()
         {
             app.Call("PBWifi_Click", null, EventArgs.Empty);
-            WaitForNames("browse", "down", "edit", "rows", "up", "a.txt");
+            WaitForNames("browse", "down", "edit", "more", "rows", "up", "a.txt");
+        }
+
+        /// <summary>Makes a new empty folder under "more" on the box and opens it; gives back its path.</summary>
+        private string IntoNew()
+        {
+            string name = Guid.NewGuid().ToString("N");
+            Directory.CreateDirectory(Path.Combine(box.Dir, "more", name));
+            Connect();
+            Select(net, "more");
+            app.Call("NetFileList_DoubleClick", net, EventArgs.Empty);
+            Assert.True(app.WaitFor(() => Names().Contains(name)), "no folder " + name);
+            Into(name);
+            return Path.Combine(box.Dir, "more", name);
         }
 
         /// <summary>Opens a folder of the box pane by double-click and waits for its listing.</summary>
@@ -214,6 +227,23 @@ namespace galroTia.Tests
             }));
         }
 
+        private void WaitDone(params string[] names)
+        {
+            foreach (string name in names)
+            {
+                Assert.True(app.WaitFor(() => Row(name) != null && Row(name).Item1 == Say("donetip")), name + ": " + Row(name));
+            }
+        }
+
+        /// <summary>
+        /// Waits until the upload worker has ended its pass and cleared its queue: a file dropped
+        /// while it ends is cleared with the queue and never sent.
+        /// </summary>
+        private void WaitUploadsEnded()
+        {
+            Assert.True(app.WaitFor(() => !app.Get<List<Common.FileCopy>>("CopyList").Any(c => c.TranType == "send")), "the upload worker did not end");
+        }
+
         private void Tick(string name, bool select)
         {
             app.Form.Invoke((Action)(() =>
@@ -249,7 +279,7 @@ namespace galroTia.Tests
             Connect();
 
             Assert.Equal(@"\\127.0.0.1", app.Get<TextBox>("textBoxOnNet").Text);
-            Assert.Equal("http://127.0.0.1/a.txt", ((Model.WebdavFileInfo)app.Form.Invoke((Func<object>)(() => net.Items[5].Tag))).Href);
+            Assert.Equal("http://127.0.0.1/a.txt", ((Model.WebdavFileInfo)app.Form.Invoke((Func<object>)(() => net.Items[6].Tag))).Href);
         }
 
         [Fact]
@@ -285,7 +315,7 @@ namespace galroTia.Tests
             Assert.Equal("http://127.0.0.1/browse", app.Get<string>("WebdavCurrentHref"));
 
             app.Call("PBNetBack_Click", null, EventArgs.Empty);
-            WaitForNames("browse", "down", "edit", "rows", "up", "a.txt");
+            WaitForNames("browse", "down", "edit", "more", "rows", "up", "a.txt");
         }
 
         [Fact]
@@ -423,6 +453,78 @@ namespace galroTia.Tests
             Task<string> said = Answer("OK");
             app.Call("TrantoolStripCancel_Click", null, EventArgs.Empty);
             Assert.Equal(Say("selecttip"), said.Result);
+        }
+
+        [Fact]
+        public void TickingOneTransferRowTicksOnlyIt()
+        {
+            string local = LocalDir("t1.txt", "t2.txt", "t3.txt");
+            IntoNew();
+            DropOnBox(Path.Combine(local, "t1.txt"), Path.Combine(local, "t2.txt"), Path.Combine(local, "t3.txt"));
+            WaitDone("t1.txt", "t2.txt", "t3.txt");
+
+            app.Form.Invoke((Action)(() => MainFormFixture.Click(rows.GetEmbeddedControl(0, (int)rows.Items.Cast<ListViewItem>().Last(r => r.SubItems[1].Text == "t2.txt").Tag))));
+            Assert.Equal(CheckState.Indeterminate, app.Get<CheckBox>("cbTranAllselect").CheckState);
+            app.Call("TrantoolStripDel_Click", null, EventArgs.Empty);
+            Assert.Null(Row("t2.txt"));
+            Assert.NotNull(Row("t1.txt"));
+            Assert.NotNull(Row("t3.txt"));
+        }
+
+        [Fact]
+        public void RowAddedAfterADeleteGetsAKeyOfItsOwn()
+        {
+            string local = LocalDir("k1.txt", "k2.txt", "k3.txt");
+            IntoNew();
+            DropOnBox(Path.Combine(local, "k1.txt"), Path.Combine(local, "k2.txt"));
+            WaitDone("k1.txt", "k2.txt");
+            Tick("k1.txt", false);
+            app.Call("TrantoolStripDel_Click", null, EventArgs.Empty);
+            WaitUploadsEnded();
+            DropOnBox(Path.Combine(local, "k3.txt"));
+            WaitDone("k3.txt");
+
+            int[] keys = (int[])app.Form.Invoke((Func<int[]>)(() => rows.Items.Cast<ListViewItem>().Select(r => (int)r.Tag).ToArray()));
+            Assert.Equal(keys.Length, keys.Distinct().Count());
+        }
+
+        [Fact]
+        public void CancelOfAPausedUploadFreesTheQueue()
+        {
+            string local = LocalDir("q.txt");
+            File.WriteAllBytes(Path.Combine(local, "p.bin"), BoxServer.Bytes(60000000));
+            string folder = IntoNew();
+            DropOnBox(Path.Combine(local, "p.bin"));
+            Assert.True(app.WaitFor(() => Row("p.bin").Item2 > 0));
+            Tick("p.bin", true);
+            app.Call("TrantoolStripPuss_Click", null, EventArgs.Empty);
+            Tick("p.bin", false);
+            app.Call("TrantoolStripCancel_Click", null, EventArgs.Empty);
+            WaitUploadsEnded();
+
+            DropOnBox(Path.Combine(local, "q.txt"));
+            WaitDone("q.txt");
+            Assert.False(File.Exists(Path.Combine(folder, "p.bin")));
+        }
+
+        [Fact]
+        public void CopyOrDropOfOnlyFoldersAsksToCopyFirst()
+        {
+            string local = LocalDir();
+            Directory.CreateDirectory(Path.Combine(local, "folder"));
+            ListView files = app.Get<ListView>("FilesView");
+            app.Call("FillFilesView", files, local);
+            Assert.True(app.WaitFor(() => files.Items.Count == 1 && files.Items[0].Text == "folder"));
+            Select(files, "folder");
+            app.Call("toolStripCopy_Click", null, EventArgs.Empty);
+            Connect();
+            Task<string> said = Answer("OK");
+            app.Call("NettoolStripSrick_Click", null, EventArgs.Empty);
+            Assert.Equal(Say("copyfirsttip"), said.Result);
+
+            said = Answer("OK");
+            DropOnBox(Path.Combine(local, "folder"));
+            Assert.Equal(Say("copyfirsttip"), said.Result);
         }
     }
 }

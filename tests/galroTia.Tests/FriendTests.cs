@@ -127,6 +127,30 @@ namespace galroTia.Tests
         }
 
         [Fact]
+        public void TickingOneFriendTicksOnlyThatFriend()
+        {
+            Reply("127.0.0.11", "peer11", "0", "1");
+            Reply("127.0.0.12", "peer12", "0", "2");
+            Assert.True(HasFriend("127.0.0.11") && HasFriend("127.0.0.12"), "no rows for the peers");
+            CheckBox ticked = (CheckBox)Cell("ListWfriend", 2, "127.0.0.11");
+            app.Form.Invoke((Action)(() => MainFormFixture.Click(ticked)));
+            Assert.True(ticked.Checked);
+            Assert.False(((CheckBox)Cell("ListWfriend", 2, "127.0.0.12")).Checked);
+            app.Form.Invoke((Action)(() => MainFormFixture.Click(ticked)));
+        }
+
+        [Fact]
+        public void FriendListIsClearedAfterAFriendWasTicked()
+        {
+            Reply("127.0.0.13", "peer13", "0", "3");
+            Assert.True(HasFriend("127.0.0.13"), "no row for the peer");
+            app.Form.Invoke((Action)(() => MainFormFixture.Click(Cell("ListWfriend", 2, "127.0.0.13"))));
+            app.Call("initfriendLIst");
+            Assert.Equal(0, (int)app.Form.Invoke((Func<int>)(() => app.Get<ListViewEx>("ListWfriend").Items.Count)));
+            Assert.Equal(CheckState.Unchecked, app.Get<CheckBox>("cbFriendAllselect").CheckState);
+        }
+
+        [Fact]
         public void NetworkChoiceKeepsTheChosenAddress()
         {
             try

@@ -133,6 +133,30 @@ namespace galroTia.Tests
         }
 
         [Fact]
+        public void NewFolderInAnEmptyFolderIsMadeThere()
+        {
+            Directory.CreateDirectory(Path.Combine(dir, "empty"));
+            app.Call("toolStripReflash_Click", null, EventArgs.Empty);
+            WaitFill("empty");
+            DoubleClick("empty");
+            Assert.True(app.WaitFor(() => !app.Get<Thread>("FillLocalThread").IsAlive && files.Items.Count == 0), "the empty folder was not opened");
+            app.Call("toolStripCreate_Click", null, EventArgs.Empty);
+            Assert.True(Directory.Exists(Path.Combine(dir, "empty", "New folder")));
+        }
+
+        [Fact]
+        public void HiddenFoldersAndFilesAreNotListed()
+        {
+            Directory.CreateDirectory(Path.Combine(dir, ".hidden"));
+            File.WriteAllText(Path.Combine(dir, ".hidden.txt"), "h");
+            File.WriteAllText(Path.Combine(dir, "shown.txt"), "s");
+            app.Call("toolStripReflash_Click", null, EventArgs.Empty);
+            WaitFill("shown.txt");
+            Assert.DoesNotContain(".hidden", Names());
+            Assert.DoesNotContain(".hidden.txt", Names());
+        }
+
+        [Fact]
         public void RenameMovesTheItemOnDisk()
         {
             Select("sub");

@@ -55,6 +55,12 @@ namespace galroTia.Tests
             return Form.Invoke((Func<object>)(() => method.Invoke(Form, args)));
         }
 
+        /// <summary>Clicks a control as the mouse does: a check box toggles and raises Click.</summary>
+        public static void Click(Control control)
+        {
+            typeof(Control).GetMethod("OnClick", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(control, new object[] { EventArgs.Empty });
+        }
+
         /// <summary>Waits until the condition, read on the form's thread, holds.</summary>
         public bool WaitFor(Func<bool> condition, int milliseconds = 20000)
         {

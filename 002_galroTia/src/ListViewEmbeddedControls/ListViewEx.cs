@@ -9,7 +9,7 @@ namespace ListViewEmbeddedControls
     /// <summary>
     /// ListView whose cells hold embedded controls. A control is registered under a column and a
     /// row key; the row key is fixed when the control is added, and the control follows the item
-    /// that sat at that index at that time.
+    /// given with it, or else the item that sat at that index at that time.
     /// </summary>
     public class ListViewEx : ListView
     {
@@ -43,15 +43,22 @@ namespace ListViewEmbeddedControls
         // DockStyle.Fill sizes the control to the cell; other values keep its size at the cell's corner.
         public void AddEmbeddedControl(Control c, int col, int row, DockStyle dock)
         {
+            AddEmbeddedControl(c, col, row, dock, row >= 0 && row < Items.Count ? Items[row] : null);
+        }
+
+        // The control follows the given item; its row key need not be the item's index.
+        public void AddEmbeddedControl(Control c, int col, int row, ListViewItem item)
+        {
+            AddEmbeddedControl(c, col, row, DockStyle.Fill, item);
+        }
+
+        private void AddEmbeddedControl(Control c, int col, int row, DockStyle dock, ListViewItem item)
+        {
             if (c == null)
             {
                 throw new ArgumentNullException("c");
             }
-            EmbeddedControl ec = new EmbeddedControl() { Control = c, Column = col, Row = row, Dock = dock };
-            if (row >= 0 && row < Items.Count)
-            {
-                ec.Item = Items[row];
-            }
+            EmbeddedControl ec = new EmbeddedControl() { Control = c, Column = col, Row = row, Dock = dock, Item = item };
             _embedded.Add(ec);
             Host.Controls.Add(c);
             c.BringToFront();
