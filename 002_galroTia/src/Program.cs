@@ -25,6 +25,8 @@ namespace galroTia
             MainForm mainForm = new MainForm(args.Length > 0 ? args[0] : "");
             Properties.Settings.Default.ExistProgrmHandle = mainForm.Handle.ToInt64();
             Properties.Settings.Default.Save();
+            // The updater's own update runs beside the window, which does not wait for the network.
+            new System.Threading.Thread(AutoUpgrade.Constants.Update) { IsBackground = true }.Start();
             Application.Run(mainForm);
         }
     }
