@@ -331,7 +331,8 @@ namespace galroTia
                 string templabel = listTaskDetail.SelectedItems[0].Text;
                 // The extension starts at the last '.', e.g. "movie.part1.mp4" gives ".mp4"; a
                 // name without a dot has "" as its extension.
-                string extension = templabel.LastIndexOf('.') < 0 ? "" : templabel.Substring(templabel.LastIndexOf('.'), templabel.Length - templabel.LastIndexOf('.'));
+                int dot = templabel.LastIndexOf('.');
+                string extension = dot < 0 ? "" : templabel.Substring(dot);
                 // e.Label is null when the user cancels the edit or leaves the text unchanged,
                 // which makes EndsWith throw into the empty catch so Outxml stays as it was.
                 if (!e.Label.EndsWith(extension))

@@ -231,7 +231,7 @@ namespace galroTia.Tests
         {
             foreach (string name in names)
             {
-                Assert.True(app.WaitFor(() => Row(name) != null && Row(name).Item1 == Say("donetip")), name + ": " + Row(name));
+                Assert.True(app.WaitFor(() => Row(name) != null && Row(name).Item2 == 100 && Row(name).Item1 == Say("donetip")), name + ": " + Row(name));
             }
         }
 
@@ -382,7 +382,7 @@ namespace galroTia.Tests
 
             foreach (string name in new[] { "u1.txt", "u2-longer.bin" })
             {
-                Assert.True(app.WaitFor(() => Row(name) != null && Row(name).Item2 == 100 && Row(name).Item1 == Say("donetip")), name + ": " + Row(name));
+                WaitDone(name);
                 Assert.Equal(File.ReadAllBytes(Path.Combine(local, name)), File.ReadAllBytes(Path.Combine(box.Dir, "up", name)));
             }
             WaitForNames("u1.txt", "u2-longer.bin");
@@ -406,7 +406,7 @@ namespace galroTia.Tests
             Assert.Contains("a.txt", said.Result);
             foreach (string name in new[] { "a(1).txt", "d.bin" })
             {
-                Assert.True(app.WaitFor(() => Row(name) != null && Row(name).Item2 == 100 && Row(name).Item1 == Say("donetip")), name + ": " + Row(name));
+                WaitDone(name);
                 Assert.Equal(File.ReadAllBytes(Path.Combine(box.Dir, "down", name.Replace("(1)", ""))), File.ReadAllBytes(Path.Combine(local, name)));
             }
 
