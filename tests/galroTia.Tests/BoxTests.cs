@@ -50,7 +50,8 @@ namespace galroTia.Tests
 
         public void Start()
         {
-            ProcessStartInfo info = new ProcessStartInfo("rclone", "serve webdav \"" + Dir + "\" --addr 127.0.0.1:80 --dir-cache-time 0s -q");
+            // --ignore-checksum: the box checks no sum after an upload, so a cancelled upload's file can be deleted at once
+            ProcessStartInfo info = new ProcessStartInfo("rclone", "serve webdav \"" + Dir + "\" --addr 127.0.0.1:80 --dir-cache-time 0s --ignore-checksum -q");
             info.UseShellExecute = false;
             process = Process.Start(info);
             for (int i = 0; i < 150; i++)
