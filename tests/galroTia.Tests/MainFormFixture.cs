@@ -26,6 +26,9 @@ namespace galroTia.Tests
             {
                 Form = new MainForm("");
                 Form.Load += (s, e) => loaded.Set();
+                // Program reads the handle before Run. Under Mono, InvokeRequired stays false until
+                // the handle is made, so a worker queued in Load would fill the window off this thread.
+                IntPtr handle = Form.Handle;
                 Application.Run(Form);
             });
             ui.SetApartmentState(ApartmentState.STA);
