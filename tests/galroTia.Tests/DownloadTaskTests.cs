@@ -395,7 +395,6 @@ namespace galroTia.Tests
         public void AddTaskRefusesWhileTheBoxHasNotAnswered()
         {
             string path = app.Form.DownloadSavingPath;
-            app.Form.DownloadSavingPath = "";
             try
             {
                 AddTask dialog = null;
@@ -404,7 +403,13 @@ namespace galroTia.Tests
                     dialog = new AddTask("");
                     dialog.Show(app.Form);
                 });
-                app.Form.BeginInvoke((Action)(() => Field<RichTextBox>(dialog, "RichTextPath").Text = box.WebRoot + "small.bin"));
+                // Path requests queued at start can still answer late, so the path is cleared on the
+                // form's thread just before the text is typed.
+                app.Form.BeginInvoke((Action)(() =>
+                {
+                    app.Form.DownloadSavingPath = "";
+                    Field<RichTextBox>(dialog, "RichTextPath").Text = box.WebRoot + "small.bin";
+                }));
                 Form message = null;
                 Assert.True(app.WaitFor(() => (message = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == "MessageBoxForm")) != null), "no message");
                 Ui(() => message.Close());
