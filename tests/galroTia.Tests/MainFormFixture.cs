@@ -44,6 +44,10 @@ namespace galroTia.Tests
             // The avatar server is a foreground thread that ends only with the process (Exit ends
             // it with Environment.Exit), so the runner could not exit while it waits.
             Get<Thread>("myHeadReturnThread")?.Abort();
+            // The file receiver waits in accept on 8889. Mono's shutdown aborts it there, but that abort
+            // can break the call without ending the thread, which waits again and the runner never exits.
+            // Stopped, its loop only throws and sleeps, where the abort ends it.
+            Get<System.Net.Sockets.TcpListener>("tcplistener").Stop();
         }
 
         public T Get<T>(string name)
