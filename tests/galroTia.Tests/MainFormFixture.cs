@@ -44,9 +44,10 @@ namespace galroTia.Tests
             // The avatar server is a foreground thread that ends only with the process (Exit ends
             // it with Environment.Exit), so the runner could not exit while it waits.
             Get<Thread>("myHeadReturnThread")?.Abort();
-            // The file receiver waits in accept on 8889. Mono's shutdown aborts it there, but that abort
-            // can break the call without ending the thread, which waits again and the runner never exits.
-            // Stopped, its loop only throws and sleeps, where the abort ends it.
+            // The file receiver's loop waits in accept on 8889 and catches every exception. Mono's shutdown
+            // aborts each thread once, and does not rethrow the abort at the end of that catch when the pool
+            // thread caught an exception in a frame above the loop before: the loop waits in accept again and
+            // the runner never exits. Stopped, the loop sleeps in its catch, where the abort ends it.
             Get<System.Net.Sockets.TcpListener>("tcplistener").Stop();
         }
 
