@@ -1,10 +1,14 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using Xunit;
+using Xunit.Abstractions;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
+[assembly: TestCollectionOrderer("galroTia.Tests.MainFormFirst", "galroTia.Tests")]
 
 namespace galroTia.Tests
 {
@@ -82,6 +86,19 @@ namespace galroTia.Tests
                 Thread.Sleep(100);
             }
             return false;
+        }
+    }
+
+    /// <summary>
+    /// Runs the MainForm collection first; xunit orders collections at random. ExitTests' child is an
+    /// X client: run before the fixture, it leaves Xvfb with no client, and Xvfb's reset can then refuse
+    /// the fixture's form ("Could not open display").
+    /// </summary>
+    public class MainFormFirst : ITestCollectionOrderer
+    {
+        public IEnumerable<ITestCollection> OrderTestCollections(IEnumerable<ITestCollection> testCollections)
+        {
+            return testCollections.OrderBy(collection => collection.DisplayName != "MainForm");
         }
     }
 
