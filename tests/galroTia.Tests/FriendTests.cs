@@ -60,7 +60,11 @@ namespace galroTia.Tests
             Receive(ip, "<?xml version='1.0' encoding='utf-8'?><CMD_RES code='22' index='20' res='0' ><Nickname>" + nick + "</Nickname><Picturetype>" + type + "</Picturetype><PictureID>" + id + "</PictureID></CMD_RES>");
         }
 
-        /// <summary>Runs act on the first open form of type T, once it is open (a modal dialog).</summary>
+        /// <summary>
+        /// Runs act on the first open form of type T (a modal dialog) once the dialog's own message loop
+        /// runs. Its thread pumps messages while the form is made and loaded, so an act run as soon as the
+        /// handle exists could click before Load had filled the form.
+        /// </summary>
         private static Task OnDialog<T>(Action<T> act) where T : Form
         {
             return Task.Run(() =>
@@ -68,9 +72,16 @@ namespace galroTia.Tests
                 for (int i = 0; i < 300; i++)
                 {
                     T form = Application.OpenForms.OfType<T>().FirstOrDefault();
-                    if (form != null && form.IsHandleCreated)
+                    if (form != null && form.IsHandleCreated && (bool)form.Invoke((Func<bool>)(() =>
                     {
-                        form.Invoke(act, form);
+                        if (!Application.MessageLoop)
+                        {
+                            return false;
+                        }
+                        act(form);
+                        return true;
+                    })))
+                    {
                         return;
                     }
                     Thread.Sleep(100);
