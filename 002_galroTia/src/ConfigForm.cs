@@ -100,11 +100,11 @@ namespace galroTia
                 checkBoxStartup.Tag = "0";
             }
 
-            // The appended backslash makes this never empty. fSavePath compares against the same
+            // The path is shown with a backslash appended. fSavePath compares against the same
             // suffixed form, so an unchanged path is not written back.
-            tempgetpath = this.configHelper.ReadAppSetting("SoftwareConfig", "FileSavingPath")+@"\";
+            tempgetpath = this.configHelper.ReadAppSetting("SoftwareConfig", "FileSavingPath");
             //if not null ,then save path
-            if (!tempgetpath.Equals("")) textBoxPath.Text = tempgetpath;
+            if (!tempgetpath.Equals("")) textBoxPath.Text = tempgetpath + @"\";
 
             //get the configure
             tempgetlanguage = this.configHelper.ReadAppSetting("SoftwareConfig", "Language");
@@ -144,9 +144,7 @@ namespace galroTia
         /// </summary>
         private void fSaveStartup()
         {
-            // When the stored Startup value is empty, neither the setting nor the login entry is
-            // touched.
-            if (this.configHelper.ReadAppSetting("SoftwareConfig", "Startup").Equals("")) return;
+            // The choice is kept and applied even when no Startup value was stored before.
             if (checkBoxStartup.Tag.Equals("")) return;
 
             // The setting is written before the login entry is changed.

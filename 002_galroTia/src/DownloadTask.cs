@@ -297,16 +297,14 @@ namespace galroTia
             for (int i = 0; i < listDownloading.SelectedItems.Count; i++)
             {
                 Model.DownloadClass downitem = (Model.DownloadClass)listDownloading.SelectedItems[i].Tag;
-                // The task id travels to the socket worker through the form's own Tag, because the
-                // whole form is what gets queued. Tag is overwritten for every row, and the sleep
-                // spaces out the successive writes.
-                Tag = downitem.TaskID.ToString();
+                // Each request carries its own task id, so a worker that starts late still sends
+                // the row it was queued for.
                 // Rows that are already waiting ("1") or downloading ("3") are skipped. All other
                 // rows are asked to restart and shown as waiting.
                 if (downitem.Status != "1" && downitem.Status != "3")
                 {
                     listDownloading.SelectedItems[i].ImageIndex = 0;
-                    System.Threading.ThreadPool.QueueUserWorkItem(SocketMethod.ThreadSetRestart, this);
+                    System.Threading.ThreadPool.QueueUserWorkItem(SocketMethod.ThreadSetRestart, new Model.DownloadClass { MyForm = this, TaskID = downitem.TaskID });
                     UpdateListItamMethod(UpdateListItam, listDownloading.SelectedItems[i].Index, 2, "等待中");
                 }
                 System.Threading.Thread.Sleep(500);
@@ -354,7 +352,6 @@ namespace galroTia
             for (int i = 0; i < listDownloading.SelectedItems.Count; i++)
             {
                 Model.DownloadClass downitem = (Model.DownloadClass)listDownloading.SelectedItems[i].Tag;
-                Tag = downitem.TaskID.ToString();
                 // Only waiting ("1") and downloading ("3") rows are asked to pause. Rows in other
                 // states are left as they are, but the sleep still applies to them.
                 if (downitem.Status == "1" || downitem.Status == "3")
@@ -363,7 +360,7 @@ namespace galroTia
                     {
                         listDownloading.SelectedItems[i].ImageIndex = 1;
                     }
-                    System.Threading.ThreadPool.QueueUserWorkItem(SocketMethod.ThreadSetPause, this);
+                    System.Threading.ThreadPool.QueueUserWorkItem(SocketMethod.ThreadSetPause, new Model.DownloadClass { MyForm = this, TaskID = downitem.TaskID });
                     UpdateListItamMethod(UpdateListItam, listDownloading.SelectedItems[i].Index, 2, "暂停中");
                 }
                 System.Threading.Thread.Sleep(500);
@@ -381,14 +378,13 @@ namespace galroTia
             {
                 StopTimerMethod(StopTimer, true);
                 SettingMethod(realSetting, true);
-                // Each selected row queues one delete request after writing its id to Tag, then
+                // Each selected row queues one delete request that carries its id, then
                 // waits 500 ms. The rows themselves are not removed here; they disappear when the
                 // lists are next reconciled.
                 for (int i = 0; i < listDownloading.SelectedItems.Count; i++)
                 {
                     Model.DownloadClass newitem = (Model.DownloadClass)listDownloading.SelectedItems[i].Tag;
-                    Tag = newitem.TaskID.ToString();
-                    System.Threading.ThreadPool.QueueUserWorkItem(SocketMethod.ThreadDelete, this);
+                    System.Threading.ThreadPool.QueueUserWorkItem(SocketMethod.ThreadDelete, new Model.DownloadClass { MyForm = this, TaskID = newitem.TaskID });
                     System.Threading.Thread.Sleep(500);
                 }
                 StopTimerMethod(StopTimer, false);
@@ -400,9 +396,8 @@ namespace galroTia
             }
         }
         /// <summary>
-        /// Every checked row in the finished list gets its own delete request. Afterwards the
-        /// select-all box is cleared, which also unchecks every row through its CheckedChanged
-        /// handler.
+        /// Every checked row in the finished list gets its own delete request and is unchecked.
+        /// Afterwards the select-all box is cleared.
         /// </summary>
         private void DeleteSelectedDownedTask()
         {
@@ -415,8 +410,10 @@ namespace galroTia
                     if (item.Checked)
                     {
                         Model.DownloadClass newitem = (Model.DownloadClass)item.Tag;
-                        Tag = newitem.TaskID.ToString();
-                        System.Threading.ThreadPool.QueueUserWorkItem(SocketMethod.ThreadDelete, this);
+                        // The row is unchecked here, as the select-all box below raises no
+                        // change when it was not ticked.
+                        item.Checked = false;
+                        System.Threading.ThreadPool.QueueUserWorkItem(SocketMethod.ThreadDelete, new Model.DownloadClass { MyForm = this, TaskID = newitem.TaskID });
                         System.Threading.Thread.Sleep(500);
                     }
                 }
@@ -994,19 +991,18 @@ namespace galroTia
         {
             try
             {
-                Tag = downitem.TaskID.ToString();
                 // Waiting or downloading rows are paused and others are restarted. Passing "1"
                 // selects image 0, because only "3" gives image 1. In the else branch the status
                 // is never "1" or "3", so it also gives image 0.
                 if (downitem.Status == "1" || downitem.Status == "3")
                 {
-                    System.Threading.ThreadPool.QueueUserWorkItem(SocketMethod.ThreadSetPause, this);
+                    System.Threading.ThreadPool.QueueUserWorkItem(SocketMethod.ThreadSetPause, new Model.DownloadClass { MyForm = this, TaskID = downitem.TaskID });
                     UpdateListItamMethod(UpdateListItam, ControlItem.Index, 2, "暂停中");
                     UpdateListItamImageIndexMethod(UpdateListItamImageIndex, ControlItem.Index, "1");
                 }
                 else
                 {
-                    System.Threading.ThreadPool.QueueUserWorkItem(SocketMethod.ThreadSetRestart, this);
+                    System.Threading.ThreadPool.QueueUserWorkItem(SocketMethod.ThreadSetRestart, new Model.DownloadClass { MyForm = this, TaskID = downitem.TaskID });
                     UpdateListItamMethod(UpdateListItam, ControlItem.Index, 2, "等待中");
                     UpdateListItamImageIndexMethod(UpdateListItamImageIndex, ControlItem.Index, downitem.Status);
                 }
@@ -1033,8 +1029,7 @@ namespace galroTia
                     ListViewItem listitem = (ListViewItem)pb.Tag;
 
                     Model.DownloadClass downitem = (Model.DownloadClass)listitem.Tag;
-                    Tag = downitem.TaskID.ToString();
-                    System.Threading.ThreadPool.QueueUserWorkItem(SocketMethod.ThreadDelete, this);
+                    System.Threading.ThreadPool.QueueUserWorkItem(SocketMethod.ThreadDelete, new Model.DownloadClass { MyForm = this, TaskID = downitem.TaskID });
                     StopTimerMethod(StopTimer, false);
                 }
             }

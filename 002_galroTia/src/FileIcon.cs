@@ -83,6 +83,8 @@ namespace galroTia
                     iconSourceFilePath = Environment.GetFolderPath(Environment.SpecialFolder.System) + @"\SHELL32.DLL";
                     iconIndex = 8;
                     FileIcon.ExtractIconEx(iconSourceFilePath, iconIndex, out largeIconHandle, out smallIconHandle, 1);
+                    // Only the small icon is used, so the large one is released at once.
+                    FileIcon.DestroyIcon(largeIconHandle);
                     try
                     {
                         // Clone gives an Icon independent of the native handle, so the handle can
@@ -99,6 +101,7 @@ namespace galroTia
                     iconSourceFilePath = Environment.GetFolderPath(Environment.SpecialFolder.System) + @"\SHELL32.DLL";
                     iconIndex = 7;
                     FileIcon.ExtractIconEx(iconSourceFilePath, iconIndex, out largeIconHandle, out smallIconHandle, 1);
+                    FileIcon.DestroyIcon(largeIconHandle);
                     try
                     {
                         small = (Icon)System.Drawing.Icon.FromHandle(smallIconHandle).Clone();
@@ -113,6 +116,7 @@ namespace galroTia
                     iconSourceFilePath = Environment.GetFolderPath(Environment.SpecialFolder.System) + @"\SHELL32.DLL";
                     iconIndex = 3;
                     FileIcon.ExtractIconEx(iconSourceFilePath, iconIndex, out largeIconHandle, out smallIconHandle, 1);
+                    FileIcon.DestroyIcon(largeIconHandle);
                     try
                     {
                         small = (Icon)System.Drawing.Icon.FromHandle(smallIconHandle).Clone();
@@ -127,6 +131,7 @@ namespace galroTia
                     iconSourceFilePath = Environment.GetFolderPath(Environment.SpecialFolder.System) + @"\SHELL32.DLL";
                     iconIndex = 0;
                     FileIcon.ExtractIconEx(iconSourceFilePath, iconIndex, out largeIconHandle, out smallIconHandle, 1);
+                    FileIcon.DestroyIcon(largeIconHandle);
                     try
                     {
                         small = (Icon)System.Drawing.Icon.FromHandle(smallIconHandle).Clone();
@@ -146,6 +151,7 @@ namespace galroTia
             if (File.Exists(iconSourceFilePath))
             {
                 FileIcon.ExtractIconEx(iconSourceFilePath, iconIndex, out largeIconHandle, out smallIconHandle, 1);
+                FileIcon.DestroyIcon(largeIconHandle);
                 try
                 {
                     small = (Icon)System.Drawing.Icon.FromHandle(smallIconHandle).Clone();

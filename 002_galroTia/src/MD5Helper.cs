@@ -17,20 +17,18 @@ namespace galroTia
             try
             {
                 // FileShare.Read lets other readers keep the file open while it is hashed.
-                System.IO.FileStream fs = new System.IO.FileStream(fileName, System.IO.FileMode.Open, System.IO.FileAccess.Read, System.IO.FileShare.Read);
-                MD5CryptoServiceProvider md5 = new MD5CryptoServiceProvider();
+                using (System.IO.FileStream fs = new System.IO.FileStream(fileName, System.IO.FileMode.Open, System.IO.FileAccess.Read, System.IO.FileShare.Read))
+                {
+                    MD5CryptoServiceProvider md5 = new MD5CryptoServiceProvider();
 
-                byte[] bytes = md5.ComputeHash(fs);
+                    byte[] bytes = md5.ComputeHash(fs);
 
-                md5Str = ByteArrayToHexString(bytes);
-
-                fs.Close();
-                fs.Dispose();
+                    md5Str = ByteArrayToHexString(bytes);
+                }
             }
             catch (Exception ex)
             {
-                // Rethrowing with throw ex resets the stack trace; when the hash fails, the stream
-                // is not closed here.
+                // Rethrowing with throw ex resets the stack trace; the stream is closed by then.
                 throw ex;
             }
             return md5Str;

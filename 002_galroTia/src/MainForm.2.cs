@@ -112,7 +112,6 @@ namespace galroTia
                                     if (rootnoade.HasChildNodes)
                                     {
                                         IPEndPoint tcpendpoint = new IPEndPoint(endpoint.Address, 8890);
-                                        Socket tTcpSocket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
 
                                         string t1 = rootnoade.ChildNodes[0].InnerText.Trim();
                                         string t2 = rootnoade.ChildNodes[1].InnerText.Trim();
@@ -127,11 +126,12 @@ namespace galroTia
                                             WFriendImageInfo tWFriendimageinfo = new WFriendImageInfo();
                                             tWFriendimageinfo.Ipaddress = tempip.ToString();
                                             tWFriendimageinfo.Isseted = false;
-                                            tWFriendimageinfo.TcpSocket = tTcpSocket;
                                             tWFriendimageinfo.CurrForm = this;
                                             tWFriendimageinfo.Listview = ListWfriend;
                                             if (myFriendsImage.FirstOrDefault(i => i.Ipaddress.Equals(tempip)) == null)
                                             {
+                                                // The socket is made only for a fetch that is queued; the fetch closes it.
+                                                tWFriendimageinfo.TcpSocket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
                                                 myFriendsImage.Enqueue(tWFriendimageinfo);
                                             }
                                         }
@@ -370,6 +370,11 @@ namespace galroTia
 
                                                     ThreadPool.QueueUserWorkItem(SenderLoopfList, endpoint);
                                                 }
+                                                else
+                                                {
+                                                    // Nothing to send: the socket made for it is closed.
+                                                    ttcpSocket.Close();
+                                                }
                                             }
                                         }
                                     }
@@ -482,6 +487,8 @@ namespace galroTia
 
                 if (picturetype == "0")
                 {
+                    // The default picture is released before the friend's own replaces it.
+                    tempimg.Dispose();
                     tempimg = PublicCommon.OpenImageWithFileStream(ImagePath + "\\" + AutoPicName + (pictureID) + ".png");
                     tPictureBox.Image = tempimg;
                 }

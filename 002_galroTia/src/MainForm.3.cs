@@ -74,8 +74,10 @@ namespace galroTia
             }
             catch (Exception ex)
             {
-                // This message box is shown from the worker thread, not from the UI thread.
+                // This message box is shown from the worker thread, not from the UI thread. The
+                // busy state is cleared after it, so the list and its buttons work again.
                 MessageBox.Show(ex.Message, pResource.GetString("warningtip", Thread.CurrentThread.CurrentCulture), MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
+                SettingMethod(new SettingInterFace(realSetting), false);
             }
 
         }
@@ -381,6 +383,8 @@ namespace galroTia
             }
             catch (Exception ex)
             {
+                // Drawing is resumed before the message, as the list stays suspended otherwise.
+                llistview.EndUpdate();
                 MessageBox.Show(ex.Message, pResource.GetString("warningtip", Thread.CurrentThread.CurrentCulture), MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
             }
 
@@ -464,7 +468,8 @@ namespace galroTia
                     // adds a further pause on the UI thread.
                     if (FillLocalThread != null)
                     {
-                        FillLocalThread.Join();
+                        // The fill hands its rows to this thread through Invoke, so messages go on meanwhile.
+                        while (!FillLocalThread.Join(10)) Application.DoEvents();
                         Thread.Sleep(200);
                     }
                     string FullName = FilesView.SelectedItems[0].Tag.ToString();
@@ -613,7 +618,7 @@ namespace galroTia
                 // The branch is chosen by the exact state value. Both branches draw the same way.
                 if (e.State == (DrawItemState.NoAccelerator | DrawItemState.NoFocusRect))
                 {
-                    e.Graphics.FillRectangle(new SolidBrush(Color.Transparent), rc);
+                    e.Graphics.FillRectangle(Brushes.Transparent, rc);
                     //计算出各个项目的图标索引
                     int iconindex = -1;
                     int common = 0;
@@ -659,23 +664,23 @@ namespace galroTia
                     SizeF _size = e.Graphics.MeasureString(str, fn);
                     // Only the exact Selected state is drawn highlighted. Combined states take the
                     // plain colours.
-                    if (e.State == DrawItemState.Selected)
+                    if ((e.State & DrawItemState.Selected) == DrawItemState.Selected)
                     {
                         // The text starts after the icon plus 3 pixels plus the indent. With
                         // 16-pixel icons and indent 5, it starts 24 pixels in.
-                        e.Graphics.FillRectangle(new SolidBrush(Color.Blue), rc.Left + (sz.Width + 3) + (common), rc.Top, (int)_size.Width, (int)_size.Height);
-                        e.Graphics.DrawString(str, fn, new SolidBrush(Color.White), (rc.Left + (sz.Width + 3) + (common)), rc.Top);
+                        e.Graphics.FillRectangle(Brushes.Blue, rc.Left + (sz.Width + 3) + (common), rc.Top, (int)_size.Width, (int)_size.Height);
+                        e.Graphics.DrawString(str, fn, Brushes.White, (rc.Left + (sz.Width + 3) + (common)), rc.Top);
                     }
                     else
                     {
-                        e.Graphics.FillRectangle(new SolidBrush(Color.White), rc.Left + (sz.Width + 3) + (common), rc.Top, (int)_size.Width, (int)_size.Height);
-                        e.Graphics.DrawString(str, fn, new SolidBrush(Color.Black), (rc.Left + (sz.Width + 3) + (common)), rc.Top);
+                        e.Graphics.FillRectangle(Brushes.White, rc.Left + (sz.Width + 3) + (common), rc.Top, (int)_size.Width, (int)_size.Height);
+                        e.Graphics.DrawString(str, fn, Brushes.Black, (rc.Left + (sz.Width + 3) + (common)), rc.Top);
                     }
                     e.DrawFocusRectangle();
                 }
                 else
                 {
-                    e.Graphics.FillRectangle(new SolidBrush(Color.Transparent), rc);
+                    e.Graphics.FillRectangle(Brushes.Transparent, rc);
                     //计算出各个项目的图标索引
                     int iconindex = -1;
                     int common = 0;
@@ -717,15 +722,15 @@ namespace galroTia
 
                     imageList1.Draw(e.Graphics, rc.Left + common, rc.Top, iconindex);
                     SizeF _size = e.Graphics.MeasureString(str, fn);
-                    if (e.State == DrawItemState.Selected)
+                    if ((e.State & DrawItemState.Selected) == DrawItemState.Selected)
                     {
-                        e.Graphics.FillRectangle(new SolidBrush(Color.Blue), rc.Left + (sz.Width + 3) + common, rc.Top, (int)_size.Width, (int)_size.Height);
-                        e.Graphics.DrawString(str, fn, new SolidBrush(Color.White), (rc.Left + (sz.Width + 3) + common), rc.Top);
+                        e.Graphics.FillRectangle(Brushes.Blue, rc.Left + (sz.Width + 3) + common, rc.Top, (int)_size.Width, (int)_size.Height);
+                        e.Graphics.DrawString(str, fn, Brushes.White, (rc.Left + (sz.Width + 3) + common), rc.Top);
                     }
                     else
                     {
-                        e.Graphics.FillRectangle(new SolidBrush(Color.White), rc.Left + (sz.Width + 3) + common, rc.Top, (int)_size.Width, (int)_size.Height);
-                        e.Graphics.DrawString(str, fn, new SolidBrush(Color.Black), (rc.Left + (sz.Width + 3) + common), rc.Top);
+                        e.Graphics.FillRectangle(Brushes.White, rc.Left + (sz.Width + 3) + common, rc.Top, (int)_size.Width, (int)_size.Height);
+                        e.Graphics.DrawString(str, fn, Brushes.Black, (rc.Left + (sz.Width + 3) + common), rc.Top);
                     }
                     e.DrawFocusRectangle();
                 }
@@ -748,7 +753,8 @@ namespace galroTia
                 if (FillLocalThread != null)
                 {
                     // The previous fill must end before the list is cleared or refilled.
-                    FillLocalThread.Join();
+                    // The fill hands its rows to this thread through Invoke, so messages go on meanwhile.
+                    while (!FillLocalThread.Join(10)) Application.DoEvents();
                     Thread.Sleep(200); //等待线程运行结束 
                 }
                 if (path == "ComputerPath")   //选择的是"所有盘符"特殊目录
@@ -828,7 +834,8 @@ namespace galroTia
                     {
                         if (FillLocalThread != null)
                         {
-                            FillLocalThread.Join();
+                            // The fill hands its rows to this thread through Invoke, so messages go on meanwhile.
+                            while (!FillLocalThread.Join(10)) Application.DoEvents();
                             Thread.Sleep(200); //等待线程运行结束             
                         }
                         // The entry before last is the parent view. It is opened first, and the
@@ -859,7 +866,8 @@ namespace galroTia
                         {
                             if (FillLocalThread != null)
                             {
-                                FillLocalThread.Join();
+                                // The fill hands its rows to this thread through Invoke, so messages go on meanwhile.
+                                while (!FillLocalThread.Join(10)) Application.DoEvents();
                                 Thread.Sleep(200); //等待线程运行结束             
                             }
 

@@ -104,7 +104,8 @@ namespace galroTia
             {
                 if (FillLocalThread != null)
                 {
-                    FillLocalThread.Join();
+                    // The fill hands its rows to this thread through Invoke, so messages go on meanwhile.
+                    while (!FillLocalThread.Join(10)) Application.DoEvents();
                     Thread.Sleep(200);
                 }
                 if (CurPath.Count > 0)
@@ -504,7 +505,7 @@ namespace galroTia
 
                  // The worker is started only while BoxTranthreadtimeDOWN is 0. The counter is
                  // raised right after queueing, so a second paste does not start a second worker.
-                 if (CopyList.Select(a => a.TranType.Equals("get")).ToList().Count > 0)
+                 if (CopyList.Where(a => a.TranType.Equals("get")).ToList().Count > 0)
                  {
                      if (BoxTranthreadtimeDOWN == 0)
                      {
@@ -518,6 +519,7 @@ namespace galroTia
             }
             catch (Exception exc)
             {
+                MessageBox.Show(exc.Message, pResource.GetString("warningtip", Thread.CurrentThread.CurrentCulture), MessageBoxButtons.OK, MessageBoxIcon.Warning);
             }
         }
 
@@ -720,7 +722,8 @@ namespace galroTia
                     // view is refilled, so two fills do not write to FilesView at the same time.
                     if (FillLocalThread != null)
                     {
-                        FillLocalThread.Join();
+                        // The fill hands its rows to this thread through Invoke, so messages go on meanwhile.
+                        while (!FillLocalThread.Join(10)) Application.DoEvents();
                         Thread.Sleep(200);
                     }
 
@@ -787,10 +790,18 @@ namespace galroTia
                         }
                         else if (Directory.Exists(sourcepath[i]))
                         {
-                            // Folders are only checked for use here. When not in use, the branch
-                            // does nothing.
+                            // A folder not in use is deleted with everything in it. Delete errors are
+                            // swallowed, as for files.
                             if (!IsFolderInUse(sourcepath[i]))
                             {
+                                try
+                                {
+                                    Directory.Delete(sourcepath[i], true);
+                                }
+                                catch (Exception e)
+                                {
+
+                                }
                             }
                             else
                             {

@@ -222,7 +222,7 @@ namespace galroTia
 
                 if (e.State == (DrawItemState.NoAccelerator | DrawItemState.NoFocusRect))
                 {
-                    e.Graphics.FillRectangle(new SolidBrush(Color.Transparent), rec);
+                    e.Graphics.FillRectangle(Brushes.Transparent, rec);
                     int nIndex = -1;
                     int left = 0;
                     if (Text.Contains(pResource.GetString("weiP", CultureInfo.CurrentCulture)))
@@ -239,21 +239,21 @@ namespace galroTia
 
                     SizeF size = e.Graphics.MeasureString(Text, mFont);
 
-                    if (e.State == DrawItemState.Selected)
+                    if ((e.State & DrawItemState.Selected) == DrawItemState.Selected)
                     {
-                        e.Graphics.FillRectangle(new SolidBrush(Color.Blue), rec.Left + imageSize.Width + 3 + left, rec.Top, (int)size.Width, (int)size.Height);
-                        e.Graphics.DrawString(Text, mFont, new SolidBrush(Color.White), rec.Left + imageSize.Width + 3 + left, rec.Top);
+                        e.Graphics.FillRectangle(Brushes.Blue, rec.Left + imageSize.Width + 3 + left, rec.Top, (int)size.Width, (int)size.Height);
+                        e.Graphics.DrawString(Text, mFont, Brushes.White, rec.Left + imageSize.Width + 3 + left, rec.Top);
                     }
                     else
                     {
-                        e.Graphics.FillRectangle(new SolidBrush(Color.White), rec.Left + imageSize.Width + 3 + left, rec.Top, (int)size.Width, (int)size.Height);
-                        e.Graphics.DrawString(Text, mFont, new SolidBrush(Color.Black), rec.Left + imageSize.Width + 3 + left, rec.Top);
+                        e.Graphics.FillRectangle(Brushes.White, rec.Left + imageSize.Width + 3 + left, rec.Top, (int)size.Width, (int)size.Height);
+                        e.Graphics.DrawString(Text, mFont, Brushes.Black, rec.Left + imageSize.Width + 3 + left, rec.Top);
                     }
                     e.DrawFocusRectangle();
                 }
                 else
                 {
-                    e.Graphics.FillRectangle(new SolidBrush(Color.Transparent), rec);
+                    e.Graphics.FillRectangle(Brushes.Transparent, rec);
                     int nIndex = -1;
 
                     int left = 0;
@@ -269,15 +269,15 @@ namespace galroTia
                     }
                     imageList1.Draw(e.Graphics, rec.Left + left, rec.Top, nIndex);
                     SizeF size = e.Graphics.MeasureString(Text, mFont);
-                    if (e.State == DrawItemState.Selected)
+                    if ((e.State & DrawItemState.Selected) == DrawItemState.Selected)
                     {
-                        e.Graphics.FillRectangle(new SolidBrush(Color.Blue), rec.Left + imageSize.Width + 3 + left, rec.Top, (int)size.Width, (int)size.Height);
-                        e.Graphics.DrawString(Text, mFont, new SolidBrush(Color.White), rec.Left + imageSize.Width + 3 + left, rec.Top);
+                        e.Graphics.FillRectangle(Brushes.Blue, rec.Left + imageSize.Width + 3 + left, rec.Top, (int)size.Width, (int)size.Height);
+                        e.Graphics.DrawString(Text, mFont, Brushes.White, rec.Left + imageSize.Width + 3 + left, rec.Top);
                     }
                     else
                     {
-                        e.Graphics.FillRectangle(new SolidBrush(Color.White), rec.Left + imageSize.Width + 3 + left, rec.Top, (int)size.Width, (int)size.Height);
-                        e.Graphics.DrawString(Text, mFont, new SolidBrush(Color.Black), rec.Left + imageSize.Width + 3 + left, rec.Top);
+                        e.Graphics.FillRectangle(Brushes.White, rec.Left + imageSize.Width + 3 + left, rec.Top, (int)size.Width, (int)size.Height);
+                        e.Graphics.DrawString(Text, mFont, Brushes.Black, rec.Left + imageSize.Width + 3 + left, rec.Top);
                     }
                     e.DrawFocusRectangle();
                 }
@@ -862,8 +862,8 @@ namespace galroTia
                             FileInfo fl = new FileInfo(temppath[i]);
                             string topfilePath = fl.FullName.Replace(fl.Name, "");
                             // A missing source file sets the flag and is skipped. Files that exist
-                            // earlier in the loop are already added to CopyList before the warning
-                            // appears.
+                            // are added to CopyList, and taken out again below when the paste is
+                            // refused.
                             if (!fl.Exists)
                             {
                                 bfalgroot = true;                               
@@ -894,6 +894,9 @@ namespace galroTia
 
                         if (bfalgroot)
                         {
+                            // The paste is refused as a whole, so nothing of it stays queued.
+                            CopyList.RemoveAll(t => t.TranType.Equals("send") && !t.AddToListView);
+                            CopyListHistory.RemoveAll(t => t.TranType.Equals("send") && !t.AddToListView);
                             MessageBox.Show(pResource.GetString("copyfirsttip", CultureInfo.CurrentCulture), pResource.GetString("warningtip", CultureInfo.CurrentCulture), MessageBoxButtons.OK, MessageBoxIcon.Warning);
                             return;
                         }
@@ -906,7 +909,7 @@ namespace galroTia
                                 AddItemToNetListView(fp, fp.SrcFile, fp.DstFile);
                             }
 
-                            if ((from a in CopyList select a.TranType.Equals("send")).ToList().Count > 0)
+                            if ((from a in CopyList where a.TranType.Equals("send") select a).ToList().Count > 0)
                             {
                                 // BoxTranthreadtimeUP acts as a started flag. The transfer worker
                                 // is queued only when it is 0, so a second paste does not start
@@ -954,9 +957,9 @@ namespace galroTia
             item.SubItems.Add(pResource.GetString("uptip", CultureInfo.CurrentCulture));
             item.BackColor = this.uploadColor;
             item.SubItems.Add(f.FullName);//源路径
-            // The target folder column removes the file name from the destination and maps the
-            // WebDAV root to the box's real path.
-            item.SubItems.Add(dstPath.Replace(f.Name, "").Replace(ProgramDefine.WebdavRootpath, ProgramDefine.WebdavBoxRealPath));
+            // The target folder column cuts the file name off the end of the destination and maps
+            // the WebDAV root to the box's real path.
+            item.SubItems.Add(dstPath.Remove(dstPath.Length - f.Name.Length).Replace(ProgramDefine.WebdavRootpath, ProgramDefine.WebdavBoxRealPath));
             item.ImageIndex = GetIconKey("folder");
 
 

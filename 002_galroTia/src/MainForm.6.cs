@@ -158,7 +158,9 @@ namespace galroTia
 				Socket s=new Socket(AddressFamily.InterNetwork,SocketType.Dgram,ProtocolType.Udp);
 				// The same request is sent to every address. Replies are not read here.
 				byte[] sendByte=System.Text.Encoding.UTF8.GetBytes("<?xml version='1.0' encoding='utf-8'?><CMD_REQ  code='22' index='22'  />");
-				string myip=PreMyIPAddress();
+				// The address choice touches controls and may ask the user, so it runs on the UI
+				// thread.
+				string myip=(string)Invoke(new Func<string>(PreMyIPAddress));
 				string mybefore=myip.Substring(0,myip.LastIndexOf('.')+1);
 				// Addresses from IpHistory are asked first, and only while IsFirstAsk is true. The
 				// queue is drained by Dequeue, so each one is sent only once.
@@ -184,6 +186,7 @@ namespace galroTia
 					}
 				}
 				IsFirstAsk=true; 
+				s.Close();
 			}
 			catch(Exception)
 			{
@@ -206,7 +209,9 @@ namespace galroTia
 						PictureBox picture = (PictureBox)ListWfriend.GetEmbeddedControl(0, i);
 						this.ListWfriend.RemoveEmbeddedControl(picture);
 
-						System.Windows.Forms.Label labfriend = (System.Windows.Forms.Label)ListWfriend.GetEmbeddedControl(1, i);
+						// Column 1 holds the name label, or the check box of a row added by setstr or
+						// Addfriend.
+						Control labfriend = ListWfriend.GetEmbeddedControl(1, i);
 						this.ListWfriend.RemoveEmbeddedControl(labfriend);
 						
 						System.Windows.Forms.CheckBox checkbox = (System.Windows.Forms.CheckBox)ListWfriend.GetEmbeddedControl(2, i);
@@ -250,7 +255,9 @@ namespace galroTia
 				catch (Exception ex) 
 				{
                     System.Windows.Forms.MessageBox.Show(ex.Message);
-                    // The field is cleared so Socket_rec is not left with a failed socket.
+                    // The failed socket is closed and the field cleared, so Socket_rec is not left
+                    // with it.
+                    socket.Close();
                     socket = null; 
 				}
 			}
@@ -270,6 +277,15 @@ namespace galroTia
         {
             if (ar.IsCompleted)
             {
+                // The reply can come in several segments, so the rest is read until the friend
+                // list ends or the peer closes.
+                int received = socket.EndReceive(ar);
+                int read = received;
+                while (read > 0 && received < recvBytes.Length && !System.Text.Encoding.ASCII.GetString(recvBytes, 0, received).Contains("</FRIENDS>"))
+                {
+                    read = socket.Receive(recvBytes, received, recvBytes.Length - received, SocketFlags.None);
+                    received += read;
+                }
                 // The whole buffer is decoded. It was zeroed in Rec, so bytes not received decode
                 // as NUL characters after the reply.
                 recvStr = System.Text.Encoding.ASCII.GetString(recvBytes, 0, recvBytes.Length);
@@ -293,14 +309,9 @@ namespace galroTia
 		{
 			string myip =PreMyIPAddress();
 			string mybefore=myip.Substring(0,myip.LastIndexOf('.')+1);//我的网段
-			UdpClient u = new UdpClient();
-			IPEndPoint groupEP = new IPEndPoint(IPAddress.Any,8888); 
-			Socket s=new Socket(AddressFamily.InterNetwork,SocketType.Dgram,ProtocolType.Udp);
-			// ReuseAddress must be set before Bind so port 8888 can be bound when another socket
-			// already uses it.
-			s.SetSocketOption(SocketOptionLevel.Socket,SocketOptionName.ReuseAddress,1);
-			s.Bind(groupEP);
-			u.Client = s;
+			// The friends share the form's socket on port 8888, as those found by discovery do,
+			// so no further socket is bound to the port at each refresh.
+			Socket s=UDPReceiverSocket;
 			
 			if (recvStr.Contains("<FRIENDS>"))
 			{
@@ -325,7 +336,7 @@ namespace galroTia
 						#region--进入后将自己加入好友列表
 						TelroliaFriend myfriend = new TelroliaFriend();
 						myfriend.IPpoint = IPAddress.Parse(mybefore + userarr[j]);
-						// All friends share the one UDP socket bound to port 8888 above.
+						// All friends share the one UDP socket bound to port 8888.
 						myfriend.UdpSocket = s;
 						myfriend.MemberType = "send";//接收别人发的
 						// An address already in myFriends is not added again, and no row or
@@ -370,7 +381,12 @@ namespace galroTia
 			catch 
 			{
 				return false;
-			}		
+			}
+			finally
+			{
+				// The connection only tests the address, so it is closed either way.
+				socket.Close();
+			}
 		}
 		 
 		#endregion
@@ -477,6 +493,8 @@ namespace galroTia
 		}
 		int WebdavDownloadFile(FileCopy thecopy)
 		{
+			FileStream otherfilestream = null;
+			WebResponse webresponse = null;
 			try
 			{
 			    if (thecopy.boxTranStatus != DONE_FINISH)
@@ -496,12 +514,12 @@ namespace galroTia
 					
 
 			        Uri srcuri = new Uri(thecopy.SrcFile);
-					FileStream otherfilestream = new FileStream(thecopy.DstFile, FileMode.OpenOrCreate, FileAccess.Write);
+					otherfilestream = new FileStream(thecopy.DstFile, FileMode.Create, FileAccess.Write);
 					WebRequest req1 = WebRequest.Create(srcuri);
 					req1.Method = "GET";
 					req1.Timeout = -1;
 					req1.Credentials = CredentialCache.DefaultCredentials;
-					WebResponse webresponse = req1.GetResponse();
+					webresponse = req1.GetResponse();
 					Stream webstream = webresponse.GetResponseStream();
 					long size = 0;
 					long srcLength = thecopy.Size;
@@ -564,8 +582,10 @@ namespace galroTia
 			}
 			catch (Exception)
 			{
-				// Any failure deletes the local destination, even one left by an earlier run,
-				// since the file was opened with OpenOrCreate.
+				// Any failure closes what is open and deletes the local destination, even one left
+				// by an earlier run.
+				if (otherfilestream != null) otherfilestream.Close();
+				if (webresponse != null) webresponse.Close();
 				FileInfo tempfileinfo = new FileInfo(thecopy.DstFile);
                 tempfileinfo.Delete();
 			    thecopy.boxTranStatus = DONE_CANCEL;
@@ -577,6 +597,9 @@ namespace galroTia
 
 		int WebdavUploadFile(FileCopy thecopy)
 		{
+		    FileStream copyfilestream = null;
+		    HttpWebRequest req1 = null;
+		    Stream stream = null;
 		    try
 		    {
 		        if (thecopy.boxTranStatus != DONE_FINISH)
@@ -591,9 +614,9 @@ namespace galroTia
 			            HandleControlMethod(ControlMethod, thecopy, 0);
 			            return DONE_CANCEL;
 			    	}
-		            FileStream copyfilestream = new FileStream(thecopy.SrcFile, FileMode.Open, FileAccess.Read);
+		            copyfilestream = new FileStream(thecopy.SrcFile, FileMode.Open, FileAccess.Read);
 					Uri targetUri =new Uri(thecopy.DstFile);
-					HttpWebRequest req1 = (HttpWebRequest)WebRequest.Create(targetUri);
+					req1 = (HttpWebRequest)WebRequest.Create(targetUri);
 					req1.Method = "PUT";
 					req1.Timeout = -1;
 					// Write buffering is off, so the file is streamed rather than held in memory.
@@ -601,7 +624,7 @@ namespace galroTia
 					req1.AllowWriteStreamBuffering = false;
 					req1.Credentials = CredentialCache.DefaultCredentials;
 					req1.ContentLength = thecopy.Size;
-					Stream stream = req1.GetRequestStream();
+					stream = req1.GetRequestStream();
 					long bytesSent = 1024*4;
 					long size = 0;
 					long srcLength = thecopy.Size;
@@ -681,7 +704,11 @@ namespace galroTia
 		    catch (Exception ex)
 		    {
 		        Debug.WriteLine("传输" + thecopy.DstFile + ":" + ex.Message);
-				// Any failure deletes the remote target, then marks the row cancelled.
+				// Any failure releases the local file and the request, deletes the remote target,
+				// then marks the row cancelled.
+				if (copyfilestream != null) copyfilestream.Close();
+				if (req1 != null) req1.Abort();
+				if (stream != null) stream.Close();
 				webdavInterface.DeleteItems(thecopy.DstFile); 
 		        thecopy.boxTranStatus = DONE_CANCEL;
 		        HandleControlMethod(ControlMethod, thecopy, 0);
@@ -727,7 +754,7 @@ namespace galroTia
 				// The DELETE sends credentials up front. Any error is ignored.
 				prereq.PreAuthenticate = true;
 				prereq.Method = "DELETE";
-				prereq.GetResponse();  
+				prereq.GetResponse().Close();  
 			}catch (Exception )
 		    {
 		    }

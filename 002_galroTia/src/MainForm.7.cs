@@ -905,12 +905,11 @@ namespace galroTia
                 int width = ClientScreenWidth;
               
                 // The centre column stays 872 pixels wide. Example on a 1920-pixel screen: Left =
-                // (1920 - 872) / 2 = 524. Column 0 gets 1048 and column 2 gets 0, so all the free
-                // space goes to the left.
+                // (1920 - 872) / 2 = 524, which columns 0 and 2 each get, so the centre is centred.
                 var Left = (width - 872) / 2;
-                tableLayoutPanel4.ColumnStyles[0] = new ColumnStyle(SizeType.Absolute, (float)Left*(float)2);
+                tableLayoutPanel4.ColumnStyles[0] = new ColumnStyle(SizeType.Absolute, (float)Left);
                 tableLayoutPanel4.ColumnStyles[1] = new ColumnStyle(SizeType.Absolute, (float)872);
-                tableLayoutPanel4.ColumnStyles[2] = new ColumnStyle(SizeType.Absolute, (float)0);
+                tableLayoutPanel4.ColumnStyles[2] = new ColumnStyle(SizeType.Absolute, (float)Left);
 
                 // 866 is the normal width of the two file panes. On 1920 pixels, tLeft is 527, so
                 // the panes become 998 and 919 wide.

@@ -136,7 +136,7 @@ namespace galroTia
 		void panelOnNet_Paint(object sender, PaintEventArgs e)
 		{
 
-			ControlPaint.DrawBorder(e.Graphics, this.panelOnLocal.ClientRectangle, //Border's rectangle.
+			ControlPaint.DrawBorder(e.Graphics, this.panelOnNet.ClientRectangle, //Border's rectangle.
 						borderColor, 1, ButtonBorderStyle.Solid, //Left
 						borderColor, 1, ButtonBorderStyle.Solid,//Right
 						borderColor, 1, ButtonBorderStyle.Solid,//Bottom
@@ -587,6 +587,8 @@ namespace galroTia
 						// gives "b.txt". A path with no backslash gives LastIndexOf = -1, so the
 						// whole string is kept.
 						string ifname = myFile.FullName.Substring((myFile.FullName.LastIndexOf('\\') + 1), myFile.FullName.Length - myFile.FullName.LastIndexOf('\\') - 1);
+						// Files are offered by name, so of two with the same name only the first is.
+						if (filepathlist.ContainsKey(ifname)) continue;
 						XmlAttribute xaName = xmldoc.CreateAttribute("name");
 						xaName.InnerText = ifname;
 
@@ -930,6 +932,7 @@ namespace galroTia
 		{
 			ConfigForm configform = new ConfigForm();
 			configform.ShowDialog();
+			configform.Dispose();
 			// A trailing backslash is added so that file names can be appended directly to the
 			// path.
 			friendFileSavingPath = configHelper.ReadAppSetting("SoftwareConfig", "FileSavingPath") + "\\";

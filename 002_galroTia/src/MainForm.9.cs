@@ -61,6 +61,7 @@ namespace galroTia
             tMyFriendInfo.NickName = HeadNickInit();
             tMyFriendInfo.PictureType = frmsetting.IsImportPict ? "1" : "0";
             tMyFriendInfo.PictureID = frmsetting.PictID;
+            frmsetting.Dispose();
             configHelper.WriteAppSetting("PersonConfig", "Picturetype", tMyFriendInfo.PictureType);
             configHelper.WriteAppSetting("PersonConfig", "PictureID", tMyFriendInfo.PictureID);
             tMyFriendInfo.CurrentImage = HeadInit();
@@ -441,8 +442,10 @@ namespace galroTia
 
         public void ReInitAllList()
         {
+            // The reload runs on the long timer's own thread, so the timers stay paused until it
+            // has finished.
             StopTimerMethod(new StopTimerDele(StopTimer), true);
-            ThreadPool.QueueUserWorkItem(new WaitCallback(SocketMethod.ThreadMainFormGetDownloadedFile), this);
+            SocketMethod.ThreadMainFormGetDownloadedFile(this);
             StopTimerMethod(new StopTimerDele(StopTimer), false);
         }
 

@@ -192,13 +192,9 @@ namespace galroTia
             foreach (Control control in Ctrl.Controls)
             {
                 Debug.WriteLine(control.Name + " 建立DoubleBuffer");
-                // Recursion stops at the first child that has no children of its own, so later
-                // siblings in the same container are never reached by this loop.
                 _PropertyInfo.SetValue(control, true, null);
                 if (control.HasChildren)
                     SearchControl(control);
-                else
-                    break;
             }
         }
 
@@ -206,10 +202,9 @@ namespace galroTia
         {
             string backupName = "";
             FileInfo fileInfo = new FileInfo(filename);
-            // Keeps the dot in the stem, so "C:\a\setup.exe" becomes "C:\a\setup._upgrade.exe". A
-            // name with no dot makes LastIndexOf return -1 and the whole name is removed, giving
-            // "_upgrade" plus an empty extension.
-            backupName = fileInfo.DirectoryName + "\\" + fileInfo.Name.Remove(fileInfo.Name.LastIndexOf('.') + 1) + "_upgrade" + fileInfo.Extension;
+            // "C:\a\setup.exe" becomes "C:\a\setup_upgrade.exe", and a name with no dot keeps its
+            // whole stem, so "C:\a\setup" becomes "C:\a\setup_upgrade".
+            backupName = fileInfo.DirectoryName + "\\" + Path.GetFileNameWithoutExtension(fileInfo.Name) + "_upgrade" + fileInfo.Extension;
             return backupName;
         }
 
@@ -355,9 +350,11 @@ namespace galroTia
             DirectoryInfo _dir = new DirectoryInfo(fileName);
             try
             {
-                // This check deletes the folder and everything in it when it succeeds; only a
-                // failed delete is reported as in use.
-                _dir.Delete(true);
+                // The folder is in use when a file anywhere under it is; nothing is deleted here.
+                foreach (FileInfo file in _dir.GetFiles("*", SearchOption.AllDirectories))
+                {
+                    inUse = inUse || IsFileInUse(file.FullName);
+                }
             }
             catch
             {
@@ -377,6 +374,7 @@ namespace galroTia
             // 100 ms timeout with DontFragment set; a slow host on the LAN is treated as
             // unreachable. Send throws on an invalid host string rather than returning false.
             PingReply reply = pingSender.Send(ip, timeout, buffer, options);
+            pingSender.Dispose();
 
             if (reply.Status == IPStatus.Success)
                 return true;
@@ -478,8 +476,8 @@ namespace galroTia
 
                 MessageBoxChoiceIP bestip = new MessageBoxChoiceIP(AryLocalAddress);
                 bestip.ShowDialog();
-                // Shows a modal dialog. It runs on the UI thread from the constructor, and it is
-                // also called from fSaveingListen on a pool thread.
+                // Shows a modal dialog. It runs on the UI thread: from the constructor, and through
+                // Invoke from the pool threads of fSaveingListen and SendingASK.
                 return bestip.retIPAddress.ToString();
                 
             }
@@ -627,6 +625,7 @@ namespace galroTia
 
         private void fSaveingListen(Object data)
         {
+            IPAddress[] AryLocalAddress = null;
             try
             {
                 Socket socket = (Socket)data;
@@ -637,9 +636,11 @@ namespace galroTia
                 IPEndPoint ipep = new IPEndPoint(IPAddress.Any, 8888);
 
                 //----------------监听---------------------------
-                string myAddress = PreMyIPAddress();
+                // The address choice touches controls and may ask the user, so it runs on the UI
+                // thread.
+                string myAddress = (string)Invoke(new Func<string>(PreMyIPAddress));
                 //本机ip列表 拦截自己发出来的广播
-                IPAddress[] AryLocalAddress = Dns.GetHostByName(Dns.GetHostName()).AddressList;
+                AryLocalAddress = Dns.GetHostByName(Dns.GetHostName()).AddressList;
 
                 while (true)
                 {
@@ -667,10 +668,15 @@ namespace galroTia
                     }
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-                //持续监听
-                ThreadPool.QueueUserWorkItem(new WaitCallback(fSaveingListen), this.UDPReceiverSocket);
+                // Listening goes on after a failed receive. A closed socket or a failed address
+                // lookup would fail again at once, so they end it.
+                if (!(ex is ObjectDisposedException) && AryLocalAddress != null)
+                {
+                    //持续监听
+                    ThreadPool.QueueUserWorkItem(new WaitCallback(fSaveingListen), this.UDPReceiverSocket);
+                }
             }
 
         }

@@ -19,8 +19,8 @@ public class MessageBoxSameName : Form
     private string psamename;
     public static ResourceManager GetCurrentCulture()
     {
-        // This changes the culture of the calling thread, and it stays changed after the dialog
-        // closes.
+        // This changes the culture of the calling thread, which the strings are looked up in, and
+        // it stays changed after the dialog closes.
         Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo(System.Globalization.CultureInfo.InstalledUICulture.Name);
         ResourceManager rm = new ResourceManager("galroTia.Resource", Assembly.GetExecutingAssembly());
         return rm;
@@ -79,11 +79,11 @@ public class MessageBoxSameName : Form
 
     private void MessageBoxSameName_Load(object sender, EventArgs e)
     {
-        this.Text = (String)pResource.GetString("ReNameConfirm");
-        label1.Text = (string)pResource.GetString("SameNametip");
+        this.Text = (String)pResource.GetString("ReNameConfirm", Thread.CurrentThread.CurrentCulture);
+        label1.Text = (string)pResource.GetString("SameNametip", Thread.CurrentThread.CurrentCulture);
         label2.Text = psamename;
-        BtnReName.Text = (string)pResource.GetString("ReName");
-        BtnOverWrite.Text = (string)pResource.GetString("OverWrite");
+        BtnReName.Text = (string)pResource.GetString("ReName", Thread.CurrentThread.CurrentCulture);
+        BtnOverWrite.Text = (string)pResource.GetString("OverWrite", Thread.CurrentThread.CurrentCulture);
     }
 
     /// <summary>

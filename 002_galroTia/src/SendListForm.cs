@@ -144,6 +144,12 @@ namespace galroTia
             base.OnLoad(e);
 
         }
+        protected override void OnFormClosed(FormClosedEventArgs e)
+        {
+            // The foreground loop ends however the dialog is closed, by the title bar too.
+            SetWin.Close();
+            base.OnFormClosed(e);
+        }
 
         private void SendListForm_Load(object sender, System.EventArgs e)
         {

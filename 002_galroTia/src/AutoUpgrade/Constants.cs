@@ -15,7 +15,7 @@ namespace galroTia.AutoUpgrade
         /// 版本升级目录地址
         /// </summary>
         /// 
-        public const string UPDATE_URL = "http://updates.example/windows";
+        public const string UPDATE_URL = "https://updates.example/windows";
 
         /// <summary>
         /// 更新最新的版本

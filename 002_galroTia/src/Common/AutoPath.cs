@@ -31,12 +31,16 @@ namespace galroTia.Common
                 // The empty name sets the key's default value, which is where App Paths looks up
                 // the program path.
                 autoPath.SetValue("", path);
-                // Only the root key is closed, the subkey stays open, and a second call on the
-                // same instance reuses the already-open subkey.
+                // The subkey is closed as well, in the finally below, so each instance sets or
+                // unsets the path once.
                 rKey.Close();
             }
             catch (Exception)
             {             
+            }
+            finally
+            {
+                autoPath.Close();
             }
         }
         /// <summary>
@@ -53,6 +57,10 @@ namespace galroTia.Common
             }
             catch (Exception)
             {
+            }
+            finally
+            {
+                autoPath.Close();
             }
         }
 

@@ -25,6 +25,7 @@ namespace galroTia.Common
 
             byte[] buffer = Encoding.ASCII.GetBytes(data);
             PingReply reply = pingSender.Send(ip, timeout, buffer, options);
+            pingSender.Dispose();
 
             if (reply.Status == IPStatus.Success)
                 return true;
@@ -56,9 +57,10 @@ namespace galroTia.Common
 
             } while (count > 0);
 
-            Image image = Image.FromStream(new MemoryStream(bytes));
+            // The file is closed before decoding, so content that is not an image leaves it closed.
             fs.Close();
             fs.Dispose();
+            Image image = Image.FromStream(new MemoryStream(bytes));
             return image;
         }
 
@@ -260,7 +262,11 @@ namespace galroTia.Common
             try
             {
                 stream = new MemoryStream(Bytes);
-                return new System.Drawing.Bitmap(new System.Drawing.Bitmap(stream));
+                // The bitmap read from the stream is only copied, so it is disposed at once.
+                using (System.Drawing.Bitmap read = new System.Drawing.Bitmap(stream))
+                {
+                    return new System.Drawing.Bitmap(read);
+                }
             }
             catch (ArgumentNullException e)
             {

@@ -27,8 +27,8 @@ public class SystemContextMenu
         RegistryKey newItemRK = shellKey.CreateSubKey(itemName);
         RegistryKey commandRK = newItemRK.CreateSubKey("command");
         // Explorer replaces %1 with the selected file. itemName only sets the menu text, not the
-        // command.
-        commandRK.SetValue(String.Empty, Application.ExecutablePath + " %1");
+        // command. Both paths are quoted, as either may hold spaces.
+        commandRK.SetValue(String.Empty, "\"" + associatedProgramFullPath + "\" \"%1\"");
         commandRK.Close();
         newItemRK.Close();
         shellKey.Close();
@@ -62,7 +62,7 @@ public class SystemContextMenu
         }
         RegistryKey newItemRK = shellKey.CreateSubKey(itemName);
         RegistryKey commandRK = newItemRK.CreateSubKey("command");
-        commandRK.SetValue(String.Empty, Application.ExecutablePath + " %1");
+        commandRK.SetValue(String.Empty, "\"" + Application.ExecutablePath + "\" \"%1\"");
         commandRK.Close();
         newItemRK.Close();
         shellKey.Close();
@@ -87,6 +87,10 @@ public class SystemContextMenu
             {
         
                 RunBat(startuppath + @"\reg.bat");
+            }
+            else
+            {
+                key.Close();
             }
         }
         catch (Exception ex)
@@ -123,5 +127,6 @@ public class SystemContextMenu
         pc.Start();
         // Blocks the caller until the batch script exits.
         pc.WaitForExit();
+        pc.Close();
     }
 }

@@ -174,11 +174,12 @@ public class ListViewRebuild : ListView
             Rectangle bounds = Rectangle.FromLTRB(client.Left, client.Top, client.Right, client.Bottom);
 
             // non-.NET Solution.
-            var cp = CreateParams;
             // The client rect excludes scroll bars. Adding them back keeps WmNcPaint from filling
-            // over the scroll bars.
-            bool hscroll = ((cp.Style & NativeMethods.WS_HSCROLL) != 0);
-            bool vscroll = ((cp.Style & NativeMethods.WS_VSCROLL) != 0);
+            // over the scroll bars. The list shows them itself, so the window's current style
+            // tells, not the style it was created with.
+            int style = NativeMethods.GetWindowLong(Handle, NativeMethods.GWL_STYLE);
+            bool hscroll = ((style & NativeMethods.WS_HSCROLL) != 0);
+            bool vscroll = ((style & NativeMethods.WS_VSCROLL) != 0);
             if (hscroll)
             {
                 bounds.Height += SystemInformation.HorizontalScrollBarHeight;
@@ -193,8 +194,8 @@ public class ListViewRebuild : ListView
     }
 
     /// <summary>
-    /// Returns the display order of header item 'column', or 0 when the header has no items or the
-    /// query fails.
+    /// Returns the index of the header item shown at display position 'column', or 0 when no item
+    /// is shown there or the query fails.
     /// </summary>
     private int ColumnAtIndex(int column)
     {
@@ -202,9 +203,9 @@ public class ListViewRebuild : ListView
 
         for (int i = 0; i < ColumnCount; ++i)
         {
-            if (NativeMethods.SendMessage(HeaderWnd, HDM_GETITEMA, column, ref hdi) != IntPtr.Zero)
+            if (NativeMethods.SendMessage(HeaderWnd, HDM_GETITEMA, i, ref hdi) != IntPtr.Zero && hdi.iOrder == column)
             {
-                return hdi.iOrder;
+                return i;
             }
         }
         return 0;
@@ -471,8 +472,8 @@ public class ListViewRebuild : ListView
 
         IntPtr headerwnd = this.HeaderWnd;
 
-        // With no columns, the index passed is -1, r stays zero, and the strip starts at the left
-        // edge of the header.
+        // The strip starts after the column shown last. With no columns, the query for item 0
+        // fails, r stays zero, and the strip starts at the left edge of the header.
         NativeMethods.SendMessage(headerwnd, HDM_GETITEMRECT, ColumnAtIndex(this.ColumnCount - 1), ref r);
 
         int lastColumnRight = r.Right;

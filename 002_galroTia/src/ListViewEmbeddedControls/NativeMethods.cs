@@ -10,6 +10,7 @@ namespace ListViewEmbeddedControls
     {
         public const int WS_HSCROLL = 0x00100000;
         public const int WS_VSCROLL = 0x00200000;
+        public const int GWL_STYLE = -16;
 
         [StructLayout(LayoutKind.Sequential)]
         public struct RECT
@@ -45,6 +46,9 @@ namespace ListViewEmbeddedControls
 
         [DllImport("user32.dll")]
         public static extern int SendMessage(IntPtr hWnd, int msg, int wParam, ref RECT lParam);
+
+        [DllImport("user32.dll")]
+        public static extern int GetWindowLong(IntPtr hWnd, int nIndex);
 
         [DllImport("user32.dll")]
         public static extern bool AdjustWindowRectEx(ref RECT lpRect, int dwStyle, bool bMenu, int dwExStyle);

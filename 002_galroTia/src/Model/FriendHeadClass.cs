@@ -136,6 +136,9 @@ namespace galroTia.SocketClass
             }
             catch (Exception ex)
             {
+                // A contact that cannot be reached leaves its socket closed too.
+                WFriendImageInfo failed = data as WFriendImageInfo;
+                if (failed != null) failed.TcpSocket.Close();
             }
         }
         /// <summary>

@@ -70,6 +70,7 @@ namespace galroTia.SocketClass
             // false quickly. A host name that cannot be resolved throws instead of returning
             // false.
             PingReply reply = ping.Send(ip, timeout, buffer, options);
+            ping.Dispose();
             if (reply.Status == IPStatus.Success)
                 return true;
             else
@@ -118,6 +119,8 @@ namespace galroTia.SocketClass
                 // closed or failed cannot reconnect.
                 if (!HeadClient.Connected)
                 {
+                    // The old socket, dropped or failed, is closed before it is replaced.
+                    HeadClient.Close();
                     HeadClient = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
                     HeadClient.Connect(endpoint);
                 }
@@ -435,10 +438,9 @@ namespace galroTia.SocketClass
             {
                 tcpclient.Connect(endpoint);
 
-                DownloadTask gettmpData = data as DownloadTask;
-                // The task ID is stored as a string in the form's Tag, so a non-string Tag throws
-                // InvalidCastException and the command is never sent.
-                string tempTaskID = (string)gettmpData.Tag;
+                // The request carries the form and the id of the task it was queued for.
+                DownloadTask gettmpData = ((DownloadClass)data).MyForm;
+                string tempTaskID = ((DownloadClass)data).TaskID.ToString();
                 XmlDocument doc = XmlHelper.BuildXmlDoc("CMD_REQ", "612", "612", new List<TelroliaXmlNode>()
                       {
                           new TelroliaXmlNode("ACTION","PAUSE",null),
@@ -485,8 +487,8 @@ namespace galroTia.SocketClass
             {
                 tcpclient.Connect(endpoint);
 
-                DownloadTask gettmpData = data as DownloadTask;
-                string tempTaskID = (string)gettmpData.Tag;
+                DownloadTask gettmpData = ((DownloadClass)data).MyForm;
+                string tempTaskID = ((DownloadClass)data).TaskID.ToString();
                 XmlDocument doc = XmlHelper.BuildXmlDoc("CMD_REQ", "612", "612", new List<TelroliaXmlNode>()
                       {
                           new TelroliaXmlNode("ACTION","RESTART",null),
@@ -533,8 +535,8 @@ namespace galroTia.SocketClass
             {
                 tcpclient.Connect(endpoint);
 
-                DownloadTask gettmpData = data as DownloadTask;
-                string tempTaskID = (string)gettmpData.Tag;
+                DownloadTask gettmpData = ((DownloadClass)data).MyForm;
+                string tempTaskID = ((DownloadClass)data).TaskID.ToString();
                 XmlDocument doc = XmlHelper.BuildXmlDoc("CMD_REQ", "612", "612", new List<TelroliaXmlNode>()
                       {
                           new TelroliaXmlNode("ACTION","DELETE",null),
@@ -707,9 +709,8 @@ namespace galroTia.SocketClass
                 }
                 catch (System.Exception ex)
                 {
-                    // This closes the shared HeadClient, not tcpclient, so the per-request socket
-                    // stays open until AllThreadWaitBack closes it.
-                    SocketClose();
+                    // The failed request socket is closed, so it does not wait for a reply.
+                    tcpclient.Close();
                 }
                 if (sendlen == 0)
                 {
@@ -764,8 +765,7 @@ namespace galroTia.SocketClass
                 {
                     // Several XML documents can arrive back to back in one read. Splitting on the
                     // declaration leaves an empty first element, so parts start at index 1 and the
-                    // declaration is put back before each is parsed. Any literal '$' in the
-                    // payload would also split, because SpiltXmlList uses '$' as its separator.
+                    // declaration is put back before each is parsed.
                     string[] xmlClasses = TaskSocket.SpiltXmlList(rxmsg, "<?xml");
                     // Both branches handle index 1, so two parts and more than two parts end up
                     // doing the same work.
@@ -856,8 +856,7 @@ namespace galroTia.SocketClass
                     // The save folder is the text between the first <DOC> and </DOC>. Index 1 is
                     // that text, so a reply without a DOC element throws IndexOutOfRange, which
                     // the outer catch swallows.
-                    string tempStr = INNERXML.Replace("<DOC>", "$").Replace("</DOC>", "$");
-                    string[] tempOuterXML = tempStr.Split('$');
+                    string[] tempOuterXML = INNERXML.Split(new string[] { "<DOC>", "</DOC>" }, StringSplitOptions.None);
 
                     if (DownloadItem.MyMainForm != null)
                     {
@@ -1071,11 +1070,9 @@ namespace galroTia.SocketClass
                                     //代理正在分析url
                                     if (downItem.Status == "7")
                                     {
-                                        if (DownloadItem.MyForm != null)
-                                        {
-                                            DownloadItem.Status = "处理中";
-                                            DownloadItem.MyForm.UpdateListItamMethod(new DownloadTask.UpdateListItamDele(DownloadItem.MyForm.UpdateListItam), DownloadItem.CurrItemIndex, 2, "处理中");
-                                        }
+                                        // The text reaches the task's own row through
+                                        // AddListItem1 below.
+                                        downItem.Status = "处理中";
                                     }
                                     else
                                     {
@@ -1151,8 +1148,7 @@ namespace galroTia.SocketClass
                     // The overall status is the text between the first <SNAP> and </SNAP>.
                     if (INNERXML.Contains("<SNAP>"))
                     {
-                        string tempStr = INNERXML.Replace("<SNAP>", "$").Replace("</SNAP>", "$");
-                        string[] outerXML = tempStr.Split('$');
+                        string[] outerXML = INNERXML.Split(new string[] { "<SNAP>", "</SNAP>" }, StringSplitOptions.None);
 
                         if (DownloadItem.MyForm != null)
                         {
@@ -1239,13 +1235,12 @@ namespace galroTia.SocketClass
         /// <returns></returns>
         public static string[] SpiltXmlList(string inputdata, string spiltstring)
         {
-            //$为分隔符，我们要从下载列表中解析出"状态码"和"下载中的文件名"
+            //spiltstring为分隔符，我们要从下载列表中解析出"状态码"和"下载中的文件名"
             string[] outerXML = new string[0];
             if (inputdata.Length > 0)
             {
-                inputdata = inputdata.Replace(spiltstring, "$");
-                //以$为分割符号，做一数组，
-                outerXML = inputdata.Split('$');
+                //以spiltstring为分割符号，做一数组，内容中的字符不会分割
+                outerXML = inputdata.Split(new string[] { spiltstring }, StringSplitOptions.None);
             }
             return outerXML;
         }

@@ -73,17 +73,15 @@ namespace galroTia.WebDavClass
         /// <returns></returns>
         public long WebdavFileLength(string Uri)
         {
-            // Returns 0 when the listing is empty, null or fails, so a missing target and an empty
-            // file look the same to callers.
+            // Returns 0 when the target is missing, a folder or cannot be reached, so a missing
+            // target and an empty file look the same to callers.
             long length = 0;
             try
             {
-                List<WebdavFileInfo> list = GetDirAndFileInfo(Uri);
-                if (list.Count > 0)
+                IResource resource = session.OpenItem(Uri) as IResource;
+                if (resource != null)
                 {
-                    // Takes the first entry of the sorted listing of href, so the result is the
-                    // size of a child item, not of href itself.
-                    length = list[0].Size;
+                    length = resource.ContentLength;
                 }
                 return length;
             }
