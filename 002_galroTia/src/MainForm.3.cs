@@ -469,7 +469,7 @@ namespace galroTia
                     if (FillLocalThread != null)
                     {
                         // The fill hands its rows to this thread through Invoke, so messages go on meanwhile.
-                        while (!FillLocalThread.Join(10)) Application.DoEvents();
+                        while (FillLocalThread.IsAlive) Application.DoEvents();
                         Thread.Sleep(200);
                     }
                     string FullName = FilesView.SelectedItems[0].Tag.ToString();
@@ -754,7 +754,7 @@ namespace galroTia
                 {
                     // The previous fill must end before the list is cleared or refilled.
                     // The fill hands its rows to this thread through Invoke, so messages go on meanwhile.
-                    while (!FillLocalThread.Join(10)) Application.DoEvents();
+                    while (FillLocalThread.IsAlive) Application.DoEvents();
                     Thread.Sleep(200); //等待线程运行结束 
                 }
                 if (path == "ComputerPath")   //选择的是"所有盘符"特殊目录
@@ -835,7 +835,7 @@ namespace galroTia
                         if (FillLocalThread != null)
                         {
                             // The fill hands its rows to this thread through Invoke, so messages go on meanwhile.
-                            while (!FillLocalThread.Join(10)) Application.DoEvents();
+                            while (FillLocalThread.IsAlive) Application.DoEvents();
                             Thread.Sleep(200); //等待线程运行结束             
                         }
                         // The entry before last is the parent view. It is opened first, and the
@@ -867,7 +867,7 @@ namespace galroTia
                             if (FillLocalThread != null)
                             {
                                 // The fill hands its rows to this thread through Invoke, so messages go on meanwhile.
-                                while (!FillLocalThread.Join(10)) Application.DoEvents();
+                                while (FillLocalThread.IsAlive) Application.DoEvents();
                                 Thread.Sleep(200); //等待线程运行结束             
                             }
 

@@ -105,7 +105,7 @@ namespace galroTia
                 if (FillLocalThread != null)
                 {
                     // The fill hands its rows to this thread through Invoke, so messages go on meanwhile.
-                    while (!FillLocalThread.Join(10)) Application.DoEvents();
+                    while (FillLocalThread.IsAlive) Application.DoEvents();
                     Thread.Sleep(200);
                 }
                 if (CurPath.Count > 0)
@@ -723,7 +723,7 @@ namespace galroTia
                     if (FillLocalThread != null)
                     {
                         // The fill hands its rows to this thread through Invoke, so messages go on meanwhile.
-                        while (!FillLocalThread.Join(10)) Application.DoEvents();
+                        while (FillLocalThread.IsAlive) Application.DoEvents();
                         Thread.Sleep(200);
                     }
 

@@ -572,6 +572,12 @@ namespace galroTia
 				        }
 				        HandleControlMethod(ControlMethod, thecopy, tPercentage);
 					}
+					// A connection cut short can end the reads early without an error, so the bytes
+					// written are held against the length the box announced.
+					if (otherfilestream.Length < webresponse.ContentLength)
+					{
+						throw new IOException("The download ended early.");
+					}
 					otherfilestream.Close();
 					webstream.Close();
 					HandleControlMethod(ControlMethod, thecopy, 100);

@@ -6,6 +6,7 @@ using System.Linq;
 using System.Net.Sockets;
 using System.Reflection;
 using System.Resources;
+using System.Runtime.InteropServices;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Forms;
@@ -266,6 +267,40 @@ namespace galroTia.Tests
             return dir;
         }
 
+        /// <summary>Opens a local folder that holds a file in the local pane, which paste then copies into.</summary>
+        private void OpenLocal(string local)
+        {
+            ListView files = app.Get<ListView>("FilesView");
+            // The window's own start fills the location combo and shows the drive list first.
+            Assert.True(app.WaitFor(() => app.Get<ComboBox>("comboList").Items.Count > 0), "the location combo stayed empty");
+            app.Call("FillFilesView", files, Path.GetDirectoryName(local));
+            Select(files, Path.GetFileName(local));
+            app.Call("FilesView_DoubleClick", null, EventArgs.Empty);
+            Assert.True(app.WaitFor(() => !app.Get<Thread>("FillLocalThread").IsAlive && app.Get<TextBox>("textBoxOnLocal").Text == local), "the local folder was not opened");
+        }
+
+        /// <summary>Copies the named files of the box pane and pastes them into the local pane's folder.</summary>
+        private void Download(params string[] names)
+        {
+            Select(net, names);
+            app.Call("NettoolStripCopy_Click", null, EventArgs.Empty);
+            app.Call("toolStripStick_Click", null, EventArgs.Empty);
+        }
+
+        [DllImport("libc")]
+        private static extern int readlink(string path, byte[] target, int size);
+
+        /// <summary>Whether this process holds the file open: one of its descriptors names it (deleted or not).</summary>
+        private static bool HeldOpen(string path)
+        {
+            byte[] target = new byte[4096];
+            return Directory.GetFiles("/proc/self/fd").Any(fd =>
+            {
+                int length = readlink(fd, target, target.Length);
+                return length > 0 && System.Text.Encoding.UTF8.GetString(target, 0, length).StartsWith(path);
+            });
+        }
+
         /// <summary>Drops local files onto the box pane, as a drag from the local pane does.</summary>
         private void DropOnBox(params string[] paths)
         {
@@ -393,17 +428,12 @@ namespace galroTia.Tests
         public void CopiedBoxFilesDownloadAndSameNameAsks()
         {
             string local = LocalDir("a.txt");
-            app.Call("FillFilesView", app.Get<ListView>("FilesView"), Path.GetDirectoryName(local));
-            Select(app.Get<ListView>("FilesView"), "here");
-            app.Call("FilesView_DoubleClick", null, EventArgs.Empty);
-            Assert.True(app.WaitFor(() => app.Get<ListView>("FilesView").Items.Count == 1 && app.Get<ListView>("FilesView").Items[0].Text == "a.txt"));
+            OpenLocal(local);
             Connect();
             Into("down", "a.txt", "d.bin");
 
-            Select(net, "a.txt", "d.bin");
-            app.Call("NettoolStripCopy_Click", null, EventArgs.Empty);
             Task<string> said = Answer(Say("ReName"));
-            app.Call("toolStripStick_Click", null, EventArgs.Empty);
+            Download("a.txt", "d.bin");
             Assert.Contains("a.txt", said.Result);
             foreach (string name in new[] { "a(1).txt", "d.bin" })
             {
@@ -411,12 +441,76 @@ namespace galroTia.Tests
                 Assert.Equal(File.ReadAllBytes(Path.Combine(box.Dir, "down", name.Replace("(1)", ""))), File.ReadAllBytes(Path.Combine(local, name)));
             }
 
-            Select(net, "a.txt");
-            app.Call("NettoolStripCopy_Click", null, EventArgs.Empty);
             said = Answer(Say("OverWrite"));
-            app.Call("toolStripStick_Click", null, EventArgs.Empty);
+            Download("a.txt");
             Assert.True(app.WaitFor(() => Row("a.txt") != null && Row("a.txt").Item1 == Say("donetip")), "a.txt: " + Row("a.txt"));
             Assert.Equal(File.ReadAllBytes(Path.Combine(box.Dir, "down/a.txt")), File.ReadAllBytes(Path.Combine(local, "a.txt")));
+        }
+
+        [Fact]
+        public void DownloadOntoALongerLocalFileLeavesOnlyTheBoxsBytes()
+        {
+            string local = LocalDir("here.txt");
+            OpenLocal(local);
+            string folder = IntoNew();
+            File.WriteAllBytes(Path.Combine(folder, "a-first.bin"), BoxServer.Bytes(20000000));
+            File.WriteAllText(Path.Combine(folder, "z.txt"), "new");
+            app.Call("PBNetFalsh_Click", null, EventArgs.Empty);
+            WaitForNames("a-first.bin", "z.txt");
+
+            Download("a-first.bin", "z.txt");
+            // Made while the first file downloads, after paste found no file of that name.
+            File.WriteAllText(Path.Combine(local, "z.txt"), "an older and longer file");
+            WaitDone("a-first.bin", "z.txt");
+            Assert.Equal("new", File.ReadAllText(Path.Combine(local, "z.txt")));
+        }
+
+        [Fact]
+        public void TransfersCutOffByTheBoxAreCancelledAndLetGoOfTheirLocalFiles()
+        {
+            string local = LocalDir();
+            File.WriteAllBytes(Path.Combine(local, "up.bin"), BoxServer.Bytes(60000000));
+            OpenLocal(local);
+            string folder = IntoNew();
+            File.Copy(Path.Combine(local, "up.bin"), Path.Combine(folder, "down.bin"));
+            app.Call("PBNetFalsh_Click", null, EventArgs.Empty);
+            WaitForNames("down.bin");
+            Download("down.bin");
+            DropOnBox(Path.Combine(local, "up.bin"));
+            Assert.True(app.WaitFor(() => Row("up.bin") != null && Row("up.bin").Item2 > 0 && Row("down.bin").Item2 > 0), "the transfers did not start");
+
+            box.Stop();
+            try
+            {
+                // Looked at as soon as the rows say so: a stream left open is closed by the next
+                // garbage collection, a fraction of a second later.
+                foreach (string name in new[] { "up.bin", "down.bin" })
+                {
+                    Assert.True(SpinWait.SpinUntil(() => Row(name).Item1 == Say("canceltip"), 60000), name + ": " + Row(name));
+                    Assert.False(HeldOpen(Path.Combine(local, name)), name + " is still open");
+                }
+                Assert.False(File.Exists(Path.Combine(local, "down.bin")));
+            }
+            finally
+            {
+                box.Start();
+            }
+        }
+
+        [Fact]
+        public void PasteOfAFileListWithAMissingFileQueuesNone()
+        {
+            string local = LocalDir("kept.txt", "later.txt");
+            string folder = IntoNew();
+            app.Form.Invoke((Action)(() => Clipboard.SetText(Path.Combine(local, "kept.txt") + "|" + Path.Combine(local, "gone.txt"))));
+            Task<string> said = Answer("OK");
+            app.Call("NettoolStripSrick_Click", null, EventArgs.Empty);
+            Assert.Equal(Say("copyfirsttip"), said.Result);
+
+            DropOnBox(Path.Combine(local, "later.txt"));
+            WaitDone("later.txt");
+            WaitUploadsEnded();
+            Assert.False(File.Exists(Path.Combine(folder, "kept.txt")));
         }
         [Fact]
         public void TransferRowsPauseContinueCancelDeleteAndCheckAll()

@@ -167,6 +167,31 @@ namespace galroTia.Tests
             return row;
         }
 
+        /// <summary>
+        /// Runs the action while the thread pool starts no work item queued in it: its limit is lowered
+        /// and every thread it has that comes free takes one of the waiting items queued first.
+        /// </summary>
+        private static void WithPoolHeld(Action action)
+        {
+            ThreadPool.GetMaxThreads(out int workers, out int ports);
+            ThreadPool.GetMinThreads(out int minWorkers, out int minPorts);
+            ManualResetEvent gate = new ManualResetEvent(false);
+            Assert.True(ThreadPool.SetMaxThreads(Math.Max(Environment.ProcessorCount, minWorkers), ports));
+            for (int i = 0; i < 64; i++)
+            {
+                ThreadPool.QueueUserWorkItem(_ => gate.WaitOne());
+            }
+            try
+            {
+                action();
+            }
+            finally
+            {
+                gate.Set();
+                ThreadPool.SetMaxThreads(workers, ports);
+            }
+        }
+
         private DownloadTask OpenTaskList()
         {
             DownloadTask dialog = null;
@@ -261,6 +286,7 @@ namespace galroTia.Tests
         {
             AddTask(box.WebRoot + "big.bin", "paused.bin");
             AddTask(box.WebRoot + "big.bin", "deleted.bin");
+            AddTask(box.WebRoot + "big.bin", "deleted2.bin");
             DownloadTask dialog = OpenTaskList();
             try
             {
@@ -272,14 +298,17 @@ namespace galroTia.Tests
                     Call(dialog, "listDownloading_DoubleClick", list, EventArgs.Empty);
                 });
 
-                Assert.True(app.WaitFor(() => state("paused.bin") == "3" && state("deleted.bin") == "1", 60000), "paused.bin never started");
-                Ui(() =>
+                Assert.True(app.WaitFor(() => state("paused.bin") == "3" && state("deleted.bin") == "1" && state("deleted2.bin") == "1", 60000), "paused.bin never started");
+                // The delete requests start only once the loop over the rows has ended, as when the
+                // thread pool is slow to start them.
+                WithPoolHeld(() => Ui(() =>
                 {
                     Row(list, "deleted.bin").Selected = true;
+                    Row(list, "deleted2.bin").Selected = true;
                     Call(dialog, "DeleteSelectedTask");
                     list.SelectedItems.Clear();
-                });
-                Assert.True(app.WaitFor(() => state("deleted.bin") == null), "the box did not delete it");
+                }));
+                Assert.True(app.WaitFor(() => state("deleted.bin") == null && state("deleted2.bin") == null && state("paused.bin") != null), "the box did not delete them");
 
                 doubleClick("paused.bin");
                 Assert.True(app.WaitFor(() => state("paused.bin") == "2"), "the box did not pause it");

@@ -294,6 +294,56 @@ namespace galroTia.Tests
             Assert.True(app.WaitFor(() => Statuses("x" + name)[0] == Tip("canceltip")), "the own cancel was not shown");
         }
 
+        [Fact]
+        public void OfferClosedByItsTitleBarEndsItsForegroundLoop()
+        {
+            Thread loop = null;
+            Task close = OnDialog<SendListForm>(f =>
+            {
+                object setWin = typeof(SendListForm).GetField("SetWin", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(f);
+                loop = (Thread)setWin.GetType().GetField("Th", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(setWin);
+                f.Close();
+            });
+            Receive("127.0.0.6", "<?xml version=\"1.0\" encoding=\"utf-8\"?><MSG_INF code=\"301\" index=\"301\"><ACTION>  PUT </ACTION><FILE name=\"x.bin\" size=\"5\" /></MSG_INF>");
+            close.Wait();
+            try
+            {
+                Assert.True(loop.Join(10000), "the dialog's foreground loop kept running");
+            }
+            finally
+            {
+                loop.Abort();
+            }
+        }
+
+        [Fact]
+        public void InputFilesOfOneNameAreOfferedOnce()
+        {
+            string file = Path.Combine(Path.GetTempPath(), "galroTia-twice.txt");
+            File.WriteAllText(file, "x");
+            try
+            {
+                Reply("127.0.0.14", "peer14", "0", "4");
+                Assert.True(HasFriend("127.0.0.14"), "no row for the peer");
+                app.Form.Invoke((Action)(() =>
+                {
+                    app.Get<ListView>("FilesView").SelectedItems.Clear();
+                    ((CheckBox)Cell("ListWfriend", 2, "127.0.0.14")).Checked = true;
+                    // As message 1025 reads them from InputFiles: the same name twice.
+                    typeof(MainForm).GetField("SystemInputData", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(app.Form, file + "|" + file);
+                }));
+                app.Call("BtnSendtofriend_Click", app.Get<Button>("BtnSendtofriend"), EventArgs.Empty);
+
+                XmlDocument offer = new XmlDocument();
+                offer.Load(Data("xmldata", "sendfileAnswer.xml"));
+                Assert.Equal(1, offer.SelectNodes("//FILE").Count);
+            }
+            finally
+            {
+                File.Delete(file);
+            }
+        }
+
         [TestHostFact]
         public void Message1025OpensTheFriendListWithTheInputFiles()
         {

@@ -75,22 +75,40 @@ namespace galroTia.Tests
             app.Call("FilesView_DoubleClick", files, EventArgs.Empty);
         }
 
-        /// <summary>Answers the next message box with the given button, as a user would.</summary>
-        private static void Answer(DialogResult result)
+        /// <summary>Answers the next message boxes, one after the other, with the given buttons, as a user would.</summary>
+        private static void Answer(params DialogResult[] results)
         {
             new Thread(() =>
             {
-                for (int i = 0; i < 100; i++)
+                Form last = null;
+                foreach (DialogResult result in results)
                 {
-                    Thread.Sleep(100);
-                    Form box = Application.OpenForms.Cast<Form>().FirstOrDefault(f => !(f is MainForm));
-                    if (box != null)
+                    for (int i = 0; i < 100; i++)
                     {
-                        box.Invoke((Action)(() => { box.DialogResult = result; box.Close(); }));
-                        return;
+                        Thread.Sleep(100);
+                        Form box = Application.OpenForms.Cast<Form>().FirstOrDefault(f => !(f is MainForm) && f != last);
+                        if (box != null)
+                        {
+                            box.Invoke((Action)(() => { box.DialogResult = result; box.Close(); }));
+                            last = box;
+                            break;
+                        }
                     }
                 }
             }) { IsBackground = true }.Start();
+        }
+
+        /// <summary>Does a user's step on the form's thread while a fill runs, and fails if the window stops answering.</summary>
+        private void WhileFilling(Action step)
+        {
+            bool filling = false;
+            IAsyncResult done = app.Form.BeginInvoke((Action)(() =>
+            {
+                filling = app.Get<Thread>("FillLocalThread").IsAlive;
+                step();
+            }));
+            Assert.True(done.AsyncWaitHandle.WaitOne(30000), "the window hung");
+            Assert.True(filling, "the step came after the fill");
         }
 
         [Fact]
@@ -107,6 +125,39 @@ namespace galroTia.Tests
             File.WriteAllText(Path.Combine(dir, "new.txt"), "n");
             app.Call("toolStripReflash_Click", null, EventArgs.Empty);
             WaitFill("new.txt");
+        }
+
+        [Fact]
+        public void BackspaceAndLocationChoiceDuringAFillLeaveTheWindowWorking()
+        {
+            Directory.CreateDirectory(Path.Combine(dir, "many"));
+            for (int i = 0; i < 5000; i++)
+            {
+                File.WriteAllText(Path.Combine(dir, "many", i + ".txt"), "");
+            }
+            app.Call("toolStripReflash_Click", null, EventArgs.Empty);
+            WaitFill("many");
+            DoubleClick("many");
+            WhileFilling(() => app.Call("FilesView_KeyPress", files, new KeyPressEventArgs('\b')));
+            WaitFill("a.txt");
+            Assert.DoesNotContain("0.txt", Names());
+
+            DoubleClick("many");
+            ComboBox combo = app.Get<ComboBox>("comboList");
+            WhileFilling(() => combo.SelectedIndex = 2);
+            Assert.True(app.WaitFor(() => !app.Get<Thread>("FillLocalThread").IsAlive && !Names().Contains("0.txt")), "the drive list was not shown");
+        }
+
+        [Fact]
+        public void RefreshOfAFolderGoneFromDiskSaysWhyAndLeavesTheListWorking()
+        {
+            Directory.Delete(dir, true);
+            Answer(DialogResult.OK);
+            app.Call("toolStripReflash_Click", null, EventArgs.Empty);
+            Assert.True(app.WaitFor(() => !app.Get<Thread>("FillLocalThread").IsAlive && app.Get<Control>("PBLocalback").Enabled), "the list stayed busy");
+            Directory.CreateDirectory(Path.Combine(dir, "back"));
+            app.Call("toolStripReflash_Click", null, EventArgs.Empty);
+            WaitFill("back");
         }
 
         [Fact]
@@ -190,6 +241,17 @@ namespace galroTia.Tests
             app.Call("toolStripDel_Click", null, EventArgs.Empty);
             Assert.Equal(2, Directory.GetFileSystemEntries(dir).Length);
             WaitFill("a.txt");
+
+            // A folder with a file in use is kept whole, and the user is told.
+            File.WriteAllText(Path.Combine(dir, "sub", "other.txt"), "o");
+            using (new FileStream(Path.Combine(dir, "sub", "inner.txt"), FileMode.Open, FileAccess.Read, FileShare.None))
+            {
+                Select("sub");
+                Answer(DialogResult.Yes, DialogResult.OK);
+                app.Call("toolStripDel_Click", null, EventArgs.Empty);
+            }
+            Assert.Equal(2, Directory.GetFiles(Path.Combine(dir, "sub")).Length);
+            WaitFill("sub");
             Select("a.txt", "sub");
             Answer(DialogResult.Yes);
             app.Call("toolStripDel_Click", null, EventArgs.Empty);

@@ -99,6 +99,7 @@ namespace galroTia.Tests
             Assert.Equal(new long[] { 0, 0, 100000, 5 }, list.Select(f => f.Size));
             Assert.Equal(dav.Root + "/list/adir", list[0].Href);
             Assert.Equal(dav.Root + "/list/b.txt", list[3].Href);
+            Assert.Equal(100000, new WebdavMethod().WebdavFileLength(dav.Root + "/list/a.bin"));
         }
 
         [Fact]

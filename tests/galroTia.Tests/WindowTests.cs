@@ -81,6 +81,12 @@ namespace galroTia.Tests
                 config.WriteAppSetting("SoftwareConfig", "Startup", "1");
                 RunSettings(null, "BtnConfigOK");
                 Assert.Equal(Application.ExecutablePath, RunValue());
+
+                // With no value stored yet the box shows ticked; the user's choice is kept and applied.
+                config.WriteAppSetting("SoftwareConfig", "Startup", "");
+                RunSettings(null, "BtnConfigOK", dialog => Field<CheckBox>(dialog, "checkBoxStartup").Checked = false);
+                Assert.Equal("0", config.ReadAppSetting("SoftwareConfig", "Startup"));
+                Assert.Null(RunValue());
             }
             finally
             {
@@ -88,6 +94,21 @@ namespace galroTia.Tests
                 RunSettings(null, "BtnConfigOK");
             }
             Assert.Null(RunValue());
+        }
+
+        [Fact]
+        public void FileContextMenuEntryStartsTheGivenProgramWithTheQuotedFile()
+        {
+            SystemContextMenu menu = new SystemContextMenu();
+            menu.AddFileContextMenuItem("Send with galroTia", "/opt/other program/send.exe");
+            try
+            {
+                Assert.Equal("\"/opt/other program/send.exe\" \"%1\"", Registry.ClassesRoot.OpenSubKey(@"*\shell\Send with galroTia\command").GetValue(""));
+            }
+            finally
+            {
+                menu.DelFileContextMenuItem("Send with galroTia");
+            }
         }
 
         [Fact]
@@ -101,8 +122,8 @@ namespace galroTia.Tests
             Assert.IsType<Win32Exception>(Innermost(Record.Exception(() => app.Call("label3_MouseClick", null, left))));
         }
 
-        /// <summary>Opens the settings dialog, puts folder in its path box (as its folder browser does) unless null, and presses button.</summary>
-        private void RunSettings(string folder, string button)
+        /// <summary>Opens the settings dialog, puts folder in its path box (as its folder browser does) unless null, does the step given, and presses button.</summary>
+        private void RunSettings(string folder, string button, Action<ConfigForm> step = null)
         {
             Task<string> closer = Task.Run(() => CloseWhenOpen<ConfigForm>(dialog =>
             {
@@ -110,6 +131,7 @@ namespace galroTia.Tests
                 {
                     Field<TextBox>(dialog, "textBoxPath").Text = folder;
                 }
+                step?.Invoke(dialog);
                 Field<Button>(dialog, button).PerformClick();
             }));
             app.Call("StriptConfig_Click", null, EventArgs.Empty);
