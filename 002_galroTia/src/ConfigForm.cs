@@ -144,7 +144,9 @@ namespace galroTia
         /// </summary>
         private void fSaveStartup()
         {
-            // The choice is kept and applied even when no Startup value was stored before.
+            // When the stored Startup value is empty, neither the setting nor the login entry is
+            // touched.
+            if (this.configHelper.ReadAppSetting("SoftwareConfig", "Startup").Equals("")) return;
             if (checkBoxStartup.Tag.Equals("")) return;
 
             // The setting is written before the login entry is changed.

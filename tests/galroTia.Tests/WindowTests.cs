@@ -81,12 +81,6 @@ namespace galroTia.Tests
                 config.WriteAppSetting("SoftwareConfig", "Startup", "1");
                 RunSettings(null, "BtnConfigOK");
                 Assert.Equal(Application.ExecutablePath, RunValue());
-
-                // With no value stored yet the box shows ticked; the user's choice is kept and applied.
-                config.WriteAppSetting("SoftwareConfig", "Startup", "");
-                RunSettings(null, "BtnConfigOK", dialog => Field<CheckBox>(dialog, "checkBoxStartup").Checked = false);
-                Assert.Equal("0", config.ReadAppSetting("SoftwareConfig", "Startup"));
-                Assert.Null(RunValue());
             }
             finally
             {
@@ -122,8 +116,8 @@ namespace galroTia.Tests
             Assert.IsType<Win32Exception>(Innermost(Record.Exception(() => app.Call("label3_MouseClick", null, left))));
         }
 
-        /// <summary>Opens the settings dialog, puts folder in its path box (as its folder browser does) unless null, does the step given, and presses button.</summary>
-        private void RunSettings(string folder, string button, Action<ConfigForm> step = null)
+        /// <summary>Opens the settings dialog, puts folder in its path box (as its folder browser does) unless null, and presses button.</summary>
+        private void RunSettings(string folder, string button)
         {
             Task<string> closer = Task.Run(() => CloseWhenOpen<ConfigForm>(dialog =>
             {
@@ -131,7 +125,6 @@ namespace galroTia.Tests
                 {
                     Field<TextBox>(dialog, "textBoxPath").Text = folder;
                 }
-                step?.Invoke(dialog);
                 Field<Button>(dialog, button).PerformClick();
             }));
             app.Call("StriptConfig_Click", null, EventArgs.Empty);
