@@ -34,7 +34,7 @@ namespace galroTia.Tests
             Directory.CreateDirectory(BoxDir);
             Directory.CreateDirectory(WebDir);
             Random random = new Random(7);
-            foreach (var file in new[] { ("small.bin", 600000), ("big.bin", 2500000) })
+            foreach (var file in new[] { ("small.bin", 600000), ("big.bin", 2500000), ("huge.bin", 10000000) })
             {
                 byte[] data = new byte[file.Item2];
                 random.NextBytes(data);
@@ -284,7 +284,7 @@ namespace galroTia.Tests
         [Fact]
         public void DoubleClickPausesAndRestartsAndTheMenuDeletes()
         {
-            AddTask(box.WebRoot + "big.bin", "paused.bin");
+            AddTask(box.WebRoot + "huge.bin", "paused.bin");
             AddTask(box.WebRoot + "big.bin", "deleted.bin");
             AddTask(box.WebRoot + "big.bin", "deleted2.bin");
             DownloadTask dialog = OpenTaskList();
@@ -300,7 +300,7 @@ namespace galroTia.Tests
 
                 Assert.True(app.WaitFor(() => state("paused.bin") == "3" && state("deleted.bin") == "1" && state("deleted2.bin") == "1", 60000), "paused.bin never started");
                 // The delete requests start only once the loop over the rows has ended, as when the
-                // thread pool is slow to start them.
+                // thread pool is slow to start them. Both tasks wait behind paused.bin meanwhile.
                 WithPoolHeld(() => Ui(() =>
                 {
                     Row(list, "deleted.bin").Selected = true;
@@ -314,6 +314,8 @@ namespace galroTia.Tests
                 Assert.True(app.WaitFor(() => state("paused.bin") == "2"), "the box did not pause it");
                 doubleClick("paused.bin");
                 Assert.True(app.WaitFor(() => state("paused.bin") == "3"), "the box did not restart it");
+                Ui(() => Call(dialog, "DeleteSelectedTask"));
+                Assert.True(app.WaitFor(() => state("paused.bin") == null), "the box did not delete it");
             }
             finally
             {
