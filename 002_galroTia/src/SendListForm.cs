@@ -270,13 +270,11 @@ namespace galroTia
             {
 
             }
-            SetWin.Close();
             this.Close();
         }
 
         private void button2_Click(object sender, EventArgs e)
         {
-            SetWin.Close();
             this.Close();
         }
         public class SetWindow
