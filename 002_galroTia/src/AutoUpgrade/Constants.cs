@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Net;
 using System.Text;
 
 namespace galroTia.AutoUpgrade
@@ -41,7 +42,7 @@ namespace galroTia.AutoUpgrade
 
             try
             {
-                MyWebCilent wc = new MyWebCilent();
+                WebClient wc = new WebClient();
                 wc.DownloadFile(new Uri(string.Format("{0}/{1}", UPDATE_URL, UPDATER_EXE_NAME)), path);
             }
             catch

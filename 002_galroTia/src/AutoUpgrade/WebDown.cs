@@ -4,10 +4,6 @@ using System.Text;
 
 namespace galroTia.AutoUpgrade
 {
-    public class MyWebCilent : WebClient
-    {
-    }
-
     /// <summary>
     /// 下载网页文本
     /// </summary>
@@ -17,7 +13,7 @@ namespace galroTia.AutoUpgrade
         {
             try
             {
-                using (MyWebCilent wc = new MyWebCilent())
+                using (WebClient wc = new WebClient())
                 {
                     wc.Encoding = encoding;
                     return wc.DownloadString(url);
