@@ -49,7 +49,7 @@ namespace galroTia
                 // The local paths are joined with '|' on the clipboard, and the paste handler
                 // splits on that same character. A path that contains '|' would therefore be split
                 // apart.
-                string srcIndex = "";
+                string srcpaths = "";
                 Clipboard.Clear();               
                 for (int i = 0; i < selectedItems.Length; i++)
                 {
@@ -60,18 +60,18 @@ namespace galroTia
                         continue;
                     }
 
-                    if (srcIndex == "")
+                    if (srcpaths == "")
                     {
-                        srcIndex += selectedItems[i].Tag.ToString();
+                        srcpaths += selectedItems[i].Tag.ToString();
                     }
                     else
                     {
-                        srcIndex += "|" + selectedItems[i].Tag.ToString();
+                        srcpaths += "|" + selectedItems[i].Tag.ToString();
                     }
                 }
-                if (srcIndex != "")
+                if (srcpaths != "")
                 {
-                    Clipboard.SetText(srcIndex);
+                    Clipboard.SetText(srcpaths);
                 }
                 // The paste handler must run after SetText, because it reads the source list back
                 // from the clipboard.
@@ -125,19 +125,18 @@ namespace galroTia
         {
             try
             {
-                string filename = NetFileList.SelectedItems[0].Text.ToString();
 
                 Model.WebdavFileInfo davitem=(Model.WebdavFileInfo)NetFileList.SelectedItems[0].Tag;
-                string temppath = NetFileList.SelectedItems[0].Name.ToString();
+                string itemname = NetFileList.SelectedItems[0].Name;
                 
-                if (temppath == "folder")
+                if (itemname == "folder")
                 {
                     toolStripComboBox2.Text = davitem.Href;
                     this.WebdavCurrentHref = davitem.Href;
                     ThreadPool.QueueUserWorkItem(new WaitCallback(ThreadFillNetFilesView), davitem.Href);
                     FillNet(ProgramDefine.WebdavBoxRealPath + davitem.Href.Replace(ProgramDefine.WebdavRootpath, "").Replace('/', '\\'));
                     ComboNetList.Text = davitem.Href;
-                    this.textBoxOnNet.Text = ProgramDefine.WebdavBoxRealPath + davitem.Href.ToString().Replace(ProgramDefine.WebdavRootpath, "");
+                    this.textBoxOnNet.Text = ProgramDefine.WebdavBoxRealPath + davitem.Href.Replace(ProgramDefine.WebdavRootpath, "");
                     
                 }
             }
@@ -172,28 +171,27 @@ namespace galroTia
                 ComboNetList.DropDownStyle = ComboBoxStyle.DropDown;
                 try
                 {
-                    string temppath = ((System.Data.DataRowView)(this.ComboNetList.Items[this.ComboNetList.SelectedIndex]))["display"].ToString();
-                    string temppath1 = ((System.Data.DataRowView)(this.ComboNetList.Items[this.ComboNetList.SelectedIndex]))["hide"].ToString();
+                    string hidepath = ((System.Data.DataRowView)(this.ComboNetList.Items[this.ComboNetList.SelectedIndex]))["hide"].ToString();
                     // Choosing the last row, which is the current folder, does nothing.
                     if (this.ComboNetList.SelectedIndex != this.ComboNetList.Items.Count - 1)
                     {                                         
-                        string[] strs = temppath1.Split('\\');
+                        string[] strs = hidepath.Split('\\');
                         // A target with no backslash counts as the top and is reloaded through
                         // initNetTop. Deeper targets are listed on a worker thread.
                         if (strs.Length > 1)
                         {
                             // The breadcrumb target is a box path; the list wants its href.
-                            this.WebdavCurrentHref = temppath1.TrimEnd('\\').Replace(ProgramDefine.WebdavBoxRealPath, ProgramDefine.WebdavRootpath).Replace('\\', '/');
+                            this.WebdavCurrentHref = hidepath.TrimEnd('\\').Replace(ProgramDefine.WebdavBoxRealPath, ProgramDefine.WebdavRootpath).Replace('\\', '/');
                             ThreadPool.QueueUserWorkItem(new WaitCallback(ThreadFillNetFilesView), this.WebdavCurrentHref);
                         }
                         else
                         {
                             initNetTop();
                         }
-                        toolStripComboBox2.Text = temppath1;
-                        FillNet(temppath1);
-                        this.textBoxOnNet.Text = temppath1;
-                        ComboNetList.Text = temppath1;
+                        toolStripComboBox2.Text = hidepath;
+                        FillNet(hidepath);
+                        this.textBoxOnNet.Text = hidepath;
+                        ComboNetList.Text = hidepath;
                     }
                 }
                 catch (Exception)
@@ -214,7 +212,7 @@ namespace galroTia
 
             if ((e.Index >= 0))
             {
-                string Text = ((System.Data.DataRowView)(this.ComboNetList.Items[e.Index]))["display"].ToString();
+                string text = ((System.Data.DataRowView)(this.ComboNetList.Items[e.Index]))["display"].ToString();
                 // Each level is indented 10 pixels in the drawn row.
                 int level = Convert.ToInt16(((System.Data.DataRowView)(this.ComboNetList.Items[e.Index]))["level"].ToString());
                 StringFormat sf = new StringFormat();
@@ -225,7 +223,7 @@ namespace galroTia
                     e.Graphics.FillRectangle(Brushes.Transparent, rec);
                     int nIndex = -1;
                     int left = 0;
-                    if (Text.Contains(pResource.GetString("weiP", CultureInfo.CurrentCulture)))
+                    if (text.Contains(pResource.GetString("weiP", CultureInfo.CurrentCulture)))
                     {
                         nIndex = 7; //网上邻居
                         left = left + 10;
@@ -237,17 +235,17 @@ namespace galroTia
                     }
                     imageList1.Draw(e.Graphics, rec.Left + left, rec.Top, nIndex);
 
-                    SizeF size = e.Graphics.MeasureString(Text, mFont);
+                    SizeF size = e.Graphics.MeasureString(text, mFont);
 
                     if ((e.State & DrawItemState.Selected) == DrawItemState.Selected)
                     {
                         e.Graphics.FillRectangle(Brushes.Blue, rec.Left + imageSize.Width + 3 + left, rec.Top, (int)size.Width, (int)size.Height);
-                        e.Graphics.DrawString(Text, mFont, Brushes.White, rec.Left + imageSize.Width + 3 + left, rec.Top);
+                        e.Graphics.DrawString(text, mFont, Brushes.White, rec.Left + imageSize.Width + 3 + left, rec.Top);
                     }
                     else
                     {
                         e.Graphics.FillRectangle(Brushes.White, rec.Left + imageSize.Width + 3 + left, rec.Top, (int)size.Width, (int)size.Height);
-                        e.Graphics.DrawString(Text, mFont, Brushes.Black, rec.Left + imageSize.Width + 3 + left, rec.Top);
+                        e.Graphics.DrawString(text, mFont, Brushes.Black, rec.Left + imageSize.Width + 3 + left, rec.Top);
                     }
                     e.DrawFocusRectangle();
                 }
@@ -257,7 +255,7 @@ namespace galroTia
                     int nIndex = -1;
 
                     int left = 0;
-                    if (Text.Contains(pResource.GetString("weiP", CultureInfo.CurrentCulture)))
+                    if (text.Contains(pResource.GetString("weiP", CultureInfo.CurrentCulture)))
                     {
                         nIndex = 7; //网上邻居
                         left = left + 10;
@@ -268,16 +266,16 @@ namespace galroTia
                         left = left + 10 * level;
                     }
                     imageList1.Draw(e.Graphics, rec.Left + left, rec.Top, nIndex);
-                    SizeF size = e.Graphics.MeasureString(Text, mFont);
+                    SizeF size = e.Graphics.MeasureString(text, mFont);
                     if ((e.State & DrawItemState.Selected) == DrawItemState.Selected)
                     {
                         e.Graphics.FillRectangle(Brushes.Blue, rec.Left + imageSize.Width + 3 + left, rec.Top, (int)size.Width, (int)size.Height);
-                        e.Graphics.DrawString(Text, mFont, Brushes.White, rec.Left + imageSize.Width + 3 + left, rec.Top);
+                        e.Graphics.DrawString(text, mFont, Brushes.White, rec.Left + imageSize.Width + 3 + left, rec.Top);
                     }
                     else
                     {
                         e.Graphics.FillRectangle(Brushes.White, rec.Left + imageSize.Width + 3 + left, rec.Top, (int)size.Width, (int)size.Height);
-                        e.Graphics.DrawString(Text, mFont, Brushes.Black, rec.Left + imageSize.Width + 3 + left, rec.Top);
+                        e.Graphics.DrawString(text, mFont, Brushes.Black, rec.Left + imageSize.Width + 3 + left, rec.Top);
                     }
                     e.DrawFocusRectangle();
                 }
@@ -641,14 +639,13 @@ namespace galroTia
                 {
                     if (NetFileList.SelectedIndices.Count == 1)
                     {
-                        string colom0 = NetFileList.SelectedItems[0].Text.ToString();
                         string temppath = NetFileList.SelectedItems[0].Tag.ToString();
                         DirectoryInfo df = new DirectoryInfo(temppath);
                         // An item whose directory has no grandparent is treated as a top-level
                         // share, and renaming it is refused.
                         if (df.Parent.Parent != null)
                         {
-                            int cindex = int.Parse(NetFileList.SelectedIndices[0].ToString());
+                            int cindex = NetFileList.SelectedIndices[0];
                             // The start time of the edit is recorded just before entering label
                             // edit.
                             labelEditStart = DateTime.Now;
@@ -766,11 +763,11 @@ namespace galroTia
                 else
                 {
                     // 在windws中，不能用来字符是 \/:*？"<>|以及换行符
-                    char[] invalidFileNameNames = Path.GetInvalidFileNameChars();
+                    char[] invalidFileNameChars = Path.GetInvalidFileNameChars();
 
 
                     // Any character from Path.GetInvalidFileNameChars makes the name invalid.
-                    foreach (char c in invalidFileNameNames)
+                    foreach (char c in invalidFileNameChars)
                         if (newName.Contains(c.ToString()))
                             return true;
 
@@ -817,10 +814,7 @@ namespace galroTia
         /// </summary>
         private void NettoolStripSrick_Click(object sender, EventArgs e)
         {
-            bool bfalgroot = false;
-            bool bfalghref = false;
-            bool bsamepath = false;
-            bool bsamename=false;
+            bool bsrcmissing = false;
             if (!this.IsNetConn)
             {
                 MessageBox.Show(pResource.GetString("connfirst", CultureInfo.CurrentCulture), pResource.GetString("warningtip", CultureInfo.CurrentCulture), MessageBoxButtons.OK, MessageBoxIcon.Warning);
@@ -866,7 +860,7 @@ namespace galroTia
                             // refused.
                             if (!fl.Exists)
                             {
-                                bfalgroot = true;                               
+                                bsrcmissing = true;                               
                                 continue;
                             }
                             else
@@ -892,7 +886,7 @@ namespace galroTia
                             }
                         }
 
-                        if (bfalgroot)
+                        if (bsrcmissing)
                         {
                             // The paste is refused as a whole, so nothing of it stays queued.
                             CopyList.RemoveAll(t => t.TranType.Equals("send") && !t.AddToListView);
@@ -950,7 +944,7 @@ namespace galroTia
             // The Tag holds the destination href, which later copy and paste actions read.
             item.Tag = dstPath;   // 复制粘贴是需要的！
             item.SubItems.Add(f.Name);
-            item.SubItems.Add(Common.PublicCommon.CountSize(f.Length).ToString());
+            item.SubItems.Add(Common.PublicCommon.CountSize(f.Length));
             item.SubItems.Add("");
             item.SubItems.Add("");
             item.SubItems.Add("");

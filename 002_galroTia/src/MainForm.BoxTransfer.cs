@@ -112,18 +112,18 @@ namespace galroTia
 			int controlint=0;
 			while(true) 
 			{
-				bool havefolder=true ;
+				bool nameisfree=true ;
 				foreach( WebdavFileInfo w in wlist) 
 				{
 					if(w.DisplayName==newfoldername&&w.IsDir) 
 					{
 						controlint+=1;
 						newfoldername=defultFoldername+" ("+controlint+")";
-						havefolder=false;
+						nameisfree=false;
 						break;
 					} 
 				} 
-				if(havefolder) 
+				if(nameisfree) 
 				break; 
 			} 
 			return newfoldername; 		
@@ -270,7 +270,7 @@ namespace galroTia
 		{
 			// Zeroing clears any earlier reply so old text cannot mix into the new one.
 			Array.Clear(recvBytes,0,recvBytes.Length);
-			IAsyncResult res = socket.BeginReceive(recvBytes,0,recvBytes.Length,SocketFlags.None,new AsyncCallback(Socket_rec),this);
+			socket.BeginReceive(recvBytes,0,recvBytes.Length,SocketFlags.None,new AsyncCallback(Socket_rec),this);
 
 		}
         public void Socket_rec(IAsyncResult ar)
@@ -394,18 +394,18 @@ namespace galroTia
 		private void fSetmyName()
 		 {
 		     string myip = PreMyIPAddress();
-		     string middleip = "";
+		     string lastoctet = "";
 		     try
 		     {
 		         
 		         // Shows the last octet. An address with fewer than four parts gives "[]".
-		         middleip = myip.Split('.')[3].ToString();
+		         lastoctet = myip.Split('.')[3];
 		     }
 		     catch (Exception)
 		     {
-		         middleip = "";
+		         lastoctet = "";
 		     }
-		     this.labMyName.Text = "["+middleip+"]";
+		     this.labMyName.Text = "["+lastoctet+"]";
 		     this.label_ip.Text = myip;
 		 }
     	#endregion
@@ -458,7 +458,7 @@ namespace galroTia
 				        if (CopyList[i].TranType == "send")
 				        {
 							
-				            int tempreturnres = WebdavUploadFile(CopyList[i]);
+				            WebdavUploadFile(CopyList[i]);
 				        }
 				    }
 				}
@@ -476,7 +476,7 @@ namespace galroTia
 				    {
 				        if (CopyList[i].TranType == "get")
 				        {
-				            int tempreturnres = WebdavDownloadFile(CopyList[i]);
+				            WebdavDownloadFile(CopyList[i]);
 				        }
 				    }			
 				}
@@ -515,11 +515,11 @@ namespace galroTia
 
 			        Uri srcuri = new Uri(thecopy.SrcFile);
 					otherfilestream = new FileStream(thecopy.DstFile, FileMode.Create, FileAccess.Write);
-					WebRequest req1 = WebRequest.Create(srcuri);
-					req1.Method = "GET";
-					req1.Timeout = -1;
-					req1.Credentials = CredentialCache.DefaultCredentials;
-					webresponse = req1.GetResponse();
+					WebRequest req = WebRequest.Create(srcuri);
+					req.Method = "GET";
+					req.Timeout = -1;
+					req.Credentials = CredentialCache.DefaultCredentials;
+					webresponse = req.GetResponse();
 					Stream webstream = webresponse.GetResponseStream();
 					long size = 0;
 					long srcLength = thecopy.Size;
@@ -604,7 +604,7 @@ namespace galroTia
 		int WebdavUploadFile(FileCopy thecopy)
 		{
 		    FileStream copyfilestream = null;
-		    HttpWebRequest req1 = null;
+		    HttpWebRequest req = null;
 		    Stream stream = null;
 		    try
 		    {
@@ -622,19 +622,19 @@ namespace galroTia
 			    	}
 		            copyfilestream = new FileStream(thecopy.SrcFile, FileMode.Open, FileAccess.Read);
 					Uri targetUri =new Uri(thecopy.DstFile);
-					req1 = (HttpWebRequest)WebRequest.Create(targetUri);
-					req1.Method = "PUT";
-					req1.Timeout = -1;
+					req = (HttpWebRequest)WebRequest.Create(targetUri);
+					req.Method = "PUT";
+					req.Timeout = -1;
 					// Write buffering is off, so the file is streamed rather than held in memory.
 					// This needs ContentLength, which is set below to the expected size.
-					req1.AllowWriteStreamBuffering = false;
-					req1.Credentials = CredentialCache.DefaultCredentials;
-					req1.ContentLength = thecopy.Size;
-					stream = req1.GetRequestStream();
-					long bytesSent = 1024*4;
+					req.AllowWriteStreamBuffering = false;
+					req.Credentials = CredentialCache.DefaultCredentials;
+					req.ContentLength = thecopy.Size;
+					stream = req.GetRequestStream();
+					long bufferSize = 1024*4;
 					long size = 0;
 					long srcLength = thecopy.Size;
-					byte[] copyBuf = new byte[bytesSent];
+					byte[] copyBuf = new byte[bufferSize];
 					int readed = copyfilestream.Read(copyBuf, 0, copyBuf.Length);
 		            while (readed > 0)
 		            {
@@ -643,7 +643,7 @@ namespace galroTia
 		                // not stay on the share.
 		                if (thecopy.boxTranStatus == DONE_CANCEL)
 		                {
-		                    req1.Abort();
+		                    req.Abort();
 		                    stream.Close();
 		                    copyfilestream.Close();
 		               		webdavInterface.DeleteItems(thecopy.DstFile); 
@@ -683,14 +683,14 @@ namespace galroTia
 					copyfilestream.Close();
 					// The PUT completes only when the response is fetched after the request stream
 					// is closed. Errors from the server surface here and go to the catch.
-					HttpWebResponse obj = (HttpWebResponse)req1.GetResponse();
-					if (obj != null)
+					HttpWebResponse response = (HttpWebResponse)req.GetResponse();
+					if (response != null)
 						{
-							obj.Close();
+							response.Close();
 					}
-					if (req1 != null)
+					if (req != null)
 					{
-						req1.Abort();
+						req.Abort();
 					}
 					
 					
@@ -713,7 +713,7 @@ namespace galroTia
 				// Any failure releases the local file and the request, deletes the remote target,
 				// then marks the row cancelled.
 				if (copyfilestream != null) copyfilestream.Close();
-				if (req1 != null) req1.Abort();
+				if (req != null) req.Abort();
 				if (stream != null) stream.Close();
 				webdavInterface.DeleteItems(thecopy.DstFile); 
 		        thecopy.boxTranStatus = DONE_CANCEL;
@@ -722,19 +722,19 @@ namespace galroTia
 		    }
 		
 		}
-		bool WebdavFileExist(string Uri)
+		bool WebdavFileExist(string href)
 		{
 			bool ifhave=false;
 			try{
-				Uri srcuri =new Uri(Uri);
-				WebRequest req1 = WebRequest.Create(
+				Uri srcuri =new Uri(href);
+				WebRequest req = WebRequest.Create(
 					srcuri
 				);
-				req1.Method = "GET";
-				req1.Timeout = -1;
-				req1.Credentials = CredentialCache.DefaultCredentials;
+				req.Method = "GET";
+				req.Timeout = -1;
+				req.Credentials = CredentialCache.DefaultCredentials;
 	           	
-				WebResponse webresponse = req1.GetResponse(); 
+				WebResponse webresponse = req.GetResponse(); 
 				Stream webstream = webresponse.GetResponseStream();
 				
 				byte[] buffer =new byte[4096];
@@ -753,10 +753,10 @@ namespace galroTia
 				return false;
 			}
 		}
-		void WebdavDeleteFile(string Uri)
+		void WebdavDeleteFile(string href)
 		{
 			try{
-				HttpWebRequest prereq = (HttpWebRequest)(WebRequest.Create(Uri));
+				HttpWebRequest prereq = (HttpWebRequest)(WebRequest.Create(href));
 				// The DELETE sends credentials up front. Any error is ignored.
 				prereq.PreAuthenticate = true;
 				prereq.Method = "DELETE";
@@ -778,7 +778,6 @@ namespace galroTia
 		}
 		private void ControlMethod(FileCopy tempcopy, int tPercentage)
 		{
-			string tfullpath = tempcopy.DstFile.ToString();
 			int findindex = 0;
 		    foreach (ListViewItem LVitem in TranListViewex.Items)
 		    {
@@ -829,10 +828,10 @@ namespace galroTia
 		                long lastfilesize = (long)e.Value;
 		                e.Reset();
 		                
-		                long seconds = GetIntervalOf2DateTime(lastTime,preTime,"ffffff");
+		                long microseconds = GetIntervalOf2DateTime(lastTime,preTime,"ffffff");
 		                double diffpre = lastfilesize - prefilesize;
 		                //速度计算，B/s
-		                lastsp =Convert.ToInt64(diffpre / Math.Round(seconds/1000000.0,6));
+		                lastsp =Convert.ToInt64(diffpre / Math.Round(microseconds/1000000.0,6));
 		
 		            }
 		

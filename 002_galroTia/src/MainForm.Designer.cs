@@ -12,7 +12,7 @@ namespace galroTia
 {
     public partial class MainForm : Form
     {
-        private const int WM_MOUSEACTIVE = 33;
+        private const int WM_MOUSEACTIVATE = 33;
         private const int WM_USER = 1024;
         private const int FILE_OK = 0;
         private const int FILE_ERROR = -1;

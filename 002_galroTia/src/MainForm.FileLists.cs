@@ -62,7 +62,7 @@ namespace galroTia
                         itemNew.Text = file.Name;
                         itemNew.Tag = file.FullName;
                         itemNew.Name = "file";
-                        itemNew.SubItems.Add(Common.PublicCommon.CountSize(file.Length).ToString());
+                        itemNew.SubItems.Add(Common.PublicCommon.CountSize(file.Length));
                         itemNew.SubItems.Add(file.CreationTime.ToString("yyyy-MM-dd HH:mm:ss"));
                         itemNew.ImageIndex = GetIconKey(file.FullName);
                         AddItemMethod(new AddItemInterFace(realAddItem), itemNew);
@@ -190,7 +190,7 @@ namespace galroTia
                             itemNew.Name = temp.IsDir ? "folder" : "file";
                             // Folders show an empty size cell, so every row has the same number of
                             // subitems.
-                            string size = temp.IsDir ? "" : Common.PublicCommon.CountSize(temp.Size).ToString();
+                            string size = temp.IsDir ? "" : Common.PublicCommon.CountSize(temp.Size);
                             itemNew.SubItems.Add(size);
                             itemNew.SubItems.Add(temp.CreateDate.ToString("yyyy-MM-dd HH:mm:ss"));
                             // Folders all share the icon looked up under the key "folder". Files
@@ -232,7 +232,7 @@ namespace galroTia
                                 itemNew.ImageIndex = 0;
                                 itemNew.Tag = temp;
                                 itemNew.Name = temp.IsDir ? "folder" : "file";
-                                string size = temp.IsDir ? "" : Common.PublicCommon.CountSize(temp.Size).ToString();
+                                string size = temp.IsDir ? "" : Common.PublicCommon.CountSize(temp.Size);
                                 itemNew.SubItems.Add(size);
                                 itemNew.SubItems.Add(temp.CreateDate.ToString("yyyy-MM-dd HH:mm:ss"));
                                 itemNew.ImageIndex = temp.IsDir ? GetIconKey("folder") : GetIconKey(itemNew.Text);
@@ -370,7 +370,7 @@ namespace galroTia
                         itemNew.Text = file.Name;
                         itemNew.Tag = file.FullName;
                         itemNew.Name = "file";                       
-                        itemNew.SubItems.Add(Common.PublicCommon.CountSize(file.Length).ToString());
+                        itemNew.SubItems.Add(Common.PublicCommon.CountSize(file.Length));
                         itemNew.SubItems.Add(file.CreationTime.ToString("yyyy-MM-dd HH:mm:ss"));
                         itemNew.ImageIndex = GetIconKey(itemNew.Tag.ToString());
                         llistview.Items.Add(itemNew);
@@ -410,8 +410,7 @@ namespace galroTia
             if (this.InvokeRequired)
             {
                 // Invoke returns object, so the result is cast back to the path string.
-                var res = (string)this.Invoke(temp, new object[1] { type });
-                return res;
+                return (string)this.Invoke(temp, new object[1] { type });
             }
             else
             {
@@ -432,14 +431,14 @@ namespace galroTia
             else//刷新本地用
             {
                 //用于比较是否在盘符根目录中
-                DirectoryInfo dirdir = new DirectoryInfo(Environment.GetFolderPath(Environment.SpecialFolder.Desktop));
+                DirectoryInfo dirdesk = new DirectoryInfo(Environment.GetFolderPath(Environment.SpecialFolder.Desktop));
                 DirectoryInfo dirdoc = new DirectoryInfo(Environment.GetFolderPath(Environment.SpecialFolder.Personal));
 
                 // The text box may hold a localized label instead of a path. Such labels are
                 // mapped back to real folders here.
                 if (textBoxOnLocal.Text == pResource.GetString("desktop", Thread.CurrentThread.CurrentCulture))
                 {
-                    return dirdir.FullName;
+                    return dirdesk.FullName;
                 }
                 else if (textBoxOnLocal.Text == pResource.GetString("doc", Thread.CurrentThread.CurrentCulture))
                 {
@@ -543,7 +542,7 @@ namespace galroTia
         {
             #region//填充桌面列表
             DirectoryInfo dir = new DirectoryInfo(Environment.GetFolderPath(Environment.SpecialFolder.Desktop));
-            var desktop = pResource.GetString("doc", Thread.CurrentThread.CurrentCulture);
+            var doc_name = pResource.GetString("doc", Thread.CurrentThread.CurrentCulture);
             DirectoryInfo dirdoc = new DirectoryInfo(Environment.GetFolderPath(Environment.SpecialFolder.Personal));
             var pc_name = pResource.GetString("computer", Thread.CurrentThread.CurrentCulture);
             var web_name = pResource.GetString("web", Thread.CurrentThread.CurrentCulture);
@@ -559,7 +558,7 @@ namespace galroTia
             // Each combo item is a string pair {display text, path}. The DrawItem and
             // SelectedIndexChanged handlers cast items back to string[].
             comboList.Items.Add(new string[2] { dir.Name, dir.FullName });//添加桌面文件夹
-            comboList.Items.Add(new string[2] { desktop, dirdoc.FullName });//添加我的文件
+            comboList.Items.Add(new string[2] { doc_name, dirdoc.FullName });//添加我的文件
             // "ComputerPath" is a marker, not a real path. comboList_SelectedIndexChanged matches
             // it to show the drive list.
             comboList.Items.Add(new string[2] { pc_name, "ComputerPath" });//添加计算机
@@ -612,16 +611,14 @@ namespace galroTia
             if (e.Index >= 0)
             {
                 // The first element of the string pair is the text that is drawn.
-                string str = ((string[])(comboList.Items[e.Index]))[0].ToString();
-                StringFormat _with1 = new StringFormat();
-                _with1.Alignment = StringAlignment.Near;
+                string str = ((string[])(comboList.Items[e.Index]))[0];
                 // The branch is chosen by the exact state value. Both branches draw the same way.
                 if (e.State == (DrawItemState.NoAccelerator | DrawItemState.NoFocusRect))
                 {
                     e.Graphics.FillRectangle(Brushes.Transparent, rc);
                     //计算出各个项目的图标索引
                     int iconindex = -1;
-                    int common = 0;
+                    int indent = 0;
                     if (str == pResource.GetString("desktop", Thread.CurrentThread.CurrentCulture))//桌面
                     {
                         iconindex = 0;
@@ -629,22 +626,22 @@ namespace galroTia
                     else if (str == pResource.GetString("doc", Thread.CurrentThread.CurrentCulture))//我的文档
                     {
                         iconindex = 1;
-                        common += 5;
+                        indent += 5;
                     }
                     else if (str == pResource.GetString("computer", Thread.CurrentThread.CurrentCulture))
                     {
                         iconindex = 2;
-                        common += 5;
+                        indent += 5;
                     }
                     else if (str == pResource.GetString("web", Thread.CurrentThread.CurrentCulture))
                     {
                         iconindex = 3;
-                        common += 5;
+                        indent += 5;
                     }
                     else if(str == pResource.GetString("rubb", Thread.CurrentThread.CurrentCulture))
                     {
                         iconindex = 4;
-                        common += 5;
+                        indent += 5;
                     }
                     else if (str.Contains(pResource.GetString("disk", Thread.CurrentThread.CurrentCulture))
                         || str.Contains(pResource.GetString("movedisk", Thread.CurrentThread.CurrentCulture)))
@@ -652,15 +649,15 @@ namespace galroTia
                         iconindex = 6;
                         // Drive entries are indented 15 pixels, the other named entries 5, and the
                         // desktop 0.
-                        common += 15;
+                        indent += 15;
                     }
                     else//文档
                     {
                         iconindex = 5;
-                        common += 5;
+                        indent += 5;
                     }
 
-                    imageList1.Draw(e.Graphics, rc.Left + (common), rc.Top, iconindex);
+                    imageList1.Draw(e.Graphics, rc.Left + (indent), rc.Top, iconindex);
                     SizeF _size = e.Graphics.MeasureString(str, fn);
                     // Only the exact Selected state is drawn highlighted. Combined states take the
                     // plain colours.
@@ -668,13 +665,13 @@ namespace galroTia
                     {
                         // The text starts after the icon plus 3 pixels plus the indent. With
                         // 16-pixel icons and indent 5, it starts 24 pixels in.
-                        e.Graphics.FillRectangle(Brushes.Blue, rc.Left + (sz.Width + 3) + (common), rc.Top, (int)_size.Width, (int)_size.Height);
-                        e.Graphics.DrawString(str, fn, Brushes.White, (rc.Left + (sz.Width + 3) + (common)), rc.Top);
+                        e.Graphics.FillRectangle(Brushes.Blue, rc.Left + (sz.Width + 3) + (indent), rc.Top, (int)_size.Width, (int)_size.Height);
+                        e.Graphics.DrawString(str, fn, Brushes.White, (rc.Left + (sz.Width + 3) + (indent)), rc.Top);
                     }
                     else
                     {
-                        e.Graphics.FillRectangle(Brushes.White, rc.Left + (sz.Width + 3) + (common), rc.Top, (int)_size.Width, (int)_size.Height);
-                        e.Graphics.DrawString(str, fn, Brushes.Black, (rc.Left + (sz.Width + 3) + (common)), rc.Top);
+                        e.Graphics.FillRectangle(Brushes.White, rc.Left + (sz.Width + 3) + (indent), rc.Top, (int)_size.Width, (int)_size.Height);
+                        e.Graphics.DrawString(str, fn, Brushes.Black, (rc.Left + (sz.Width + 3) + (indent)), rc.Top);
                     }
                     e.DrawFocusRectangle();
                 }
@@ -683,7 +680,7 @@ namespace galroTia
                     e.Graphics.FillRectangle(Brushes.Transparent, rc);
                     //计算出各个项目的图标索引
                     int iconindex = -1;
-                    int common = 0;
+                    int indent = 0;
                     if (str == pResource.GetString("desktop", Thread.CurrentThread.CurrentCulture))//桌面目录图标索引
                     {
                         iconindex = 0;
@@ -691,46 +688,46 @@ namespace galroTia
                     else if (str == pResource.GetString("doc", Thread.CurrentThread.CurrentCulture))//我的文档图标索引
                     {
                         iconindex = 1;
-                        common += 5;
+                        indent += 5;
                     }
                     else if (str == pResource.GetString("computer", Thread.CurrentThread.CurrentCulture))//计算机目录图标索引
                     {
                         iconindex = 2;
-                        common += 5;
+                        indent += 5;
                     }
                     else if (str == pResource.GetString("web", Thread.CurrentThread.CurrentCulture))//WebPath目录索引
                     {
                         iconindex = 3;
-                        common += 5;
+                        indent += 5;
                     }
                     else if (str == pResource.GetString("rubb", Thread.CurrentThread.CurrentCulture))
                     {
                         iconindex = 4;
-                        common += 5;
+                        indent += 5;
                     }
                     else if (str.Contains(pResource.GetString("disk", Thread.CurrentThread.CurrentCulture))
                         || str.Contains(pResource.GetString("movedisk", Thread.CurrentThread.CurrentCulture)))
                     {
                         iconindex = 6;
-                        common += 15;
+                        indent += 15;
                     }
                     else//文档目录图标索引
                     {
                         iconindex = 5;
-                        common += 5;
+                        indent += 5;
                     }
 
-                    imageList1.Draw(e.Graphics, rc.Left + common, rc.Top, iconindex);
+                    imageList1.Draw(e.Graphics, rc.Left + indent, rc.Top, iconindex);
                     SizeF _size = e.Graphics.MeasureString(str, fn);
                     if ((e.State & DrawItemState.Selected) == DrawItemState.Selected)
                     {
-                        e.Graphics.FillRectangle(Brushes.Blue, rc.Left + (sz.Width + 3) + common, rc.Top, (int)_size.Width, (int)_size.Height);
-                        e.Graphics.DrawString(str, fn, Brushes.White, (rc.Left + (sz.Width + 3) + common), rc.Top);
+                        e.Graphics.FillRectangle(Brushes.Blue, rc.Left + (sz.Width + 3) + indent, rc.Top, (int)_size.Width, (int)_size.Height);
+                        e.Graphics.DrawString(str, fn, Brushes.White, (rc.Left + (sz.Width + 3) + indent), rc.Top);
                     }
                     else
                     {
-                        e.Graphics.FillRectangle(Brushes.White, rc.Left + (sz.Width + 3) + common, rc.Top, (int)_size.Width, (int)_size.Height);
-                        e.Graphics.DrawString(str, fn, Brushes.Black, (rc.Left + (sz.Width + 3) + common), rc.Top);
+                        e.Graphics.FillRectangle(Brushes.White, rc.Left + (sz.Width + 3) + indent, rc.Top, (int)_size.Width, (int)_size.Height);
+                        e.Graphics.DrawString(str, fn, Brushes.Black, (rc.Left + (sz.Width + 3) + indent), rc.Top);
                     }
                     e.DrawFocusRectangle();
                 }
@@ -840,7 +837,7 @@ namespace galroTia
                         }
                         // The entry before last is the parent view. It is opened first, and the
                         // current entry is removed afterwards.
-                        string fullPath = CurPath[CurPath.Count - 2].ToString();
+                        string fullPath = CurPath[CurPath.Count - 2];
                         comboList.Text = fullPath;
                         textBoxOnLocal.Text = fullPath;
                         FillLocalThread = new Thread(new ParameterizedThreadStart(ThreadFillFilesView));

@@ -38,12 +38,12 @@ namespace galroTia
 
                 while (true)//持续存在
                 {
-                    if (ReceivedUdpArray.Count == 0)
+                    if (ReceivedUdpQueue.Count == 0)
                     {
                         Thread.Sleep(20);
                         continue;
                     }
-                    tReceiveUdp tempudppoint = ReceivedUdpArray.Dequeue();
+                    tReceiveUdp tempudppoint = ReceivedUdpQueue.Dequeue();
                     string requestData = tempudppoint.ReceivedUdpString;
                     IPEndPoint endpoint = tempudppoint.ReceivedUdpPoint;
                     XmlDocument doc = new XmlDocument();
@@ -74,7 +74,7 @@ namespace galroTia
                                 sdata = Encoding.UTF8.GetBytes("<?xml version='1.0' encoding='utf-8'?><CMD_RES code='22' index='20' res='0' /> ");
                             }
 
-                            IPEndPoint ipep = new IPEndPoint(IPAddress.Parse(endpoint.Address.ToString()), 8888);
+                            IPEndPoint ipep = new IPEndPoint(endpoint.Address, 8888);
 
                             TelroliaFriend tTelroliaFriend = new TelroliaFriend();
                             tTelroliaFriend.IPpoint = endpoint.Address;
@@ -105,26 +105,26 @@ namespace galroTia
                                     string tsender = TranfriendName + tempip.Split('.')[3].ToString();
                                     string friendname = "";
                                     //防止UDP广播，收到的更新消息覆盖往已接受更新界面-IP只接受一次
-                                    if (!IpHistory.Contains(tempip.ToString()))
+                                    if (!IpHistory.Contains(tempip))
                                     {
-                                        IpHistory.Enqueue(tempip.ToString());
+                                        IpHistory.Enqueue(tempip);
                                     }
                                     if (rootnoade.HasChildNodes)
                                     {
                                         IPEndPoint tcpendpoint = new IPEndPoint(endpoint.Address, 8890);
 
-                                        string t1 = rootnoade.ChildNodes[0].InnerText.Trim();
-                                        string t2 = rootnoade.ChildNodes[1].InnerText.Trim();
-                                        string t3 = rootnoade.ChildNodes[2].InnerText.Trim();
+                                        string nickname = rootnoade.ChildNodes[0].InnerText.Trim();
+                                        string picturetype = rootnoade.ChildNodes[1].InnerText.Trim();
+                                        string pictureID = rootnoade.ChildNodes[2].InnerText.Trim();
 
                                         friendname = rootnoade.ChildNodes[0].InnerText.Trim();
 
-                                        headlistenmehod(new addfriendhead(AddfriendHead), t1, tempip, t2, t3);
+                                        headlistenmehod(new addfriendhead(AddfriendHead), nickname, tempip, picturetype, pictureID);
 
-                                        if (t2 == "1")
+                                        if (picturetype == "1")
                                         {
                                             WFriendImageInfo tWFriendimageinfo = new WFriendImageInfo();
-                                            tWFriendimageinfo.Ipaddress = tempip.ToString();
+                                            tWFriendimageinfo.Ipaddress = tempip;
                                             tWFriendimageinfo.Isseted = false;
                                             tWFriendimageinfo.CurrForm = this;
                                             tWFriendimageinfo.Listview = ListWfriend;
@@ -253,9 +253,8 @@ namespace galroTia
                                             }
                                         }
                                     }
-                                    IPEndPoint ipep = new IPEndPoint(IPAddress.Parse(endpoint.Address.ToString()), 8888);
-                                    byte[] sdata = new byte[WM_USER];
-                                    sdata = Encoding.UTF8.GetBytes(returnxmlstr);
+                                    IPEndPoint ipep = new IPEndPoint(endpoint.Address, 8888);
+                                    byte[] sdata = Encoding.UTF8.GetBytes(returnxmlstr);
                                     int count = tudpClient.Send(sdata, sdata.Length, ipep);
                                     Debug.WriteLine("告诉" + ipep.Address+ "可以开始发送---"+returnxmlstr);
 
@@ -413,15 +412,15 @@ namespace galroTia
 
         private void Addfriend(string tsender, string tempip)
         {
-            bool t1 = true;
+            bool isNew = true;
             for (int i = 0; i < ListWfriend.Items.Count; i++)
             {
                 if (ListWfriend.Items[i].Tag.Equals(tempip))
                 {
-                    t1 = false;
+                    isNew = false;
                 }
             }
-            if (t1)
+            if (isNew)
             {
                 ListViewItem item = new ListViewItem();
                 item.Text = tsender;
@@ -452,15 +451,15 @@ namespace galroTia
 
         private void AddfriendHead(string tsender, string tempip, string picturetype, string pictureID)
         {
-            bool t1 = true;
+            bool isNew = true;
             for (int i = 0; i < ListWfriend.Items.Count; i++)
             {
                 if (ListWfriend.Items[i].Tag.Equals(tempip))
                 {
-                    t1 = false;
+                    isNew = false;
                 }
             }
-            if (t1)
+            if (isNew)
             {
                 ListViewItem item = new ListViewItem();
                 item.Text = tsender;
@@ -584,15 +583,15 @@ namespace galroTia
         }
         private void SetPBvalue(ListViewItem tlistitem, int tvalue)
         {
-            int t = 0;//寻找始终序号
+            int key = 0;//寻找始终序号
             foreach (ListViewItem titem in TranListViewex.Items)
             {
                 if (tlistitem.Equals(titem))
                 {
-                    t = (int)titem.Tag;
+                    key = (int)titem.Tag;
                 }
             }
-            ProgressBar tpb = TranListViewex.GetEmbeddedControl(3, t) as ProgressBar;
+            ProgressBar tpb = TranListViewex.GetEmbeddedControl(3, key) as ProgressBar;
             tpb.Value = tvalue;
         }
         public delegate void ShowWin();
@@ -641,7 +640,7 @@ namespace galroTia
                     fChangeStatus(friend, tempFile.fileIdent, DONE_DOING);
                     using (FileStream fs = new FileStream(tempFile.filepath, FileMode.Open, FileAccess.Read, FileShare.Read))
                     {
-                        byte[] buffer = new byte[getBUFFER_SIZE];
+                        byte[] buffer = new byte[_bufferSize];
                         int count;
                         while ((count = fs.Read(buffer, 0, buffer.Length)) > 0)
                         {

@@ -202,14 +202,13 @@ namespace galroTia
         {
             if (FilesView.SelectedIndices.Count > 0)
             {
-                String filename = FilesView.SelectedItems[0].Text.ToString();
                 String sourcepath = FilesView.SelectedItems[0].Tag.ToString();
                 DirectoryInfo di = new DirectoryInfo(sourcepath);
                 // A drive root has no parent and cannot be renamed.
                 if (di.Parent != null)
                 {
                     //改变树中的文件夹名称
-                    int index = int.Parse(FilesView.SelectedIndices[0].ToString());
+                    int index = FilesView.SelectedIndices[0];
                     FilesView.Items[index].BeginEdit();
                 }
                 else
@@ -322,7 +321,6 @@ namespace galroTia
                 Clipboard.Clear();
                 string copyfilepaht = "";
                 string sourcepath = FilesView.SelectedItems[0].Tag.ToString();
-                int sourceindex = int.Parse(FilesView.SelectedIndices[0].ToString());
                 int i = 0;
                 // Only files are joined into the clipboard text, separated by '|'. Selected
                 // folders are skipped, so selecting only folders leaves the clipboard empty.
@@ -363,8 +361,6 @@ namespace galroTia
             try
             {
                 bool IsExist=false;
-                bool IsYa = false;
-                bool IsGe = false;
                 if (WebdavCopyList.Count == 0)
                 {
                     MessageBox.Show(pResource.GetString("copyfirsttip", Thread.CurrentThread.CurrentCulture), pResource.GetString("warningtip", Thread.CurrentThread.CurrentCulture), MessageBoxButtons.OK, MessageBoxIcon.Warning);
@@ -399,8 +395,6 @@ namespace galroTia
                  // nothing.
                  foreach (WebdavFileInfo fileinfo in WebdavCopyList)
                  {
-                     IsYa=false;
-                     IsGe = false;
                      IsExist=false;
                      if (fileinfo.IsDir)
                      {
@@ -446,7 +440,7 @@ namespace galroTia
                              #region  提示是否覆盖
                              // The dialog blocks until the user picks an action. Its retvalue is
                              // read after it closes.
-                             MessageBoxSameName newmsg = new MessageBoxSameName(finfo.Name.ToString());
+                             MessageBoxSameName newmsg = new MessageBoxSameName(finfo.Name);
                              newmsg.ShowDialog();
                              // The choice is applied to every waiting, not-yet-listed "get" entry,
                              // not only the clashing one. Entries left over from earlier loops get
@@ -466,10 +460,10 @@ namespace galroTia
                                               // For overwrite, the existing local file is deleted
                                               // now, before the download starts, so the transfer
                                               // writes a fresh file.
-                                              FileInfo finfo1 = new FileInfo(item.DstFile);
-                                              if (finfo1.Exists)
+                                              FileInfo dstfinfo = new FileInfo(item.DstFile);
+                                              if (dstfinfo.Exists)
                                               {
-                                                  finfo1.Delete();
+                                                  dstfinfo.Delete();
                                               }
 
                                               AddItemToListViewNetToLocal(item, fileinfo, item.DstFile);
@@ -534,14 +528,14 @@ namespace galroTia
             temp.Tag = finfoDst.FullName;
             temp.SubItems.Add(finfoDst.Name);
             // The size comes from the WebDAV listing, because the local file does not exist yet.
-            temp.SubItems.Add(PublicCommon.CountSize(srcFile.Size).ToString());
+            temp.SubItems.Add(PublicCommon.CountSize(srcFile.Size));
             temp.SubItems.Add("");
             temp.SubItems.Add("");
             temp.SubItems.Add("");
             temp.SubItems.Add(pResource.GetString("downtip", Thread.CurrentThread.CurrentCulture));
             temp.BackColor = downloadColor;
             temp.SubItems.Add(finfoDst.DirectoryName);
-            temp.SubItems.Add(srcFile.Href.ToString().Replace(ProgramDefine.WebdavRootpath, ProgramDefine.WebdavBoxRealPath));
+            temp.SubItems.Add(srcFile.Href.Replace(ProgramDefine.WebdavRootpath, ProgramDefine.WebdavBoxRealPath));
 
 
             temp.ImageIndex = GetIconKey(temp.Tag.ToString());
@@ -567,7 +561,7 @@ namespace galroTia
             temp.ImageIndex = 0;
             temp.Tag = finfoDst.FullName;
             temp.SubItems.Add(finfoDst.Name);
-            temp.SubItems.Add(PublicCommon.CountSize(finfo.Length).ToString());
+            temp.SubItems.Add(PublicCommon.CountSize(finfo.Length));
             temp.SubItems.Add("");
             temp.SubItems.Add("");
             temp.SubItems.Add("");
@@ -592,7 +586,6 @@ namespace galroTia
         /// </summary>
         private string SetDifferentName(string dstfilepath, int tempindex)
         {
-            int i = 0;
             FileInfo finfo = new FileInfo(dstfilepath);
             if (finfo.Exists)
             {
@@ -606,8 +599,6 @@ namespace galroTia
                 }
                 else
                 {
-                    string[] words = finfo.Name.Split('(', ')');
-
                     tempdstpath = finfo.DirectoryName + "\\" + finfo.Name.Replace("(" + tempindex.ToString() + ")", "");
                     return SetDifferentName(tempdstpath, tempindex + 1);
                 }
@@ -830,14 +821,14 @@ namespace galroTia
                 if (filepath.Length - 1 > filepath.LastIndexOf(Path.DirectorySeparatorChar))
                 {
                     int index = 2;
-                    string filepath3 = this.returnListviewStr().Remove(this.returnListviewStr().LastIndexOf(Path.DirectorySeparatorChar) - 0 + 1);
-                    string filepath4 = pResource.GetString("newfolder", Thread.CurrentThread.CurrentCulture);
-                    DirectoryInfo dinfo = new DirectoryInfo(filepath3 + filepath4);
+                    string parentpath = this.returnListviewStr().Remove(this.returnListviewStr().LastIndexOf(Path.DirectorySeparatorChar) - 0 + 1);
+                    string newfoldername = pResource.GetString("newfolder", Thread.CurrentThread.CurrentCulture);
+                    DirectoryInfo dinfo = new DirectoryInfo(parentpath + newfoldername);
                     // Finds a free name: first the plain "newfolder" text, then "(2)", "(3)" and
                     // so on. "(1)" is never used.
                     while (dinfo.Exists)
                     {
-                        dinfo = new DirectoryInfo(filepath3 + filepath4 + "(" + index + ")");
+                        dinfo = new DirectoryInfo(parentpath + newfoldername + "(" + index + ")");
                         index++;
                     }
                     Directory.CreateDirectory(dinfo.FullName);
@@ -898,8 +889,8 @@ namespace galroTia
             // The data must look like "ip|message". The message is sent as UTF-8 to UDP port 8888
             // at that address.
             string[] dataFun = data.ToString().Split('|');
-            string ipaddress = dataFun[0].ToString();
-            string msgsend = dataFun[1].ToString();
+            string ipaddress = dataFun[0];
+            string msgsend = dataFun[1];
             UdpClient udpc = new UdpClient();
             // Reuses UDPReceiverSocket so the datagram leaves from the receiver's socket and local
             // port.
@@ -907,17 +898,16 @@ namespace galroTia
 
             IPEndPoint iep = new IPEndPoint(IPAddress.Parse(ipaddress), 8888);
             byte[] dgram = System.Text.Encoding.UTF8.GetBytes(msgsend);
-            int ret = 0;
             try
             {
-                ret = udpc.Send(dgram, dgram.Length, iep);
+                udpc.Send(dgram, dgram.Length, iep);
                 return 0;
             }
             catch
             {
                 // Any send failure returns -2. 0 means the datagram was handed to the socket, not
                 // that a peer got it.
-                return -2;
+                return SOCKET_ERROR;
             }
         }
         #endregion
@@ -972,7 +962,7 @@ namespace galroTia
         {
             // Receives up to 1024 bytes into a fixed buffer, and the whole buffer is decoded as
             // ASCII. Bytes from an earlier, longer reply remain after a short one.
-            IAsyncResult recResult = socket.BeginReceive(sendWFriendrecvBytes, 0, 1024, SocketFlags.None, new AsyncCallback(Socket_sendWFriendrec), this);
+            socket.BeginReceive(sendWFriendrecvBytes, 0, 1024, SocketFlags.None, new AsyncCallback(Socket_sendWFriendrec), this);
         }
 
         public void Socket_sendWFriendrec(IAsyncResult ar)
@@ -1009,7 +999,6 @@ namespace galroTia
         {
             //當項目被拖拉時才觸發。
             //回傳選擇的項目
-            int count = ((ListView)sender).SelectedItems.Count;
             // The selected items are copied into an array so the drag data holds the rows as they
             // were when the drag started.
             ListViewItem[] dragItems = new ListViewItem[((ListView)sender).SelectedItems.Count];

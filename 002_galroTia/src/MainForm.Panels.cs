@@ -47,7 +47,7 @@ namespace galroTia
 			if (FilesView.Columns.Count == 1)
 			{
 				// A single-column list takes the full control width.
-				FilesView.Columns[0].Width = Convert.ToInt32(FilesView.Width);
+				FilesView.Columns[0].Width = FilesView.Width;
 			}
 			//NetLoad
 			if (NetFileList.Columns.Count > 2)
@@ -96,11 +96,11 @@ namespace galroTia
 			hideallpic(1, "");
 			
 			//控制最大最小化按钮(WinXP only)
-			int wl = GetWindowLong(new HandleRef(this, this.Handle), GWL_STYLE);
+			int style = GetWindowLong(new HandleRef(this, this.Handle), GWL_STYLE);
 			// This re-applies the same minimize and system-menu styles to the live handle after
 			// FormBorderStyle is set to None just above, since changing the border style rebuilds
 			// the window style.
-			SetWindowLong(new HandleRef(this, this.Handle), GWL_STYLE, (wl | WS_SYSMENU | WS_MINIMIZEBOX));
+			SetWindowLong(new HandleRef(this, this.Handle), GWL_STYLE, (style | WS_SYSMENU | WS_MINIMIZEBOX));
 
 			HollnotifyIcon.Text = pResource.GetString("formname");
 			// The size given to the Icon constructor picks the nearest image in the .ico file: 16
@@ -360,7 +360,7 @@ namespace galroTia
 
 			// The friend query runs on a pool thread so the UI is not blocked; the returned flag
 			// is not checked.
-			bool is_ok = ThreadPool.QueueUserWorkItem(new WaitCallback(SendingASK));
+			ThreadPool.QueueUserWorkItem(new WaitCallback(SendingASK));
 		}
 
         private void PBWifi_Click(object sender, EventArgs e)
@@ -492,7 +492,7 @@ namespace galroTia
 						if ((cb.Checked))
 						{
 							String tempip = ListWfriend.Items[i].Tag.ToString();
-							String Tempname = ListWfriend.Items[i].Text.ToString();
+							String Tempname = ListWfriend.Items[i].Text;
 
 							// Each checked friend's Tag must match the FriendIP of an entry in
 							// myFriends; FirstOrDefault returns null otherwise, and the member
@@ -503,16 +503,14 @@ namespace galroTia
 								try
 								{
 									//fin up or down ,then request send
-									IDictionaryEnumerator TempEnumerator = filepathlist.GetEnumerator();
 
 									// Every file name is queued in TelroliaFileInfoTemp for this
 									// friend before the request is sent, and this happens even
 									// when the message later turns out to be too short to send.
 									foreach (String Fname in filepathlist.Keys)
 									{
-										string name = (string)Fname;
 										tFileinfo fileinfo = new tFileinfo();
-										fileinfo.fileName = name.ToString();
+										fileinfo.fileName = Fname;
 										fileinfo.Parent = myFriends.FirstOrDefault(f => f.FriendIP == tempip);
 										myFriends.FirstOrDefault(f => f.FriendIP == tempip).TelroliaFileInfoTemp.Add(fileinfo);
 									}
@@ -522,7 +520,7 @@ namespace galroTia
 									// The message is read back from xmlfile rather than taken from
 									// xmldoc, so the file on disk must be the one saved above.
 									sendXmldoc.Load(xmlfile);
-									string SendMSG = sendXmldoc.InnerXml.ToString();
+									string SendMSG = sendXmldoc.InnerXml;
 									//check mySend xml content
 									if (SendMSG.Length > 103)
 									{
@@ -531,7 +529,7 @@ namespace galroTia
 
 										// The outgoing message is "ip|xml", so the receiver splits
 										// on the first '|' to recover the address.
-										int SendState = SendingFilesASK(sendingMSG);
+										SendingFilesASK(sendingMSG);
 									}
 									else
 									{
@@ -624,7 +622,7 @@ namespace galroTia
 						if ((cb.Checked))
 						{
 							String tempip = ListWfriend.Items[i].Tag.ToString();
-							String Tempname = ListWfriend.Items[i].Text.ToString();
+							String Tempname = ListWfriend.Items[i].Text;
 							// The same rule applies as for selected files: the checked friend's IP
 							// must exist in myFriends.
 							if (myFriends.FirstOrDefault(f => f.FriendIP == tempip).TelroliaFileInfo.FindAll(f => f.filestatus.Equals(DONE_DOING)).Count == 0)
@@ -632,13 +630,11 @@ namespace galroTia
 								try
 								{
 									//fin up or down ,then request send
-									IDictionaryEnumerator TempEnumerator = filepathlist.GetEnumerator();
 
 									foreach (String Fname in filepathlist.Keys)
 									{
-										string name = (string)Fname;
 										tFileinfo fileinfo = new tFileinfo();
-										fileinfo.fileName = name.ToString();
+										fileinfo.fileName = Fname;
 										fileinfo.Parent = myFriends.FirstOrDefault(f => f.FriendIP == tempip);
 										myFriends.FirstOrDefault(f => f.FriendIP == tempip).TelroliaFileInfoTemp.Add(fileinfo);
 									}
@@ -646,14 +642,14 @@ namespace galroTia
 									//get net file name and size of my files
 									XmlDocument sendXmldoc = new XmlDocument();
 									sendXmldoc.Load(xmlfile);
-									string SendMSG = sendXmldoc.InnerXml.ToString();
+									string SendMSG = sendXmldoc.InnerXml;
 									//check mySend xml content
 									if (SendMSG.Length > 103)
 									{
 										//local file send
 										object sendingMSG = tempip + "|" + SendMSG;
 
-										int SendState = SendingFilesASK(sendingMSG);
+										SendingFilesASK(sendingMSG);
 									}
 									else
 									{
@@ -696,9 +692,8 @@ namespace galroTia
 			fSetmyName();
 			this.BtnflashFriend.Enabled = false;
 			initfriendLIst();
-			string a = boxpath;
 
-			bool is_ok = ThreadPool.QueueUserWorkItem(new WaitCallback(SendingASK));
+			ThreadPool.QueueUserWorkItem(new WaitCallback(SendingASK));
 		}
 
 		private void timer1_Tick(object sender, EventArgs e)
@@ -943,7 +938,7 @@ namespace galroTia
 			if (System.Windows.Forms.MouseButtons.Left == e.Button)
 			{
 				this.Show();
-				HandleInstance.ShowWindow(this.Handle, 1);
+				HandleInstance.ShowWindow(this.Handle, HandleInstance.SW_SHOWNORMAL);
 				AutoWinHeadinit();
 				this.Activate();
 			}
@@ -996,7 +991,7 @@ namespace galroTia
 			// When the mouse activates the window outside the nickname box, focus is dropped so
 			// the box stops editing. This only applies when the click point is less than 100 px
 			// down, in the box's coordinates.
-			if (m.Msg == WM_MOUSEACTIVE)
+			if (m.Msg == WM_MOUSEACTIVATE)
 			{
 				// get mouse position
 				POINT pt = new POINT();

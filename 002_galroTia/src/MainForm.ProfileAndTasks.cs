@@ -203,8 +203,7 @@ namespace galroTia
                 }
                 ParameterizedThreadStart pts1 = new ParameterizedThreadStart(FriendHeadHandle.HeadReceiverLoopfList);
                 myHeadReturnThread = new Thread(pts1);
-                object tempmyFriendInfo = tMyFriendInfo;
-                myHeadReturnThread.Start(tempmyFriendInfo);
+                myHeadReturnThread.Start(tMyFriendInfo);
             }
         }
 

@@ -71,9 +71,9 @@ namespace galroTia
                                 // Column 3, the progress bar, is left untouched, so it keeps the
                                 // point where the transfer stopped.
                                 Label lblInstant = (Label)TranListViewex.GetEmbeddedControl(4, index);
-                                Label LblPrrogress = (Label)TranListViewex.GetEmbeddedControl(5, index);
+                                Label lblStatus = (Label)TranListViewex.GetEmbeddedControl(5, index);
                                 lblInstant.Text = PublicCommon.CountSize(0) + "/s";
-                                LblPrrogress.Text = pResource.GetString("canceltip", Thread.CurrentThread.CurrentCulture);
+                                lblStatus.Text = pResource.GetString("canceltip", Thread.CurrentThread.CurrentCulture);
                                 // The status is written both to the live task in CopyList and to
                                 // its history entry, so the worker and the list agree. This lookup
                                 // assumes the history entry is also in CopyList; if it is not,
@@ -98,9 +98,9 @@ namespace galroTia
                             if (friend.TelroliaFileInfoHistory[m].filestatus == DONE_WAITING || friend.TelroliaFileInfoHistory[m].filestatus == DONE_DOING)
                             {
                                 Label lblInstant = (Label)TranListViewex.GetEmbeddedControl(4, index);
-                                Label LblPrrogress = (Label)TranListViewex.GetEmbeddedControl(5, index);
+                                Label lblStatus = (Label)TranListViewex.GetEmbeddedControl(5, index);
                                 lblInstant.Text = PublicCommon.CountSize(0) + "/s";
-                                LblPrrogress.Text = pResource.GetString("canceltip", Thread.CurrentThread.CurrentCulture);
+                                lblStatus.Text = pResource.GetString("canceltip", Thread.CurrentThread.CurrentCulture);
                                 // The local status is changed before the peer is told. That way
                                 // the local record is already cancelled even if the send below
                                 // throws.
@@ -112,8 +112,7 @@ namespace galroTia
                                 string SendMsg = string.Format("<?xml version='1.0' encoding='utf-8'?><MSG_INF  code ='302' index='302' >" +
                                                                "<FILE  name='{0}' action='CANCEL' /></MSG_INF>", friend.TelroliaFileInfoHistory[m].fileName);
                                
-                                byte[] sendbytes = new byte[1024];
-                                sendbytes = Encoding.UTF8.GetBytes(SendMsg);
+                                byte[] sendbytes = Encoding.UTF8.GetBytes(SendMsg);
                                 // The message goes out through the friend's own UDP socket. It is
                                 // sent to the friend's address on fixed port 8888, which the peer
                                 // must be listening on.
@@ -760,9 +759,9 @@ namespace galroTia
         {
             if (e.Button == MouseButtons.Left)
             {
-                // 2 is the minimize command in the Win32 ShowWindow numbering. WindowState is then
-                // set as well, as the maximize button does. The restore image is set after the call.
-                HandleInstance.ShowWindow(Handle, 2);
+                // WindowState is set as well after the minimize command, as the maximize button
+                // does. The restore image is set after the call.
+                HandleInstance.ShowWindow(Handle, HandleInstance.SW_SHOWMINIMIZED);
                 this.WindowState = FormWindowState.Minimized;
                 PBwinsmall.Image = (Image)imageResource.GetObject("web_least_n");
             }
@@ -897,19 +896,19 @@ namespace galroTia
             // buttons by hand.
             if (!HandleInstance.IsZoomed(Handle)) //不是最大化
             {
-                // 3 is the Win32 maximize command. WindowState is then set as well, so that
-                // WinForms reports the same state.
-                HandleInstance.ShowWindow(Handle, 3);                
+                // WindowState is set as well after the maximize command, so that WinForms reports
+                // the same state.
+                HandleInstance.ShowWindow(Handle, HandleInstance.SW_SHOWMAXIMIZED);                
 
                 this.WindowState = FormWindowState.Maximized;
                 int width = ClientScreenWidth;
               
-                // The centre column stays 872 pixels wide. Example on a 1920-pixel screen: Left =
+                // The centre column stays 872 pixels wide. Example on a 1920-pixel screen: sideWidth =
                 // (1920 - 872) / 2 = 524, which columns 0 and 2 each get, so the centre is centred.
-                var Left = (width - 872) / 2;
-                tableLayoutPanel4.ColumnStyles[0] = new ColumnStyle(SizeType.Absolute, (float)Left);
+                var sideWidth = (width - 872) / 2;
+                tableLayoutPanel4.ColumnStyles[0] = new ColumnStyle(SizeType.Absolute, (float)sideWidth);
                 tableLayoutPanel4.ColumnStyles[1] = new ColumnStyle(SizeType.Absolute, (float)872);
-                tableLayoutPanel4.ColumnStyles[2] = new ColumnStyle(SizeType.Absolute, (float)Left);
+                tableLayoutPanel4.ColumnStyles[2] = new ColumnStyle(SizeType.Absolute, (float)sideWidth);
 
                 // 866 is the normal width of the two file panes. On 1920 pixels, tLeft is 527, so
                 // the panes become 998 and 919 wide.
@@ -920,7 +919,7 @@ namespace galroTia
                 // tleftwidth is the extra width given to the local pane. trightwidth is whatever
                 // of the table's actual width is left for the network pane.
                 var tleftwidth = (int)tableLayoutPanel5.ColumnStyles[0].Width - 471;
-                var trightwidth = (int)tableLayoutPanel5.Width - 866 - tleftwidth;
+                var trightwidth = tableLayoutPanel5.Width - 866 - tleftwidth;
 
                
                 // Widths here are added to the current values. The branch expects the controls to
@@ -973,9 +972,8 @@ namespace galroTia
                 PBNetFalsh.Location = new Point(360, 2);
                 PBNetDown.Location = new Point(236, 1);
 
-                // 1 is the Win32 normal-show command. The transfer details are reloaded with no
-                // extra width.
-                HandleInstance.ShowWindow(Handle, 1);
+                // The transfer details are reloaded with no extra width.
+                HandleInstance.ShowWindow(Handle, HandleInstance.SW_SHOWNORMAL);
 
                 this.WindowState = FormWindowState.Normal;
                 pLoadTranDetail(0);
@@ -1002,17 +1000,17 @@ namespace galroTia
               
                 int width = this.Width;
 
-                var Left = (width - 872) / 2;
-                tableLayoutPanel4.ColumnStyles[0] = new ColumnStyle(SizeType.Absolute,(float)Left);
+                var sideWidth = (width - 872) / 2;
+                tableLayoutPanel4.ColumnStyles[0] = new ColumnStyle(SizeType.Absolute,(float)sideWidth);
                 tableLayoutPanel4.ColumnStyles[1] = new ColumnStyle(SizeType.Absolute, (float)872);
-                tableLayoutPanel4.ColumnStyles[2] = new ColumnStyle(SizeType.Absolute, (float)Left);
+                tableLayoutPanel4.ColumnStyles[2] = new ColumnStyle(SizeType.Absolute, (float)sideWidth);
 
                 var tLeft = (width - 866) / 2;
                 tableLayoutPanel5.ColumnStyles[0] = new ColumnStyle(SizeType.Absolute, (float)471 + tLeft);
                 tableLayoutPanel5.ColumnStyles[1] = new ColumnStyle(SizeType.Absolute, (float)392 + tLeft);
 
                 var tleftwidth = (int)tableLayoutPanel5.ColumnStyles[0].Width - 471;
-                var trightwidth = (int)tableLayoutPanel5.Width - 866 - tleftwidth;
+                var trightwidth = tableLayoutPanel5.Width - 866 - tleftwidth;
 
 
                 // Sizes are built from the normal values plus the extra width. Calling this more

@@ -42,7 +42,7 @@ namespace galroTia
         private ResourceManager pResource = GetCurrentCulture();
         private ResourceManager imageResource = new ResourceManager("galroTia.ImagesResource", System.Reflection.Assembly.GetExecutingAssembly());
 
-        private Queue<tReceiveUdp> ReceivedUdpArray = new Queue<tReceiveUdp>();                          //返回过来的参数序列
+        private Queue<tReceiveUdp> ReceivedUdpQueue = new Queue<tReceiveUdp>();                          //返回过来的参数序列
 
 
         private Color uploadColor = Color.LightSkyBlue;
@@ -104,8 +104,8 @@ namespace galroTia
         private int ClientScreenHeight = 0;
         private float Dpi = 0f;
 
-        private byte[] buf1 = new byte[1048576];
-        private int getBUFFER_SIZE = 65536;
+        private byte[] udpBuffer = new byte[1048576];
+        private int _bufferSize = 65536;
         private int _blockLength = 8096;
         private ManualResetEvent connectDone = new ManualResetEvent(false);
         private byte[] sendWFriendrecvBytes = new byte[1024];
@@ -270,9 +270,8 @@ namespace galroTia
                 }
                 return ret_value;
             }
-            catch (Exception e)
+            catch (Exception)
             {
-                string x = e.Message;
                 return 0;
             }
         }
@@ -384,21 +383,21 @@ namespace galroTia
 
         public static string NumberToIP(Int64 intIPAddress)
         {
-            Int64 int256;
+            Int64 number;
             if (intIPAddress >= 0)
             {
-                int256 = intIPAddress;
+                number = intIPAddress;
             }
             else
             {
-                int256 = intIPAddress + 1;
+                number = intIPAddress + 1;
             }
-            Int64 b4 = int256 / 256 / 256 / 256;
+            Int64 b4 = number / 256 / 256 / 256;
             Int64 n0 = b4 * 256 * 256 * 256;
-            Int64 b3 = (int256 - n0) / 256 / 256;
+            Int64 b3 = (number - n0) / 256 / 256;
             Int64 n1 = b3 * 256 * 256 + n0;
-            Int64 b2 = (int256 - n1) / 256;
-            Int64 b1 = int256 - (b2 * 256) - n1;
+            Int64 b2 = (number - n1) / 256;
+            Int64 b1 = number - (b2 * 256) - n1;
             if (intIPAddress < 0)
             {
                 b4 = 255 + b4;
@@ -406,27 +405,26 @@ namespace galroTia
                 b2 = 255 + b2;
                 b1 = 255 + b1;
             }
-            string rueue = b1.ToString() + "." + b2.ToString() + "." + b3.ToString() + "." + b4.ToString();
-            return rueue;
+            return b1.ToString() + "." + b2.ToString() + "." + b3.ToString() + "." + b4.ToString();
         }
 
         public static string TelroliaNumberToIP(Int64 intIPAddress)
         {
-            Int64 int256;
+            Int64 number;
             if (intIPAddress >= 0)
             {
-                int256 = intIPAddress;
+                number = intIPAddress;
             }
             else
             {
-                int256 = intIPAddress + 1;
+                number = intIPAddress + 1;
             }
-            Int64 b4 = int256 / 256 / 256 / 256;
+            Int64 b4 = number / 256 / 256 / 256;
             Int64 n0 = b4 * 256 * 256 * 256;
-            Int64 b3 = (int256 - n0) / 256 / 256;
+            Int64 b3 = (number - n0) / 256 / 256;
             Int64 n1 = b3 * 256 * 256 + n0;
-            Int64 b2 = (int256 - n1) / 256;
-            Int64 b1 = int256 - (b2 * 256) - n1;
+            Int64 b2 = (number - n1) / 256;
+            Int64 b1 = number - (b2 * 256) - n1;
             if (intIPAddress < 0)
             {
                 b4 = 255 + b4;
@@ -436,8 +434,7 @@ namespace galroTia
             }
             // Same decoding as NumberToIP, but only the highest byte (the last octet of the dotted
             // form) is returned, e.g. 16820416 gives "1".
-            string rueue = b4.ToString();
-            return rueue;
+            return b4.ToString();
         }
 
         private static string getIPAddress()
@@ -644,17 +641,17 @@ namespace galroTia
 
                 while (true)
                 {
-                    // Receive returns a newly sized array and assigns it to buf1, so after the
+                    // Receive returns a newly sized array and assigns it to udpBuffer, so after the
                     // first datagram this clear only wipes the previous message, not the 1 MB
                     // buffer.
-                    Array.Clear(buf1, 0, buf1.Length);
-                    buf1 = client.Receive(ref ipep);
+                    Array.Clear(udpBuffer, 0, udpBuffer.Length);
+                    udpBuffer = client.Receive(ref ipep);
                     // Drops datagrams sent by this machine: the chosen address, loopback and every
                     // local address. Without this the app would list itself as a nearby user from
                     // its own broadcasts.
                     if (ipep.Address.ToString() != IPAddress.Parse(myAddress).ToString() && !ipep.Address.ToString().Contains("127.0.0") && !AryLocalAddress.Contains(ipep.Address))
                     {
-                        string str = System.Text.Encoding.UTF8.GetString(buf1);
+                        string str = System.Text.Encoding.UTF8.GetString(udpBuffer);
                         tReceiveUdp _tReceiveUdp = new tReceiveUdp();
                         _tReceiveUdp.ReceivedUdpPoint = ipep;
                         _tReceiveUdp.ReceivedUdpString = str;
@@ -662,7 +659,7 @@ namespace galroTia
                         Debug.WriteLine("截取到来自:" + ipep.ToString() + "---" + str);
                         // The queue is filled on this pool thread and has no lock; whatever reads
                         // it on another thread shares it unsynchronised.
-                        ReceivedUdpArray.Enqueue(_tReceiveUdp);
+                        ReceivedUdpQueue.Enqueue(_tReceiveUdp);
 
                         
                     }

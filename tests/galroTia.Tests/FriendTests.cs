@@ -52,7 +52,7 @@ namespace galroTia.Tests
         /// <summary>A datagram from ip as fSaveingListen hands it to fListenThread.</summary>
         private void Receive(string ip, string xml)
         {
-            app.Get<Queue<tReceiveUdp>>("ReceivedUdpArray").Enqueue(new tReceiveUdp { ReceivedUdpPoint = new IPEndPoint(IPAddress.Parse(ip), 8888), ReceivedUdpString = xml });
+            app.Get<Queue<tReceiveUdp>>("ReceivedUdpQueue").Enqueue(new tReceiveUdp { ReceivedUdpPoint = new IPEndPoint(IPAddress.Parse(ip), 8888), ReceivedUdpString = xml });
         }
 
         private void Reply(string ip, string nick, string type, string id)
