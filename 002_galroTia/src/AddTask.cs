@@ -42,7 +42,7 @@ namespace galroTia
             // above vertical centre, e.g. a 1080-high area and a 200-high form gives a top of 340
             // - 100 = 240.
             this.Location = new System.Drawing.Point(Screen.GetWorkingArea(this).Width / 2 - this.Width / 2, Screen.GetWorkingArea(this).Height / 2 - this.Height / 2 - 100);
-            // The flag combines AW_BLEND (0x80000) and AW_VER_NEGATIVE (0x4) for a 500 ms fade-in.
+            // The flag combines AW_SLIDE (0x40000) and AW_VER_POSITIVE (0x4) for a 500 ms slide downwards.
             ShowFormAnimation.AnimateWindow(this.Handle, 500, 262148);
             init();
             // Setting the text fires TextChanged, so a link passed in starts sniffing as soon as
@@ -111,8 +111,8 @@ namespace galroTia
             lab_confirm.Focus();
             // The form must be shown with a MainForm as Owner; any other owner makes this cast
             // throw.
-            MainForm DownloadForm = (MainForm)Owner;
-            if (DownloadForm.DownloadSavingPath == "")
+            MainForm mainForm = (MainForm)Owner;
+            if (mainForm.DownloadSavingPath == "")
             {
                 MessageBox.Show("无法获取微路由存储设备");
             }
@@ -126,7 +126,7 @@ namespace galroTia
                 {
                     CrossFormAddClass AddCla = new CrossFormAddClass();                 
                     AddCla.AddXml = Outxml;
-                    OutDownloadclass.MyMainForm = DownloadForm;
+                    OutDownloadclass.MyMainForm = mainForm;
                     AddCla.DownloadItem = OutDownloadclass;
                     // The download is sent on a pool thread so the socket work does not block the
                     // UI, and the dialog closes without waiting for the result.
@@ -296,18 +296,18 @@ namespace galroTia
                 // Every text change clears the list and starts a new sniff, so typing a link
                 // character by character queues one request per keystroke.
                 listTaskDetail.Items.Clear();               
-                MainForm DownloadForm = (MainForm)Owner;
-                if (DownloadForm.DownloadSavingPath == "")
+                MainForm mainForm = (MainForm)Owner;
+                if (mainForm.DownloadSavingPath == "")
                 {
                     MessageBox.Show("无法获取微路由存储设备");
                 }
                 else
                 {
                     DownloadClass AddCla = new DownloadClass();
-                    AddCla.MyForm1 = this;
+                    AddCla.MyAddTaskForm = this;
                     AddCla.UrlList = new List<string>();
                     AddCla.UrlList.Add(RichTextPath.Text);
-                    AddCla.Location = DownloadForm.DownloadSavingPath;                  
+                    AddCla.Location = mainForm.DownloadSavingPath;                  
                     AddCla.Filename = RichTextPath.Text.Substring(RichTextPath.Text.LastIndexOf("/") + 1, RichTextPath.Text.Length - 1 - RichTextPath.Text.LastIndexOf("/"));
                     ThreadPool.QueueUserWorkItem(TaskSocket.ThreadSnifDownloadFile, AddCla);
                 }

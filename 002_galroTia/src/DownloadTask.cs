@@ -28,7 +28,7 @@ namespace galroTia
             InitializeComponent();
             this.BackColor = ProgramDefine.TelroliaFormColor;
             initTimer();
-            initTimer2();
+            initLongTimer();
         }
 
         /// <summary>
@@ -97,7 +97,7 @@ namespace galroTia
         /// Setting Enabled to true already starts a WinForms timer, so the two-second timer runs
         /// from construction even without a Start call.
         /// </summary>
-        private void initTimer2()
+        private void initLongTimer()
         {
             longTimer.Enabled = true;
             longTimer.Interval = 2000;
@@ -120,7 +120,7 @@ namespace galroTia
                         Model.DownloadClass newitem = (Model.DownloadClass)(listDownloading.Items[i].Tag);
                         // Only rows in status "3" are polled. Waiting, paused and failed rows keep
                         // their last shown values.
-                        if (newitem.Status == "3")
+                        if (newitem.Status == SocketClass.TaskSocket.DOWNLOAD_STATUS_DOWNLOADING)
                         {
                             Model.DownloadClass downitem = new Model.DownloadClass();
                             downitem.TaskID = newitem.TaskID;
@@ -301,7 +301,7 @@ namespace galroTia
                 // the row it was queued for.
                 // Rows that are already waiting ("1") or downloading ("3") are skipped. All other
                 // rows are asked to restart and shown as waiting.
-                if (downitem.Status != "1" && downitem.Status != "3")
+                if (downitem.Status != SocketClass.TaskSocket.DOWNLOAD_STATUS_WAIT && downitem.Status != SocketClass.TaskSocket.DOWNLOAD_STATUS_DOWNLOADING)
                 {
                     listDownloading.SelectedItems[i].ImageIndex = 0;
                     System.Threading.ThreadPool.QueueUserWorkItem(SocketMethod.ThreadSetRestart, new Model.DownloadClass { MyForm = this, TaskID = downitem.TaskID });
@@ -354,9 +354,9 @@ namespace galroTia
                 Model.DownloadClass downitem = (Model.DownloadClass)listDownloading.SelectedItems[i].Tag;
                 // Only waiting ("1") and downloading ("3") rows are asked to pause. Rows in other
                 // states are left as they are, but the sleep still applies to them.
-                if (downitem.Status == "1" || downitem.Status == "3")
+                if (downitem.Status == SocketClass.TaskSocket.DOWNLOAD_STATUS_WAIT || downitem.Status == SocketClass.TaskSocket.DOWNLOAD_STATUS_DOWNLOADING)
                 {
-                    if (downitem.Status == "3")
+                    if (downitem.Status == SocketClass.TaskSocket.DOWNLOAD_STATUS_DOWNLOADING)
                     {
                         listDownloading.SelectedItems[i].ImageIndex = 1;
                     }
@@ -563,8 +563,8 @@ namespace galroTia
         /// <summary>
         /// 多线程方法：为下载中列表增项
         /// </summary>
-        public delegate void AddListItemDele1(Model.DownloadClass downloaditem, bool turnRed);
-        public void AddListItemMethod1(AddListItemDele1 temp, Model.DownloadClass downloaditem, bool turnRed)
+        public delegate void AddDownloadingListItemDele(Model.DownloadClass downloaditem, bool turnRed);
+        public void AddDownloadingListItemMethod(AddDownloadingListItemDele temp, Model.DownloadClass downloaditem, bool turnRed)
         {
             if (this.InvokeRequired)
             {
@@ -572,14 +572,14 @@ namespace galroTia
             }
             else
             {
-                AddListItem1(downloaditem, turnRed);
+                AddDownloadingListItem(downloaditem, turnRed);
             }
         }
         /// <summary>
         /// 下载中添加
         /// <param name="downloaditem"/>下载的任务对象
         /// </summary>
-        public void AddListItem1(Model.DownloadClass downloaditem, bool turnRed)
+        public void AddDownloadingListItem(Model.DownloadClass downloaditem, bool turnRed)
         {
             ListViewItem listitem = new ListViewItem();
             listitem.ToolTipText = downloaditem.Filename;
@@ -587,7 +587,7 @@ namespace galroTia
             listitem.Text = downloaditem.Filename;
             // Image 1 is shown for status "3" and image 0 for every other status, matching the
             // order of imageList1.
-            if (downloaditem.Status == "3")
+            if (downloaditem.Status == SocketClass.TaskSocket.DOWNLOAD_STATUS_DOWNLOADING)
             {
                 listitem.ImageIndex = 1;
             }
@@ -774,7 +774,7 @@ namespace galroTia
             {
                 // Status "3" shows image 1 and anything else shows image 0, the same mapping used
                 // when a row is created.
-                if (state == "3")
+                if (state == SocketClass.TaskSocket.DOWNLOAD_STATUS_DOWNLOADING)
                 {
                     listDownloading.Items[pItemrowindex].ImageIndex = 1;
                 }
@@ -813,7 +813,7 @@ namespace galroTia
                 Model.DownloadClass downitem = (Model.DownloadClass)listDownloading.Items[pItemRowindex].Tag;
                 // The bar is redrawn only while the row's stored status is "3", so a late reply
                 // for a paused row does not move its bar.
-                if (downitem.Status == "3")
+                if (downitem.Status == SocketClass.TaskSocket.DOWNLOAD_STATUS_DOWNLOADING)
                 {
                     TelroliaProcessBar control = (TelroliaProcessBar)listDownloading.GetEmbeddedControl(3, controlrowindex);
                     control.Init(percent);
@@ -945,15 +945,15 @@ namespace galroTia
             // Any unknown code is shown unchanged.
             switch (statusmark)
             {
-                case "4"://下载完成
+                case SocketClass.TaskSocket.DOWNLOAD_STATUS_DOWNLOADED://下载完成
                     return "已下载";
-                case "3"://正在下载
+                case SocketClass.TaskSocket.DOWNLOAD_STATUS_DOWNLOADING://正在下载
                     return "下载中";
-                case "5"://下载失败
+                case SocketClass.TaskSocket.DOWNLOAD_STATUS_ERROR://下载失败
                     return "下载失败";
-                case "2"://已经停止下载
+                case SocketClass.TaskSocket.DOWNLOAD_STATUS_PAUSE://已经停止下载
                     return "暂停中";
-                case "1"://还没开始下载
+                case SocketClass.TaskSocket.DOWNLOAD_STATUS_WAIT://还没开始下载
                     return "等待中";
                 case ""://正在处理下载
                     return "处理中";
@@ -994,11 +994,11 @@ namespace galroTia
                 // Waiting or downloading rows are paused and others are restarted. Passing "1"
                 // selects image 0, because only "3" gives image 1. In the else branch the status
                 // is never "1" or "3", so it also gives image 0.
-                if (downitem.Status == "1" || downitem.Status == "3")
+                if (downitem.Status == SocketClass.TaskSocket.DOWNLOAD_STATUS_WAIT || downitem.Status == SocketClass.TaskSocket.DOWNLOAD_STATUS_DOWNLOADING)
                 {
                     System.Threading.ThreadPool.QueueUserWorkItem(SocketMethod.ThreadSetPause, new Model.DownloadClass { MyForm = this, TaskID = downitem.TaskID });
                     UpdateListItamMethod(UpdateListItam, ControlItem.Index, 2, "暂停中");
-                    UpdateListItamImageIndexMethod(UpdateListItamImageIndex, ControlItem.Index, "1");
+                    UpdateListItamImageIndexMethod(UpdateListItamImageIndex, ControlItem.Index, SocketClass.TaskSocket.DOWNLOAD_STATUS_WAIT);
                 }
                 else
                 {

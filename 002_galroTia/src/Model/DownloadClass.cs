@@ -67,14 +67,14 @@ namespace galroTia.Model
             get { return _myform; }
             set { _myform = value; }
         }
-        private AddTask _myform1;
+        private AddTask _myaddtaskform;
         /// <summary>
         /// 窗体2
         /// </summary>
-        public AddTask MyForm1
+        public AddTask MyAddTaskForm
         {
-            get { return _myform1; }
-            set { _myform1 = value; }
+            get { return _myaddtaskform; }
+            set { _myaddtaskform = value; }
         }
         private MainForm  _mainform;
         /// <summary>

@@ -218,11 +218,11 @@ namespace galroTia.SocketClass
                 {
                     try
                     {
-                        PictureBox name1 = myfriendlist.GetEmbeddedControl(0, i) as PictureBox;
-                        Label name2 = myfriendlist.GetEmbeddedControl(1, i) as Label;
-                        if (name2.Tag.ToString() == tempip)
+                        PictureBox headPicture = myfriendlist.GetEmbeddedControl(0, i) as PictureBox;
+                        Label nameLabel = myfriendlist.GetEmbeddedControl(1, i) as Label;
+                        if (nameLabel.Tag.ToString() == tempip)
                         {
-                            name1.Image = headimage;
+                            headPicture.Image = headimage;
                         }
                     }
                     catch
@@ -291,7 +291,7 @@ namespace galroTia.SocketClass
         {
             string tcphead = System.Text.Encoding.UTF8.GetString(tcpdata);
             //读取头像
-            Socket httpclient = friendimage.ServerSocket;
+            Socket headSocket = friendimage.ServerSocket;
             // The decoded buffer is always long enough for Substring(0, 5), even for a short
             // request.
             if (tcphead.Substring(0, 5) == "<?xml" && tcphead.Contains("<CMD_RES"))
@@ -326,7 +326,7 @@ namespace galroTia.SocketClass
                     {
                         // Raw image bytes with no header. The requester reads until close, and
                         // ReceicerWaitBack closes the socket only after this pause returns.
-                        httpclient.Send(persondata);
+                        headSocket.Send(persondata);
                         System.Threading.Thread.Sleep(1000);
                     }
                     catch(Exception ex)

@@ -164,15 +164,15 @@ namespace galroTia.SocketClass
             try
             {
                 tcpclient.Connect(endpoint);
-                MainForm gettmpData1 = data as MainForm;
-                DownloadTask gettmpData2 = data as DownloadTask;
+                MainForm mainForm = data as MainForm;
+                DownloadTask downloadForm = data as DownloadTask;
                 //获取下载目录
                 XmlDocument doc = XmlHelper.BuildXmlDoc("CMD_REQ", "16", "16", null);
-                byte[] data1 = Encoding.UTF8.GetBytes(doc.InnerXml.ToString());
+                byte[] sendBytes = Encoding.UTF8.GetBytes(doc.InnerXml);
                 int sendlen = 0;
                 try
                 {
-                    sendlen = tcpclient.Send(data1, data1.Length, SocketFlags.None);
+                    sendlen = tcpclient.Send(sendBytes, sendBytes.Length, SocketFlags.None);
                 }
                 catch (System.Exception ex)
                 {
@@ -185,8 +185,8 @@ namespace galroTia.SocketClass
                 {
                 }
                 galroTia.Model.DownloadClass downItem = new Model.DownloadClass();
-                downItem.MyMainForm = gettmpData1;
-                downItem.MyForm = gettmpData2;
+                downItem.MyMainForm = mainForm;
+                downItem.MyForm = downloadForm;
                 AllThreadWaitBack(downItem, tcpclient);
                 tcpclient.Close();
             }
@@ -211,12 +211,12 @@ namespace galroTia.SocketClass
             {
                 tcpclient.Connect(endpoint);
 
-                MainForm gettmpData1 = null;
-                DownloadTask gettmpData2 = null;
+                MainForm mainForm = null;
+                DownloadTask downloadForm = null;
 
                 try
                 {
-                    gettmpData1 = data as MainForm;
+                    mainForm = data as MainForm;
                 }
                 catch
                 {
@@ -225,7 +225,7 @@ namespace galroTia.SocketClass
 
                 try
                 {
-                    gettmpData2 = data as DownloadTask;
+                    downloadForm = data as DownloadTask;
                 }
                 catch
                 {
@@ -239,13 +239,13 @@ namespace galroTia.SocketClass
                           new TelroliaXmlNode("TASKID","255",null) //总状态
                       });
 
-                byte[] data1 = Encoding.UTF8.GetBytes(doc.InnerXml.ToString());
+                byte[] sendBytes = Encoding.UTF8.GetBytes(doc.InnerXml);
 
                 int sendlen = 0;
 
                 try
                 {
-                    sendlen = tcpclient.Send(data1, data1.Length, SocketFlags.None);
+                    sendlen = tcpclient.Send(sendBytes, sendBytes.Length, SocketFlags.None);
                 }
                 catch (System.Exception ex)
                 {
@@ -257,13 +257,13 @@ namespace galroTia.SocketClass
                 }
 
                 galroTia.Model.DownloadClass downItem = new Model.DownloadClass();
-                if (gettmpData1 != null)
+                if (mainForm != null)
                 {
-                    downItem.MyMainForm = gettmpData1;
+                    downItem.MyMainForm = mainForm;
                 }
-                if (gettmpData2 != null)
+                if (downloadForm != null)
                 {
-                    downItem.MyForm = gettmpData2;
+                    downItem.MyForm = downloadForm;
                 }
                 AllThreadWaitBack(downItem, tcpclient);
 
@@ -288,7 +288,7 @@ namespace galroTia.SocketClass
             {
                 tcpclient.Connect(endpoint);
 
-                DownloadTask gettmpData2 = data as DownloadTask;
+                DownloadTask downloadForm = data as DownloadTask;
 
                 // TASKID 255 with PROPS 127 requests the whole task list with all fields, which
                 // process_cmd handles as a full refresh.
@@ -298,13 +298,13 @@ namespace galroTia.SocketClass
                           new TelroliaXmlNode("PROPS","127",null)
                       });
 
-                byte[] data1 = Encoding.UTF8.GetBytes(doc.InnerXml.ToString());
+                byte[] sendBytes = Encoding.UTF8.GetBytes(doc.InnerXml);
 
                 int sendlen = 0;
 
                 try
                 {
-                    sendlen = tcpclient.Send(data1, data1.Length, SocketFlags.None);
+                    sendlen = tcpclient.Send(sendBytes, sendBytes.Length, SocketFlags.None);
                 }
                 catch (System.Exception ex)
                 {
@@ -316,7 +316,7 @@ namespace galroTia.SocketClass
 
 
                 galroTia.Model.DownloadClass downItem = new Model.DownloadClass();
-                downItem.MyForm = gettmpData2;
+                downItem.MyForm = downloadForm;
                 AllThreadWaitBack(downItem, tcpclient);
 
                 tcpclient.Close();
@@ -340,7 +340,7 @@ namespace galroTia.SocketClass
             {
                 tcpclient.Connect(endpoint);
 
-                MainForm gettmpData2 = data as MainForm;
+                MainForm mainForm = data as MainForm;
 
                 XmlDocument doc = XmlHelper.BuildXmlDoc("CMD_REQ", "610", "610", new List<TelroliaXmlNode>()
                       {
@@ -348,13 +348,13 @@ namespace galroTia.SocketClass
                           new TelroliaXmlNode("PROPS","127",null)
                       });
 
-                byte[] data1 = Encoding.UTF8.GetBytes(doc.InnerXml.ToString());
+                byte[] sendBytes = Encoding.UTF8.GetBytes(doc.InnerXml);
 
                 int sendlen = 0;
 
                 try
                 {
-                    sendlen = tcpclient.Send(data1, data1.Length, SocketFlags.None);
+                    sendlen = tcpclient.Send(sendBytes, sendBytes.Length, SocketFlags.None);
                 }
                 catch (System.Exception ex)
                 {
@@ -366,7 +366,7 @@ namespace galroTia.SocketClass
 
 
                 galroTia.Model.DownloadClass downItem = new Model.DownloadClass();
-                downItem.MyMainForm = gettmpData2;
+                downItem.MyMainForm = mainForm;
                 AllThreadWaitBack(downItem, tcpclient);
 
                 tcpclient.Close();
@@ -398,13 +398,13 @@ namespace galroTia.SocketClass
                           new TelroliaXmlNode("PROPS","106",null)
                       });
 
-                byte[] data1 = Encoding.UTF8.GetBytes(doc.InnerXml.ToString());
+                byte[] sendBytes = Encoding.UTF8.GetBytes(doc.InnerXml);
 
                 int sendlen = 0;
 
                 try
                 {
-                    sendlen = tcpclient.Send(data1, data1.Length, SocketFlags.None);
+                    sendlen = tcpclient.Send(sendBytes, sendBytes.Length, SocketFlags.None);
                 }
                 catch (System.Exception ex)
                 {
@@ -447,13 +447,13 @@ namespace galroTia.SocketClass
                           new TelroliaXmlNode("TASKID",tempTaskID,null)
                       });
 
-                byte[] data1 = Encoding.UTF8.GetBytes(doc.InnerXml.ToString());
+                byte[] sendBytes = Encoding.UTF8.GetBytes(doc.InnerXml);
 
                 int sendlen = 0;
 
                 try
                 {
-                    sendlen = tcpclient.Send(data1, data1.Length, SocketFlags.None);
+                    sendlen = tcpclient.Send(sendBytes, sendBytes.Length, SocketFlags.None);
                 }
                 catch (System.Exception ex)
                 {
@@ -495,13 +495,13 @@ namespace galroTia.SocketClass
                           new TelroliaXmlNode("TASKID",tempTaskID,null)
                       });
 
-                byte[] data1 = Encoding.UTF8.GetBytes(doc.InnerXml.ToString());
+                byte[] sendBytes = Encoding.UTF8.GetBytes(doc.InnerXml);
 
                 int sendlen = 0;
 
                 try
                 {
-                    sendlen = tcpclient.Send(data1, data1.Length, SocketFlags.None);
+                    sendlen = tcpclient.Send(sendBytes, sendBytes.Length, SocketFlags.None);
                 }
                 catch (System.Exception ex)
                 {
@@ -543,13 +543,13 @@ namespace galroTia.SocketClass
                           new TelroliaXmlNode("TASKID",tempTaskID,null)
                       });
 
-                byte[] data1 = Encoding.UTF8.GetBytes(doc.InnerXml.ToString());
+                byte[] sendBytes = Encoding.UTF8.GetBytes(doc.InnerXml);
 
                 int sendlen = 0;
 
                 try
                 {
-                    sendlen = tcpclient.Send(data1, data1.Length, SocketFlags.None);
+                    sendlen = tcpclient.Send(sendBytes, sendBytes.Length, SocketFlags.None);
                 }
                 catch (System.Exception ex)
                 {
@@ -672,14 +672,14 @@ namespace galroTia.SocketClass
                 // it later.
                 if ((gettmpData.Filename != "") && isPass)
                 {
-                    gettmpData.MyForm1.AddListItemMethod(new AddTask.AddListItemDele(gettmpData.MyForm1.AddListItem), gettmpData);
+                    gettmpData.MyAddTaskForm.AddListItemMethod(new AddTask.AddListItemDele(gettmpData.MyAddTaskForm.AddListItem), gettmpData);
 
-                    gettmpData.MyForm1.ShowDetailMethod(new AddTask.ShowDetailDele(gettmpData.MyForm1.ShowDetail), true);
+                    gettmpData.MyAddTaskForm.ShowDetailMethod(new AddTask.ShowDetailDele(gettmpData.MyAddTaskForm.ShowDetail), true);
 
                     XmlDocument docAddCmd = XmlHelper.BuildXmlDoc("CMD_REQ", "611", "611", downloadItem);
 
-                    gettmpData.MyForm1.Outxml = docAddCmd.InnerXml.ToString();
-                    gettmpData.MyForm1.OutDownloadclass = gettmpData;
+                    gettmpData.MyAddTaskForm.Outxml = docAddCmd.InnerXml;
+                    gettmpData.MyAddTaskForm.OutDownloadclass = gettmpData;
                 }
             }
             catch (System.Exception ex)
@@ -699,13 +699,13 @@ namespace galroTia.SocketClass
                 tcpclient.Connect(endpoint);
                 galroTia.Model.CrossFormAddClass gettmpData = data as galroTia.Model.CrossFormAddClass;
 
-                byte[] data1 = Encoding.UTF8.GetBytes(gettmpData.AddXml);
+                byte[] sendBytes = Encoding.UTF8.GetBytes(gettmpData.AddXml);
 
                 int sendlen = 0;
 
                 try
                 {
-                    sendlen = tcpclient.Send(data1, data1.Length, SocketFlags.None);
+                    sendlen = tcpclient.Send(sendBytes, sendBytes.Length, SocketFlags.None);
                 }
                 catch (System.Exception ex)
                 {
@@ -904,11 +904,11 @@ namespace galroTia.SocketClass
                                 // than an exception, because the division is done in double.
                                 if (DownloadItem.TaskID != 0)
                                 {
-                                    double filesize1 = ((Convert.ToDouble(downItem.Filesize.ToString()) / Convert.ToInt64(downItem.TotalFilesize.ToString()) * 100));
+                                    double currentpercent = ((Convert.ToDouble(downItem.Filesize.ToString()) / Convert.ToInt64(downItem.TotalFilesize.ToString()) * 100));
                                     DownloadItem.MyForm.UpdateListpercentMethod(new DownloadTask.UpdateListpercentDele(DownloadItem.MyForm.UpdateListpercent),
                                                                                 DownloadItem.CurrItemIndex,
                                                                                 DownloadItem.CurrControlIndex,
-                                                                                filesize1);
+                                                                                currentpercent);
                                 }
                             }
 
@@ -1071,7 +1071,7 @@ namespace galroTia.SocketClass
                                     if (downItem.Status == "7")
                                     {
                                         // The text reaches the task's own row through
-                                        // AddListItem1 below.
+                                        // AddDownloadingListItem below.
                                         downItem.Status = "处理中";
                                     }
                                     else
@@ -1103,7 +1103,7 @@ namespace galroTia.SocketClass
                                 if (DownloadItem.MyForm != null)
                                 {
                                     //刷新列表新增之前的                        
-                                    DownloadItem.MyForm.AddListItemMethod1(new DownloadTask.AddListItemDele1(DownloadItem.MyForm.AddListItem1), downItem, isChange);
+                                    DownloadItem.MyForm.AddDownloadingListItemMethod(new DownloadTask.AddDownloadingListItemDele(DownloadItem.MyForm.AddDownloadingListItem), downItem, isChange);
                                 }
 
 
@@ -1395,8 +1395,8 @@ namespace galroTia.SocketClass
                         // 600000 left at 300000 per poll gives 2 seconds. Long division by a
                         // CurrentSpeed of 0 throws, and the catch leaves the previous time on
                         // screen.
-                        long restSeconds = Convert.ToInt64((totalfilesize - downfilesize) / CurrentSpeed);
-                        string time = PublicCommon.CalcTime(restSeconds).ToString();
+                        long restSeconds = (totalfilesize - downfilesize) / CurrentSpeed;
+                        string time = PublicCommon.CalcTime(restSeconds);
                         DownloadItem.MyMainForm.TotalTaskTimeMethod(new MainForm.TotalTaskTimeDele(DownloadItem.MyMainForm.TotalTaskTime), time);
                     }
                 }
