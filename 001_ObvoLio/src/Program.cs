@@ -6,14 +6,14 @@ namespace ObvoLio
 {
     static class Program
     {
-        private static ResolveEventHandler EmbeddedAssembliesUseExternWillAssemblyResolve;
+        private static ResolveEventHandler ResolveEmbeddedAssembly;
         /// <summary>
         /// 应用程序的主入口点。
         /// </summary>
         [STAThread]
         static void Main()
         {
-            EmbeddedAssembliesUseExternWillAssemblyResolve = (sender, args) =>
+            ResolveEmbeddedAssembly = (sender, args) =>
             {
                 // The requested assembly's simple name is prefixed with
                 // "Interop_IWshRuntimeLibrary." to form the manifest resource name, so the
@@ -32,7 +32,7 @@ namespace ObvoLio
             };
             // Must be attached before the form is created, since the shortcut library is resolved
             // when first used.
-            AppDomain.CurrentDomain.AssemblyResolve += EmbeddedAssembliesUseExternWillAssemblyResolve;
+            AppDomain.CurrentDomain.AssemblyResolve += ResolveEmbeddedAssembly;
 
 
             Application.EnableVisualStyles();

@@ -61,9 +61,9 @@ namespace galroTia
         {
             StringBuilder s = new StringBuilder();
 
-            foreach (byte values2 in values)
+            foreach (byte value in values)
             {
-                s.AppendFormat("{0:X2}", values2);
+                s.AppendFormat("{0:X2}", value);
             }
             return s.ToString();
         }

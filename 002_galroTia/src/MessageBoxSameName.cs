@@ -79,11 +79,11 @@ public class MessageBoxSameName : Form
 
     private void MessageBoxSameName_Load(object sender, EventArgs e)
     {
-        this.Text = (String)pResource.GetString("ReNameConfirm", Thread.CurrentThread.CurrentCulture);
-        label1.Text = (string)pResource.GetString("SameNametip", Thread.CurrentThread.CurrentCulture);
+        this.Text = pResource.GetString("ReNameConfirm", Thread.CurrentThread.CurrentCulture);
+        label1.Text = pResource.GetString("SameNametip", Thread.CurrentThread.CurrentCulture);
         label2.Text = psamename;
-        BtnReName.Text = (string)pResource.GetString("ReName", Thread.CurrentThread.CurrentCulture);
-        BtnOverWrite.Text = (string)pResource.GetString("OverWrite", Thread.CurrentThread.CurrentCulture);
+        BtnReName.Text = pResource.GetString("ReName", Thread.CurrentThread.CurrentCulture);
+        BtnOverWrite.Text = pResource.GetString("OverWrite", Thread.CurrentThread.CurrentCulture);
     }
 
     /// <summary>

@@ -11,7 +11,7 @@ namespace galroTia.Common
     /// </summary>
     public class ConfigHelper
     {
-        string xmlfile = Application.StartupPath + "\\xmldata\\";
+        string xmlfolder = Application.StartupPath + "\\xmldata\\";
         /// <summary>
         /// 根据filename和key读取<add key="" value=""/>的value==============
         /// </summary>
@@ -20,7 +20,7 @@ namespace galroTia.Common
         /// <returns></returns>
         public string ReadAppSetting(string filename, string key)
         {
-            string xmlfilepath = xmlfile + filename + ".xml";
+            string xmlfilepath = xmlfolder + filename + ".xml";
             XmlDocument xmldoc = new XmlDocument();
             // Turning off the resolver stops the load from fetching external DTDs or entities.
             xmldoc.XmlResolver = null;
@@ -40,7 +40,7 @@ namespace galroTia.Common
             {
                 // Returns "" when the key is missing, but throws when the matching element has no
                 // value attribute.
-                return xe.Attributes["value"].InnerText.ToString();
+                return xe.Attributes["value"].InnerText;
             }
             else
                 return "";
@@ -56,7 +56,7 @@ namespace galroTia.Common
         {
             try
             {
-                string xmlfilepath = xmlfile + filename + ".xml";
+                string xmlfilepath = xmlfolder + filename + ".xml";
                 XmlDocument xmldoc = new XmlDocument();
                 xmldoc.XmlResolver = null;
                 xmldoc.Load(xmlfilepath);
@@ -91,7 +91,7 @@ namespace galroTia.Common
         public string ReadNodeSetting(string filename, string Nodename)
         {
             string RetStr = "";
-            string xmlfilepath = xmlfile + filename + ".xml";
+            string xmlfilepath = xmlfolder + filename + ".xml";
             XmlDocument xmldoc = new XmlDocument();
             xmldoc.XmlResolver = null;
             xmldoc.Load(xmlfilepath);
@@ -112,13 +112,13 @@ namespace galroTia.Common
                     {
                         if (i == 0)
                         {
-                            RetStr = xe.ChildNodes[i].Attributes["Path"].InnerText.ToString();
+                            RetStr = xe.ChildNodes[i].Attributes["Path"].InnerText;
                         }
                         else
                         {
                             // Joins each child's Path attribute with '|', e.g. two children "C:\a"
                             // and "D:\b" give "C:\a|D:\b".
-                            RetStr = RetStr + "|" + xe.ChildNodes[i].Attributes["Path"].InnerText.ToString();
+                            RetStr = RetStr + "|" + xe.ChildNodes[i].Attributes["Path"].InnerText;
                         }
                     }
                     return RetStr;
@@ -144,7 +144,7 @@ namespace galroTia.Common
                 // save failure.
                 if (value != "")
                 {
-                    string xmlfilepath = xmlfile + filename + ".xml";
+                    string xmlfilepath = xmlfolder + filename + ".xml";
                     XmlDocument xmldoc = new XmlDocument();
                     xmldoc.XmlResolver = null;
                     xmldoc.Load(xmlfilepath);
@@ -181,7 +181,7 @@ namespace galroTia.Common
         /// <returns></returns>
         public int ClearNodeSetting(string filename, string Nodename)
         {
-            string xmlfilepath = xmlfile + filename + ".xml";
+            string xmlfilepath = xmlfolder + filename + ".xml";
             XmlDocument xmldoc = new XmlDocument();
             xmldoc.XmlResolver = null;
             xmldoc.Load(xmlfilepath);

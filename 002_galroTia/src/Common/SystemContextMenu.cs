@@ -98,16 +98,16 @@ public class SystemContextMenu
            
         }
     }
-    private void ChangeBatFile(string SrcBattFile,string SrcBatFile)
+    private void ChangeBatFile(string txtFile,string batFile)
     {
         try
         {
 
-            System.IO.FileInfo file = new System.IO.FileInfo(SrcBatFile);
+            System.IO.FileInfo file = new System.IO.FileInfo(batFile);
             if (!file.Exists)
             {
-                System.IO.FileInfo fi = new System.IO.FileInfo(SrcBattFile);
-                fi.CopyTo(SrcBatFile, true);
+                System.IO.FileInfo fi = new System.IO.FileInfo(txtFile);
+                fi.CopyTo(batFile, true);
                 fi.Delete();
             }
 

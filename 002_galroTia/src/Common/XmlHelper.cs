@@ -73,7 +73,7 @@ public class XmlHelper
                 tn.InnerText = nodevalue;
             }
         }
-        return xd.InnerXml.ToString();
+        return xd.InnerXml;
     }
     #endregion
     #region
@@ -128,7 +128,7 @@ public class XmlHelper
             {
                 if (tn.Name == nodekey)
                 {
-                    ns = (tn.Attributes.Count > 0) ? true : false;
+                    ns = tn.Attributes.Count > 0;
                     return ns;
                 }
             }
@@ -221,14 +221,14 @@ public class Error_Config
     {
         try
         {
-            return geterrorByName(InputError);
+            return geterrorById(InputError);
         }
         catch (Exception ex)
         {
             return "";
         }
     }
-    private static string geterrorByName(int id)
+    private static string geterrorById(int id)
     {
         string dbpaths;
         dbpaths = System.Windows.Forms.Application.StartupPath;

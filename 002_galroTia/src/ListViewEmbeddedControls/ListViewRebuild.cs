@@ -412,7 +412,7 @@ public class ListViewRebuild : ListView
             }
             finally
             {
-                if (gleamBrush != null) ((IDisposable)gleamBrush).Dispose();
+                if (gleamBrush != null) gleamBrush.Dispose();
             }
         }
 
@@ -425,7 +425,7 @@ public class ListViewRebuild : ListView
             }
             finally
             {
-                if (borderPen != null) ((IDisposable)borderPen).Dispose();
+                if (borderPen != null) borderPen.Dispose();
             }
 
             rect.Inflate(-1, -1);
@@ -437,7 +437,7 @@ public class ListViewRebuild : ListView
             }
             finally
             {
-                if (borderPen != null) ((IDisposable)borderPen).Dispose();
+                if (borderPen != null) borderPen.Dispose();
             }
 
 
@@ -459,7 +459,7 @@ public class ListViewRebuild : ListView
                 }
                 finally
                 {
-                    if (borderPen != null) ((IDisposable)borderPen).Dispose();
+                    if (borderPen != null) borderPen.Dispose();
                 }
             }
         }

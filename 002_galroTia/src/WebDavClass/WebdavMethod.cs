@@ -122,7 +122,7 @@ namespace galroTia.WebDavClass
                         // return null.
                         file.Size = item.ItemType.ToString() == "Folder" ? 0 : resource.ContentLength;
                         file.CreateDate = item.CreationDate;
-                        file.IsDir = item.ItemType.ToString() == "Folder" ? true : false;
+                        file.IsDir = item.ItemType.ToString() == "Folder";
                         lists.Add(file);
                     }
                 }
@@ -234,24 +234,24 @@ namespace galroTia.WebDavClass
                         int buffSize = GetBufferSize(toUpload);
                         byte[] buffer = new byte[buffSize];
                         int bytes;
-                        long remaining = 0;
+                        long written = 0;
                         // Reading starts at the resume offset so the local bytes line up with the
                         // server-side range opened above.
                         stream.Position = uploadedBytes;
-                        // remaining counts bytes already written, despite its name; the loop stops
-                        // at end of file or once toUpload bytes are sent.
-                        while (((bytes = stream.Read(buffer, 0, buffSize)) > 0) && remaining < toUpload)
+                        // written counts bytes already written; the loop stops at end of file or
+                        // once toUpload bytes are sent.
+                        while (((bytes = stream.Read(buffer, 0, buffSize)) > 0) && written < toUpload)
                         {
                             if (streamResource.CanWrite)
                             {
                                 streamResource.Write(buffer, 0, bytes);
-                                remaining += bytes;
+                                written += bytes;
 
                                 // The last reads are shrunk so no more than toUpload bytes go out,
                                 // e.g. toUpload 2500 with a 1000-byte buffer gives 1000, 1000,
                                 // 500. The cast to int is safe because left is only used when it
                                 // is below buffSize.
-                                int left = (int)(toUpload - remaining);
+                                int left = (int)(toUpload - written);
                                 if (left < buffSize && left > 0)
                                     buffSize = left;
                             }
