@@ -117,16 +117,16 @@ namespace galroTia
                 {
                     for (int i = 0; i < listDownloading.Items.Count; i++)
                     {
-                        Model.DownloadClass newitem = (Model.DownloadClass)(listDownloading.Items[i].Tag);
+                        Model.DownloadClass rowitem = (Model.DownloadClass)(listDownloading.Items[i].Tag);
                         // Only rows in status "3" are polled. Waiting, paused and failed rows keep
                         // their last shown values.
-                        if (newitem.Status == SocketClass.TaskSocket.DOWNLOAD_STATUS_DOWNLOADING)
+                        if (rowitem.Status == SocketClass.TaskSocket.DOWNLOAD_STATUS_DOWNLOADING)
                         {
                             Model.DownloadClass downitem = new Model.DownloadClass();
-                            downitem.TaskID = newitem.TaskID;
+                            downitem.TaskID = rowitem.TaskID;
                             downitem.MyForm = this;
                             downitem.CurrItemIndex = i;
-                            downitem.CurrControlIndex = newitem.CurrControlIndex;
+                            downitem.CurrControlIndex = rowitem.CurrControlIndex;
                             System.Threading.ThreadPool.QueueUserWorkItem(SocketMethod.ThreadGetSingleDownloadedFile, downitem);
                         }
                     }
@@ -383,8 +383,8 @@ namespace galroTia
                 // lists are next reconciled.
                 for (int i = 0; i < listDownloading.SelectedItems.Count; i++)
                 {
-                    Model.DownloadClass newitem = (Model.DownloadClass)listDownloading.SelectedItems[i].Tag;
-                    System.Threading.ThreadPool.QueueUserWorkItem(SocketMethod.ThreadDelete, new Model.DownloadClass { MyForm = this, TaskID = newitem.TaskID });
+                    Model.DownloadClass rowitem = (Model.DownloadClass)listDownloading.SelectedItems[i].Tag;
+                    System.Threading.ThreadPool.QueueUserWorkItem(SocketMethod.ThreadDelete, new Model.DownloadClass { MyForm = this, TaskID = rowitem.TaskID });
                     System.Threading.Thread.Sleep(500);
                 }
                 StopTimerMethod(StopTimer, false);
@@ -409,11 +409,11 @@ namespace galroTia
                     ListViewItem item = listDownloaded.Items[i];
                     if (item.Checked)
                     {
-                        Model.DownloadClass newitem = (Model.DownloadClass)item.Tag;
+                        Model.DownloadClass rowitem = (Model.DownloadClass)item.Tag;
                         // The row is unchecked here, as the select-all box below raises no
                         // change when it was not ticked.
                         item.Checked = false;
-                        System.Threading.ThreadPool.QueueUserWorkItem(SocketMethod.ThreadDelete, new Model.DownloadClass { MyForm = this, TaskID = newitem.TaskID });
+                        System.Threading.ThreadPool.QueueUserWorkItem(SocketMethod.ThreadDelete, new Model.DownloadClass { MyForm = this, TaskID = rowitem.TaskID });
                         System.Threading.Thread.Sleep(500);
                     }
                 }
